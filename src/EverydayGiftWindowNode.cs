@@ -1,0 +1,97 @@
+using UnityEngine;
+
+[System.Serializable]
+public class EverydayGiftWindowNodeData
+{
+	public GameObject Panel;
+	public TextMeshController DayLabel;
+	public TextMeshController CountLabel;
+}
+
+/// <summary>
+/// One calendar cell with a normal and a highlighted variant; only one panel is visible at a time.
+/// </summary>
+public class EverydayGiftWindowNode : MonoBehaviour
+{	
+	public EverydayGiftWindowNodeData NormalNode;
+	public EverydayGiftWindowNodeData CurrentNode;
+	
+	private int _day;
+	
+	public void Init(int day)
+	{
+		// An invalid day is logged and keeps the previous _day, so Refresh then shows that day's
+		// data.
+		if(day>=0 && day<Constants.EVERYDAY_GIFTS.Length)
+		{
+			_day = day;
+			
+			Refresh();
+		}
+		else
+		{
+			Debug.LogError("No gifts for a day: "+day);
+		}
+		
+		SetCurrent(false);
+	}
+	
+	public void SetCurrent(bool value)
+	{
+		if(NormalNode.Panel!=null)
+		{
+			NormalNode.Panel.SetActive(!value);
+		}
+		
+		if(CurrentNode.Panel!=null)
+		{
+			CurrentNode.Panel.SetActive(value);
+		}
+	}
+	
+	private void RefreshNode(EverydayGiftWindowNodeData node)
+	{
+		GUILocalizedText lText = null;
+		if(node.DayLabel!=null)
+		{
+			lText = node.DayLabel.GetComponent<GUILocalizedText>();
+			if(lText!=null)
+			{
+				// The localizer is disabled so it does not overwrite the formatted text; the shown
+				// day is 1-based, so _day 0 prints 1.
+				lText.enabled = false;
+				node.DayLabel.Text = string.Format(LangManager.GetText(lText.Element), _day+1);
+			}
+			else
+			{
+				// Without a localizer the day is shown 0-based.
+				node.DayLabel.Text = _day.ToString();
+			}
+			
+			node.DayLabel.Commit();
+		}
+		
+		if(node.CountLabel!=null)
+		{
+			var giftData = Constants.EVERYDAY_GIFTS[_day];
+			lText = node.CountLabel.GetComponent<GUILocalizedText>();
+			if(lText!=null)
+			{
+				lText.enabled = false;
+				node.CountLabel.Text = string.Format(LangManager.GetText(lText.Element), giftData.Count);
+			}
+			else
+			{
+				node.CountLabel.Text = giftData.Count.ToString();
+			}
+			
+			node.CountLabel.Commit();
+		}
+	}
+	
+	public void Refresh()
+	{
+		RefreshNode(NormalNode);
+		RefreshNode(CurrentNode);
+	}
+}

@@ -1,0 +1,4 @@
+public class FireballEffectConfig : BaseEffectConfig
+{
+	public FireballEffectDirection Direction = FireballEffectDirection.Horizontal;
+}

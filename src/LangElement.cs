@@ -1,0 +1,276 @@
+using UnityEngine;
+
+/// <summary>
+/// Keys for localised text. Every member has an explicit number, so moving lines never changes a
+/// value. A new key needs a number no other member uses, because two members with one value make
+/// int casts and ToString ambiguous.
+/// </summary>
+public enum LangElement
+{
+	/// <summary>
+	/// Window texts run from -225 up to -100, one number each; -188 is the only number in that run
+	/// with no member.
+	/// </summary>
+	CancelButton    = -225,
+	ExitWindowTitle = -224,
+	ExitWindowText = -223,
+	ExitWindowYesButton = -222,
+	ExitWindowNoButton = -221,
+    RewardWindowTitle = -220,
+    RewardWindowText = -219,
+    RewardWindowOkButton = -218,
+    QuestWindowTitle = -217,
+    QuestWindowText = -216,
+    QuestWindowTask1Label = -215,
+    QuestWindowTask2Label = -214,
+    QuestWindowTask3Label = -213,
+    QuestWindowOkButton = -212,
+    SendPostcardWindowTitle = -211,
+    SendPostcardWindowSendLabel = -210,
+    SendPostcardWindowFreeLabel = -209,
+    SendPostcardWindowPriceLabel = -208,
+    SelectFriendsWindowNotFoundText = -207,
+    SelectFriendsWindowFindLabel = -206,
+    SelectFriendsWindowSelectAllLabel = -205,
+    SelectFriendsWindowSelectedLabel = -204,
+    SelectFriendsWindowSendInviteTitle = -203,
+    SelectFriendsWindowRequestLivesTitle = -202,
+    SelectFriendsWindowSendLivesTitle = -201,
+    SelectFriendsWindowRequestFoodTitle = -200,
+    SelectFriendsWindowSendInviteButton = -199,
+    SelectFriendsWindowRequestLivesButton = -198,
+    SelectFriendsWindowSendLivesButton = -197,
+    SelectFriendsWindowRequestFoodButton = -196,
+    YetiWindowTitle = -195,
+    YetiWindowText = -194,
+    YetiWindowReplayButton = -193,
+    YetiWindowClearButton = -192,
+    YetiWindowClearButtonLabel2 = -191,
+    /// <summary>
+    /// EscapedBirdWindowFindButton2 sits at -190, apart from EscapedBirdWindowFindButton at -185.
+    /// </summary>
+    EscapedBirdWindowFindButton2 = -190,
+    EscapedBirdWindowTitle = -189,
+    EscapedBirdWindowText = -187,
+    EscapedBirdWindowReplayButton = -186,
+    EscapedBirdWindowFindButton = -185,
+    EvaluationWindowTitle = -184,
+    EvaluationWindowLikeLabel = -183,
+    EvaluationWindowText = -182,
+    EvaluationWindowLaterLabel = -181,
+    NoConnectionWindowTitle = -180,
+    NoConnectionWindowText = -179,
+    NoConnectionWindowOkButton = -178,
+    LangWindowTitle = -177,
+    LangWindowLangRu = -176,
+    LangWindowLangEn = -175,
+    SettingsWindowTitle = -174,
+    SettingsWindowSoundsButton = -173,
+    SettingsWindowMusicButton = -172,
+    SettingsWindowHelpButton = -171,
+    SettingsWindowLangButton = -170,
+    SettingsWindowLogoutButton = -169,
+    TutorWindowTitle = -168,
+    TutorWindowText = -167,
+    TutorWindowOkButton = -166,
+    EverydayGiftWindowMovesLabel = -165,
+    EverydayGiftWindowTitle = -164,
+    EverydayGiftWindowText = -163,
+    EverydayGiftWindowDayLabel = -162,
+    EverydayGiftWindowTodayLabel = -161,
+    EverydayGiftWindowTakeButton = -160,
+    BuyBonusWindowBuyButton = -159,
+    BuyBonusWindowSuperLabel = -158,
+    BuyBonusWindowHitLabel = -157,
+    BonusDescriptionSnowball = -156, 
+    BonusDescriptionLightning = -155,
+    BonusDescriptionWind = -154,
+    BonusTitleSnowball = -153,
+    BonusTitleWind = -152,
+    BonusTitleLightning = -151,
+    OpenBagWindowTitle = -150,
+    OpenBagWindowText1 = -149,
+    OpenBagWindowText2 = -148,
+    OpenBagWindowShareLabel = -147,
+    OpenBagWindowPlayButton = -146,    
+    WinWindowTitle = -145,
+    WinWindowTopLabel = -144,
+    WinWindowPositionLabel = -143,
+    WinWindowShareLabel = -142,
+    WinWindowOkButton = -141,
+    BuyLivesWindowTitle = -140,
+    BuyLivesWindowOfferLabel1 = -139,
+    BuyLivesWindowOfferLabel2 = -138,
+    BuyLivesWindowBuyButton = -137,
+    BuyLivesWindowAskButton = -136,
+    ChempionWindowTitle = -135,
+    ChempionWindowText = -134,
+    ChempionWindowShareButton = -133,
+    LevelTasksWindowGoalsLabel = -132,
+    EndMovesWindowLabel1 = -131,
+    EndMovesWindowLabel2 = -130,
+    EndMovesWindowBuyButton = -129,
+    BankWindowTitle = -128,
+    BankWindowText = -127,
+    BankWindowForLabel = -126,
+    BankWindowHitLabel = -125,
+    BankWindowProfitLabel = -124,
+    SeasonDescriptionWindowTitle = -123,
+    SeasonDescriptionWindowText = -122,
+    SeasonDescriptionWindowShareLabel = -121,
+    SeasonDescriptionWindowOpenButton = -120,
+    LooseWindowTitle = -119,
+    LooseWindowTasksLabel = -118,
+    LooseWindowReplayButton = -117,
+	ClosedSeasonWindowTitle = -116,
+	ClosedSeasonWindowTimeElapced = -115,
+	ClosedSeasonWindowFromFriend = -114,
+	ClosedSeasonWindowBuyButton = -113,
+	ClosedSeasonWindowAskButton = -112,
+	LevelStartWindowTitle = -111,
+	LevelStartWindowTasksLabel = -110,
+	LevelStartWindowMiniTopPosition = -109,
+	LevelStartWindowButtonPlay = -108,
+	LevelExitWindowTitle = -107,
+	LevelExitWindowText = -106,
+	LevelExitWindowQuitButton = -105,
+	LevelExitWindowResumeButton = -104,
+	PlayAsGuest = -103,
+    GameFieldBonusDisabledLabel = -102,
+    LivesPanelFullLabel = -101,
+    GiftsBagToolTipText = -100,
+
+
+    /// <summary>
+    /// Small keys 1 to 12. No member is 0, so default(LangElement) matches no key.
+    /// </summary>
+    PlayLabel = 1,
+    LoadingLabel = 2,
+    Task = 3,
+    Turns = 4,
+    CaptionLableChestCoins = 5,
+    CaptionLableChestCoinsFor = 6,
+    LableScores = 7,
+
+    AuthorizationLabel = 8,
+    AuthorizationTitle = 9,
+
+    AuthWindowMessageGet = 10,
+    AuthWindowMessageFor = 11,
+
+    ButtonLoginLabel = 12,
+
+
+    /// <summary>
+    /// This block counts downward from -500 to -545; -511 to -525, -529 and -531 to -539 are free.
+    /// </summary>
+    MailWindowHeader = -500,
+    MailWindowMessage = -501,
+    MailCoins = -502,
+    MailPaywallResponse = -503,
+    MailPaywallRequest = -504,
+    MailLivesResponse = -505,
+    MailLivesRequest = -506,
+    MailBoostersResponse = -507,
+    MailButtonAccept = -508,
+    MailButtonSend = -509,
+    MailNoMessages = -510,
+    AuthWindowHeader = -526,
+    AdWindowHeader = -527,
+    AdWindowButton = -528,
+
+    OfferWindowBuy = -530,
+
+    PaywallWindowHeader = -540,
+    PaywallWindowMessage1 = -541,
+    PaywallWindowMessage2 = -542,
+    PaywallWindowButton = -543,
+
+    ComingSoonMessage = -544,
+    ComingSoonButton = -545,
+
+
+
+	
+	/// <summary>
+	/// Keys from 500 run without gaps up to 563, so the next free number above them is 564.
+	/// </summary>
+	ButtonLabelClose = 500,
+	
+	thanksForLife = 501,
+	thanksForBonus = 502,
+	thaksForKey = 503,
+	lifeForYou = 504,
+	keyForYou = 505,
+	lifeFromFriends = 506,
+	keyFromFriends = 507,
+	playWithFriends1 = 508,
+	playWithFriends2 = 509,
+	playWithFriends3 = 510,
+	playWithFriends4 = 511,
+
+	PostWinLevelTitle = 512,
+	PostWinLevelMessage = 513,
+	PostSeasonTitle = 514, 
+	PostSeasonMessage = 515,
+	PostChampionTitle = 516,
+	PostChampionMessage = 517,
+	PostOpenBagTitle = 518,
+	PostOpenBagMessage = 519,
+	
+	CardPost1 = 520,
+	CardPost2 = 521,
+	CardPost3 = 522,
+	CardPost4 = 523,
+	CardPost5 = 524,
+	CardPost6 = 525,
+	CardPost7 = 526, 
+	CardPost8 = 527,
+	
+	AuthWindowMessage1 = 528,
+	AuthWindowMessage2 = 529,
+	
+	//Обучение
+	tutorial1_text1 = 530,
+	tutorial2_text1 = 531,
+	tutorial2_text2 = 532,
+	tutorial3_text1 = 533,
+	tutorial3_text2 = 534,
+	tutorial3_text3 = 535,
+	tutorial3_text4 = 536,
+	tutorial3_text5 = 537,
+	tutorial3_text6 = 538,
+	tutorial4_text1 = 539,
+	tutorial5_text1 = 540,
+	tutorial6_text1 = 541,
+	tutorial7_text1 = 542,
+	tutorial8_text1 = 543,
+	tutorial9_text1 = 544,
+	TutorialEnd     = 545,
+	
+	AdWindowMessage = 546,
+	
+	LocalNotificationLives = 547,
+	LocalNotificationDay1 = 548,
+	LocalNotificationDay2 = 549,
+	LocalNotificationDay3 = 550,
+	LocalNotificationDay4 = 551,
+
+
+    /// <summary>
+    /// AppName continues the 500 run at 552; the offer headers and messages follow at 553 to 558.
+    /// </summary>
+    AppName = 552,
+    OfferWindowHeader1 = 553,
+    OfferWindowHeader2 = 554,
+    OfferWindowHeader3 = 555,
+    OfferWindowMessage1 = 556,
+    OfferWindowMessage2 = 557,
+    OfferWindowMessage3 = 558,
+
+    PurchaseFailedMessage = 559,
+    InfoWindowHeader = 560,
+    OkButton               = 561,
+    Coins               = 562,
+    LooseWindowBackButton  = 563,
+}

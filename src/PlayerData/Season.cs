@@ -1,0 +1,72 @@
+using JsonObject;
+
+namespace PlayerData
+{
+	/// <summary>
+	/// Local season progress: twenty levels, one paywall record and three bag flags.
+	/// </summary>
+	public class Season
+	{
+		private const string LEVELS_KEY = "levels";
+		private const string BONUS_LEVELS_KEY = "bonus_levels";
+		private const string PAYWALL_LEVEL = "PaywallLevel";
+		private const string OPENED_BAGS_KEY = "OpenedBags";
+		
+		public Level[] Levels;
+		public PaywallLevel PaywallLevel;
+		public bool[] OpenedBags;
+
+		public Season()
+		{
+			PaywallLevel = new PaywallLevel();
+			Levels = new Level[20];
+			for (int i = 0; i < Levels.Length; i++)
+			{
+				Levels[i] = new Level();
+			}
+			OpenedBags = new bool[3];
+		}
+
+		public void ReadFormJson(JSON inputJson)
+		{
+			// Only as many levels as both sides have are read; for example 25 saved against 20
+			// slots reads 20, and 12 saved leaves slots 12 to 19 untouched.
+			var jsonLevels = inputJson.ToArray<JSON>(LEVELS_KEY);
+			// This array is read but never applied to any field.
+			var jsonBonusLevels = inputJson.ToArray<JSON>(BONUS_LEVELS_KEY);
+			int level_array_max = Levels.Length < jsonLevels.Length ? Levels.Length : jsonLevels.Length; 
+			for (int i = 0; i < level_array_max; i++)
+			{
+				Levels[i].ReadFromJsonObject(jsonLevels[i]);
+			}
+			PaywallLevel.ReadFromJson(inputJson.ToJSON(PAYWALL_LEVEL));
+			// An absent key keeps the current flags; a present but empty or null array falls back
+			// to three closed bags. A non-empty array replaces the flags at whatever length it
+			// has.
+			if (inputJson.fields.ContainsKey(OPENED_BAGS_KEY))
+			{
+				OpenedBags = inputJson.ToArray<bool>(OPENED_BAGS_KEY);
+
+				if (OpenedBags == null || OpenedBags.Length == 0)
+				{
+					OpenedBags = new bool[3];
+				}
+			}
+		}
+
+		public JSON ToJsonObject()
+		{
+			JSON json = new JSON();
+			JSON[] controlLevels = new JSON[Levels.Length];
+			for (int i = 0; i < Levels.Length; i++)
+			{
+				controlLevels[i] = Levels[i].ToJsonObject();
+			}
+			
+			json.fields.Add(LEVELS_KEY, controlLevels);
+			json.fields.Add(PAYWALL_LEVEL, PaywallLevel.ToJsonObject());
+			json.fields.Add(OPENED_BAGS_KEY, OpenedBags);
+			return json;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Profile is set only on success.
+/// </summary>
+public class ProfileResponse : BaseResponse
+{
+    public SocialProfile Profile;
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Has no members.
+/// </summary>
+public class SyncHelper {
+}

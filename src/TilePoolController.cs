@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class TilePoolController : MonoBehaviour
+{
+    public Transform PoolParent;
+
+    public GameObject TilePrefab;
+
+    public List<MovingItem> _pool;
+
+    public void Prepare(int size)
+    {
+        _pool = new List<MovingItem>();
+        for (int i = 0; i < size; i++)
+        {
+            GameObject go = Instantiate(TilePrefab) as GameObject;
+            // The prefab must carry a Fish component, or script is null and Deactivate throws.
+            Fish script = go.GetComponent<Fish>();
+            script.Deactivate(PoolParent);
+            _pool.Add(script);
+        }
+    }
+
+    public MovingItem GetFreeItem()
+    {
+        int i = _pool.Count - 1;
+        // Gives no null check: an empty pool throws ArgumentOutOfRangeException, so size must
+        // cover peak demand.
+        MovingItem taskParticle = _pool[i];
+        taskParticle.Activate();
+        _pool.Remove(taskParticle);
+        return taskParticle;
+    }
+
+    public void ReleaseItem(MovingItem itemToRealease)
+    {
+        itemToRealease.Deactivate(PoolParent);
+        _pool.Add(itemToRealease);
+    }
+}

@@ -1,0 +1,57 @@
+using UnityEngine;
+
+/// <summary>
+/// Values run implicitly from LevelStart = 0 to PaywallLevelStart = 47. Inserting a member
+/// renumbers everything after it, so new kinds go at the end.
+/// </summary>
+public enum WindowType
+{
+	LevelStart,
+	Info,
+	Bank,
+	BuyLives,
+	BuyBonus,
+	WinLevel ,
+	LooseLevel ,
+	LevelExit,
+	EndMoves,
+	Seashell,
+	Treasure,
+	EverydayGift,
+	OpenSeason,
+	SeasonDescription,
+	InviteFriends,
+	Fact,
+	Quest,
+	Offers,
+	Auth,
+	Reward,
+	HelperInfo,
+	StepsFromFriend,
+	InviteHelperFriend,
+	FriendTired,
+	Champion,
+	Rate,
+	AuthSuccess,
+	BadSocialNetworkWindow,
+	Outrun,
+	Comics,
+    Evaluation,
+    CoinsFromFriends,
+    Mail,
+    Ad,
+    ComingSoon,
+    ExitGame,
+    CrossPromo,
+    Language,
+    Settings,
+    Help,
+    ClosedSeason,
+    LevelTasks,
+    Error,
+    OpenBag,
+    SendPostcard,
+    EscapedBird,
+	TutorialWindow,
+	PaywallLevelStart
+}
