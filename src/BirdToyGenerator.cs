@@ -108,7 +108,7 @@ public class BirdToyGenerator
             fish.ChangeSuperType(FigureType.BirdToy, true);
             // Moves the sprite 70 units down so the jump animation starts below the spawn cell.
             fish.transform.localPosition -= new Vector3(0, 70, 0);
-            fish.BirdPlayJumpAnimation();
+            fish.BirdPlayJumpAnimation(null, null);
         }
 
         return result;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using JsonObject;
 using UnityEngine;
+using ru.brileren.RenviTro;
 
 public class CrossPromo : MonoBehaviour
 {

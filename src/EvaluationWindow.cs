@@ -50,7 +50,7 @@ public class EvaluationWindow : BaseWindow
         // dialog.
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
-            ErrorWindow window = _windowsController.ShowWindow<ErrorWindow>(WindowType.Info);
+            ErrorWindow window = _windowsController.ShowWindow<ErrorWindow>(WindowType.Error);
             window.Init(ErrorWindow.ErrorWindowType.NoConnection);
         }
         else

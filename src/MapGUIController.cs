@@ -492,8 +492,8 @@ public class MapGUIController : MonoBehaviour
         {
             if (!UserDataHolder.IsSeasonOpened(_seasonIndex))
             {
-                int paywallAttempt;
-                if (UserDataHolder.IsPaywallAttemptAvaliable(_seasonIndex, out paywallAttempt))
+                int paywallAttempt = 0;
+                if (UserDataHolder.IsPaywallAttemptAvaliable(_seasonIndex, ref paywallAttempt))
                 {
                     AppController.GetInstance().currentSeason = _seasonIndex;
                     AppController.GetInstance().currentLevelVersion = LevelType.PayWall;

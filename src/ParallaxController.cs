@@ -117,7 +117,7 @@ public class ParallaxController : MonoBehaviour
 		if(obj.mass != 0)
 		{
 			// X AND Y
-			if(obj.Mode == TargetUseAxis.XandY)
+			if(obj.Mode == TargetUseAxis.Both)
 			{
 				// Larger mass gives smaller movement; e.g. mouse x 500 with mass 50 moves 10
 				// units. Mass 0 leaves no offset; the sign of mass is ignored.

@@ -80,7 +80,7 @@ public class SelectFriendsWindow : BaseWindow
 					FriendsList.AddFilter (_sw.AlreadySendLives);
 				}
 
-				FriendsList.Init (FriendsListType.ApplicationFriends);
+				FriendsList.Init (FriendsListType.AppFriends);
 			}
 		}
 		else

@@ -101,12 +101,10 @@ public class ShopController : MonoBehaviour
         {
             switch (store.Type) //StoreTypes
             {
-                case StoreTypes.Android:
+                case StoreTypes.Google:
                     options.storeKeys.Add(OpenIAB_Android.STORE_GOOGLE, store.PublicKey);
                     break;
-                case StoreTypes.Amazon:
-                    break;
-                case StoreTypes.IPhone:
+                case StoreTypes.Ios:
                     break;
             }
         }

@@ -48,7 +48,7 @@ public class SocialProfile {
 		return p;
 	}
 
-	public static explicit operator SocialProfile(FacebookSocialProfile res)
+	public static implicit operator SocialProfile(FacebookSocialProfile res)
 	{
 		SocialProfile p = new SocialProfile();
 		p.Uid = res.id;

@@ -1,0 +1,86 @@
+// The first scene ("preloader"), made in code because scenes are not written: the objects and the
+// editor-wired fields that the scene file would hold (jobs.md §1.3). Art, audio and UI parts are
+// blank placeholders.
+using System.Reflection;
+using UnityEngine;
+
+public static class Preloader
+{
+    private static readonly string[] Skus = { "coins1", "coins2", "coins3", "coins4", "action1", "action2", "action3" };
+
+    /// <summary>
+    /// Makes the preloader scene's objects, wired as in the editor, and returns the app root.
+    /// Every object is built inactive and switched on at the end, as a scene load wakes its objects.
+    /// </summary>
+    public static GameObject Build()
+    {
+        GameObject root = new GameObject("AppController");
+        root.SetActive(false);
+        AppController app = root.AddComponent<AppController>();
+
+        app.WindowsController = Part<WindowsController>(root, "WindowsController");
+        GameObject shadow = new GameObject("Shadow");
+        shadow.transform.parent = app.WindowsController.transform;
+        shadow.renderer.material.SetColor("_TintColor", new Color(0f, 0f, 0f, 0.7f));
+        shadow.SetActive(false);
+        app.WindowsController.Shadow = shadow;
+
+        app.SocialWorker = Part<SocialWorker>(root, "SocialWorker");
+        app.SocialWorker.ServerWorker = app.SocialWorker.gameObject.AddComponent<ServerWorker>();
+        ServerConnector connector = app.SocialWorker.gameObject.AddComponent<ServerConnector>();
+        RequestManager manager = app.SocialWorker.gameObject.AddComponent<RequestManager>();
+        Set(app.SocialWorker.ServerWorker, "_connector", connector);
+        Set(connector, "_manager", manager);
+        // The request prefab: a template object that the manager clones for each request.
+        RequestObject request = Part<RequestObject>(root, "RequestObject");
+        request.disposeRequest = true;
+        Set(manager, "RequestPrefab", request.gameObject);
+
+        app.PaymentController = Part<PaymentController>(root, "PaymentController");
+        app.AvatarLoader = Part<AvatarLoader>(root, "AvatarLoader");
+        app.LoadingIndicator = Part<LoaderController>(root, "LoadingIndicator");
+        app.TitleMusic = Part<AudioSource>(root, "TitleMusic");
+        app.GameMusic = Part<AudioSource>(root, "GameMusic");
+        app.AnalyticsSender = Part<AnalyticsSender>(root, "AnalyticsSender");
+        app.ActionsController = Part<OffersController>(root, "ActionsController");
+        app.RemoteLevelLoader = Part<RemoteLevelLoader>(root, "RemoteLevelLoader");
+        Part<NotificationSender>(root, "NotificationSender");
+
+        ShopController shop = Part<ShopController>(root, "ShopController");
+        ShopItem[] items = new ShopItem[Skus.Length];
+        for (int i = 0; i < Skus.Length; i++)
+        {
+            items[i] = new ShopItem();
+            items[i].Type = (ShopTypes)i;
+            items[i].Name = Skus[i];
+        }
+        Set(shop, "Items", items);
+
+        GameObject crossPromo = new GameObject("CrossPromoLoader");
+        crossPromo.AddComponent<CrossPromo>();
+
+        GameObject camera = new GameObject("Main Camera");
+        camera.AddComponent<Camera>();
+
+        GameObject preloader = new GameObject("Preloader");
+        PreloaderController controller = preloader.AddComponent<PreloaderController>();
+        StandIn.FillPlaceholders(controller);
+
+        root.SetActive(true);
+        return root;
+    }
+
+    private static T Part<T>(GameObject root, string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = root.transform;
+        T part = go.AddComponent<T>();
+        StandIn.FillPlaceholders(part);
+        return part;
+    }
+
+    private static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+}

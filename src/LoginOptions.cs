@@ -1,0 +1,7 @@
+/// <summary>
+/// The network to log in to.
+/// </summary>
+public class LoginOptions
+{
+    public SocialNetworkType SocialNetwork;
+}

@@ -1,0 +1,144 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Texts (issue 3): the language table, the saved language at start, switching RU and EN from the
+/// menu and from the language window, and formatted texts.
+/// </summary>
+public class TextsTests : GameTest
+{
+    [Fact]
+    public void StartUpLoadsTheTableAndAppliesTheSavedLanguage()
+    {
+        UserDataHolder.LoadOptions();
+        UserDataHolder.Options.Language = LangType.RU;
+        UserDataHolder.SaveOptions();
+        // The language an earlier run in this process left behind.
+        LangManager.ChangeLanguage(LangType.EN);
+
+        Preloader.Build();
+        StandIn.Step();
+
+        Assert.Equal(LangType.RU, LangManager.CurrentLanguage);
+        Assert.Equal("Загрузка...", LangManager.GetText(LangElement.LoadingLabel));
+        Assert.Equal("ru", LangManager.GetCurrentLanguageISO());
+    }
+
+    [Fact]
+    public void MenuLanguageButtonSwitchesTextsAndTheNextStartKeepsIt()
+    {
+        MenuGUIController menu = null;
+        TextMeshController label = null;
+        StandIn.SceneBuilders["menu"] = delegate
+        {
+            GameObject go = new GameObject("Menu");
+            go.SetActive(false);
+            menu = go.AddComponent<MenuGUIController>();
+            label = MakeLabel(LangElement.PlayLabel);
+            menu.LocalizedTexts = new GUILocalizedText[] { label.GetComponent<GUILocalizedText>() };
+            StandIn.FillPlaceholders(menu);
+            go.SetActive(true);
+        };
+        Preloader.Build();
+        Assert.True(StandIn.RunUntil(delegate { return menu != null; }, 10f));
+        LangType other = LangManager.CurrentLanguage == LangType.RU ? LangType.EN : LangType.RU;
+        int raised = 0;
+        Action count = delegate { raised++; };
+        LangManager.OnLanguageChanged += count;
+
+        menu.UnactiveLanguageButton.Click();
+
+        LangManager.OnLanguageChanged -= count;
+        Assert.Equal(other, LangManager.CurrentLanguage);
+        Assert.True(raised > 0);
+        Assert.Equal(other == LangType.RU ? "Играть" : "Play", label.Text);
+        Assert.Equal(other, PlayerPrefsSaver.ReadUserOptions().Language);
+
+        // The next start reads the saved choice.
+        StandIn.Reset();
+        LangManager.ChangeLanguage(other == LangType.RU ? LangType.EN : LangType.RU);
+        Preloader.Build();
+        StandIn.Step();
+        Assert.Equal(other, LangManager.CurrentLanguage);
+    }
+
+    [Fact]
+    public void LanguageWindowSwitchesTextsAndSavesTheChoice()
+    {
+        Preloader.Build();
+        StandIn.Step();
+        LangManager.ChangeLanguage(LangType.RU);
+        TextMeshController label = MakeLabel(LangElement.SettingsWindowTitle);
+        WindowsController windows = AppController.GetInstance().WindowsController;
+        SettingsWindow settings = windows.ShowWindow(WindowType.Settings) as SettingsWindow;
+        int raised = 0;
+        Action count = delegate { raised++; };
+        LangManager.OnLanguageChanged += count;
+
+        settings.LangButton.Click();
+        LangWindow langWindow = UnityEngine.Object.FindObjectOfType<LangWindow>();
+        langWindow.EnButton.Click();
+
+        LangManager.OnLanguageChanged -= count;
+        Assert.Equal(LangType.EN, LangManager.CurrentLanguage);
+        Assert.True(raised > 0);
+        Assert.Equal("Settings", label.Text);
+        Assert.Equal("Settings", LangManager.GetText(LangElement.SettingsWindowTitle));
+        Assert.Equal(LangType.EN, PlayerPrefsSaver.ReadUserOptions().Language);
+    }
+
+    [Fact]
+    public void LevelStartTitleIsFilledWithTheLevelNumber()
+    {
+        Preloader.Build();
+        StandIn.Step();
+        LangManager.ChangeLanguage(LangType.EN);
+        AppController app = AppController.GetInstance();
+        app.currentSeason = 1;
+        app.currentLevel = 4;
+
+        BaseLevelWindow window = app.WindowsController.ShowWindow(WindowType.LevelStart) as BaseLevelWindow;
+        StandIn.Step();
+
+        Assert.Equal("Level 25", window.windowTitle.Text);
+    }
+
+    [Fact]
+    public void EveryKeyHasRussianAndEnglishTextWithTheCallersPlaceholders()
+    {
+        string[] oneArgument = { "LevelStartWindowTitle", "LooseWindowTitle", "WinWindowPositionLabel",
+            "LevelStartWindowMiniTopPosition", "AuthWindowMessage2", "AdWindowMessage", "OfferWindowMessage2",
+            "PostWinLevelTitle", "PostSeasonTitle", "EndMovesWindowLabel1", "EndMovesWindowLabel2",
+            "SendPostcardWindowPriceLabel", "BuyLivesWindowOfferLabel1", "EscapedBirdWindowText", "OpenBagWindowText1" };
+        string[] twoArguments = { "OfferWindowMessage3", "PostChampionTitle", "SelectFriendsWindowSelectedLabel" };
+        foreach (LangType lang in new LangType[] { LangType.RU, LangType.EN })
+        {
+            LangManager.ChangeLanguage(lang);
+            foreach (LangElement element in Enum.GetValues(typeof(LangElement)))
+            {
+                string text = LangManager.GetText(element);
+                Assert.True(text.Length > 0 && text != element.ToString(), lang + " " + element);
+                bool needsOne = Array.IndexOf(oneArgument, element.ToString()) >= 0;
+                bool needsTwo = Array.IndexOf(twoArguments, element.ToString()) >= 0;
+                Assert.True(!(needsOne || needsTwo) || text.Contains("{0}"), lang + " " + element);
+                Assert.True(!needsTwo || text.Contains("{1}"), lang + " " + element);
+            }
+            Assert.Contains("\\n", LangManager.GetText(LangElement.CardPost1));
+        }
+    }
+
+    /// <summary>
+    /// A label as a scene or prefab holds it: TextMesh, TextMeshController and GUILocalizedText.
+    /// </summary>
+    private static TextMeshController MakeLabel(LangElement element)
+    {
+        GameObject go = new GameObject("Label");
+        go.SetActive(false);
+        go.AddComponent<TextMesh>();
+        TextMeshController label = go.AddComponent<TextMeshController>();
+        go.AddComponent<GUILocalizedText>().Element = element;
+        go.SetActive(true);
+        return label;
+    }
+}
