@@ -16,7 +16,6 @@ namespace UnityEngine
         internal static readonly List<string> Scenes = new List<string> { "preloader", "menu", "map", "game", "seafriends", "cheat", "windows_tester" };
 
         public static string loadedLevelName { get; internal set; } = "preloader";
-        public static int loadedLevel { get { return Scenes.IndexOf(loadedLevelName); } }
         public static RuntimePlatform platform { get { return StandIn.Platform; } }
         public static bool isEditor { get { return StandIn.Platform == RuntimePlatform.WindowsEditor || StandIn.Platform == RuntimePlatform.OSXEditor; } }
         public static NetworkReachability internetReachability { get { return StandIn.Reachability; } }

@@ -29,7 +29,6 @@ namespace UnityEngine
         {
             return go == null ? new T[0] : go.GetComponentsInChildren<T>(includeInactive);
         }
-        public void SendMessage(string methodName, object value = null) { if (go != null) go.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -72,14 +71,5 @@ namespace UnityEngine
         {
             foreach (Coroutine c in StandIn.Coroutines.ToArray()) if (ReferenceEquals(c.owner, this)) c.Stop();
         }
-
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in StandIn.Coroutines.ToArray()) if (ReferenceEquals(c.owner, this) && c.Runs(routine)) c.Stop();
-        }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

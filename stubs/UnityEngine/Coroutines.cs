@@ -21,7 +21,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -34,8 +33,6 @@ namespace UnityEngine
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
-
-        internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
 
         internal bool AtEndOfFrame { get { return waitingFor is WaitForEndOfFrame; } }
 

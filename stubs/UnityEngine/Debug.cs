@@ -6,7 +6,6 @@ namespace UnityEngine
         public static void Log(object message) { StandIn.AddLog(message == null ? "Null" : message.ToString()); }
         public static void LogWarning(object message) { StandIn.AddLog("Warning: " + message); }
         public static void LogError(object message) { StandIn.AddLog("Error: " + message); }
-        public static void LogException(System.Exception exception) { StandIn.Report(exception); }
         public static void Break() { }
     }
 }

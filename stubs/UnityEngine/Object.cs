@@ -49,20 +49,12 @@ namespace UnityEngine
             return Serialization.Instantiate(original, position, rotation);
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-
         /// <summary>Destroyed at the end of the current frame (at once when called outside a frame).</summary>
         public static void Destroy(Object obj)
         {
             if (IsNull(obj)) return;
             if (StandIn.InStep) { if (!StandIn.PendingDestroy.Contains(obj)) StandIn.PendingDestroy.Add(obj); }
             else StandIn.DestroyNow(obj, true);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            if (t <= 0f) { Destroy(obj); return; }
-            StandIn.DelayedDestroy.Add(new KeyValuePair<float, Object>(Time.time + t, obj));
         }
 
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) StandIn.DestroyNow(obj, true); }

@@ -52,8 +52,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
     }
 

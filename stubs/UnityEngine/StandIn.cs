@@ -26,7 +26,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<Object> PendingDestroy = new List<Object>();
-        internal static readonly List<KeyValuePair<float, Object>> DelayedDestroy = new List<KeyValuePair<float, Object>>();
         internal static bool InStep;
         static string pendingLoad;
         static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
@@ -38,7 +37,6 @@ namespace UnityEngine
             Objects.Clear();
             Coroutines.Clear();
             PendingDestroy.Clear();
-            DelayedDestroy.Clear();
             pendingLoad = null;
             pendingOps.Clear();
             Time.deltaTime = Time.time = Time.realtimeSinceStartup = Time.timeSinceLevelLoad = 0f;
@@ -74,8 +72,6 @@ namespace UnityEngine
                     if (b.started && b.enabled && IsLive(b)) Send(b, "LateUpdate");
                 foreach (Coroutine c in Coroutines.ToArray())
                     if (c.AtEndOfFrame && c.Ready) c.Advance();
-                foreach (KeyValuePair<float, Object> d in DelayedDestroy.ToArray())
-                    if (d.Key <= Time.time + 1e-4f) { DelayedDestroy.Remove(d); Object.Destroy(d.Value); }
                 while (PendingDestroy.Count > 0)
                 {
                     Object[] batch = PendingDestroy.ToArray();
@@ -146,29 +142,30 @@ namespace UnityEngine
 
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
-        /// <summary>Unity's rule: the first declaration of that name (walking up from the runtime type) whose
-        /// parameter count fits (none, one, or as many as given), private ones too.</summary>
+        /// <summary>Unity's rule: walking up from the runtime type, the first type that declares the name (private
+        /// ones too) with a fitting parameter count: as many as given, else none, else one (given none).</summary>
         static MethodInfo FindMessage(Type type, string name, int argc)
         {
             string key = type.AssemblyQualifiedName + ":" + name + ":" + argc;
             MethodInfo found;
             if (methods.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    if (m.Name != name || m.IsGenericMethodDefinition) continue;
-                    int n = m.GetParameters().Length;
-                    if (n == argc || n <= 1) { found = m; break; }
-                }
+            {
+                MethodInfo[] named = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(m => m.Name == name && !m.IsGenericMethodDefinition).ToArray();
+                found = named.FirstOrDefault(m => m.GetParameters().Length == argc)
+                    ?? named.FirstOrDefault(m => m.GetParameters().Length == 0)
+                    ?? named.FirstOrDefault(m => argc == 0 && m.GetParameters().Length == 1);
+            }
             methods[key] = found;
             return found;
         }
 
-        /// <summary>Calls the message if the component's type has it; exceptions are reported.
+        /// <summary>Calls the message if the behaviour's type has it (MonoBehaviours only); exceptions are reported.
         /// A message that returns an IEnumerator (IEnumerator Start) runs as a coroutine.</summary>
         internal static bool Send(Component c, string name, params object[] args)
         {
-            if (c.destroyed) return false;
+            if (c.destroyed || !(c is MonoBehaviour)) return false;
             MethodInfo m = FindMessage(c.GetType(), name, args.Length);
             if (m == null) return false;
             ParameterInfo[] ps = m.GetParameters();

@@ -8,6 +8,5 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
     }
 }

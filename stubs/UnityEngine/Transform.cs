@@ -30,7 +30,6 @@ namespace UnityEngine
         }
 
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-        public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
 
         /// <summary>Setting the parent keeps the world position, as in Unity.</summary>
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
@@ -71,7 +70,6 @@ namespace UnityEngine
         public Transform FindChild(string name) { return Find(name); }
 
         public void Translate(Vector3 translation) { position = position + translation; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {

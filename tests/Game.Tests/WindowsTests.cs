@@ -1,4 +1,3 @@
-using System;
 using TellaVio;
 using UnityEngine;
 using Xunit;
@@ -24,6 +23,7 @@ namespace WindowsTests
             App = AppController.GetInstance();
             Windows = App.WindowsController;
             Windows.SetWindowPoint(WindowPoint);
+            // Start-up has its own tests; these count what the windows throw.
             StandIn.Exceptions.Clear();
         }
 
@@ -119,10 +119,8 @@ namespace WindowsTests
         {
             BaseWindow window = Open<BaseWindow>(type);
             Assert.Equal(type, window.GetWindowType());
-            StandIn.Log.Clear();
             InitAsCaller(window);
             StandIn.Run(0.5f);
-            Console.WriteLine("PROBE " + type + ": " + string.Join(" | ", StandIn.Log));
             NoExceptions();
         }
 
@@ -320,6 +318,20 @@ namespace WindowsTests
             StandIn.Run(8f);
             Assert.True(panels[0] == null);
             Assert.Equal(4, mail.GetComponentsInChildren<MailWindowPanel>().Length);
+            NoExceptions();
+        }
+    
+        [Fact]
+        public void WindowsTesterMakesOneButtonPerTypeFromItsTemplate()
+        {
+            GameObject tester = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Windows/WindowsTester"));
+            StandIn.Step();
+            WindowsTestButton[] buttons = tester.GetComponentsInChildren<WindowsTestButton>();
+            Assert.Equal(System.Enum.GetNames(typeof(WindowType)).Length, buttons.Length);
+
+            buttons[(int)WindowType.Error].GetComponentInChildren<tk2dUIItem>().Click();
+            StandIn.Step();
+            Assert.True(Windows.HasActiveWindow(WindowType.Error));
             NoExceptions();
         }
     }
