@@ -22,7 +22,7 @@ public class GUILocalizedText : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		LangManager.OnLanguageChanged += LangManager_OnLanguageChanged;
+		// mutated
 		UpdateText();
 	}
 

@@ -79,11 +79,10 @@ namespace UnityEngine
 
         static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
-        /// <summary>A [Serializable] class or struct of the game, or a plain engine type (Vector3, Color, AnimationCurve...).</summary>
+        /// <summary>A [Serializable] class or struct of the game or the engine (Vector3, Color, AnimationCurve...).</summary>
         static bool IsPlainSerializable(Type t)
         {
             if (t.IsInterface || t.IsAbstract || t.IsGenericTypeDefinition || typeof(Delegate).IsAssignableFrom(t)) return false;
-            if (t.Assembly == typeof(Object).Assembly && t.Namespace != null && t.Namespace.StartsWith("UnityEngine")) return true;
             return t.IsSerializable && (t.Namespace == null || !t.Namespace.StartsWith("System"));
         }
 

@@ -68,8 +68,6 @@ public static class tk2dSystem
     {
         if (typeof(Component).IsAssignableFrom(typeof(T)))
             return (T)(UnityEngine.Object)new GameObject(name).AddComponent(typeof(T));
-        if (typeof(T) == typeof(GameObject))
-            return (T)(UnityEngine.Object)new GameObject(name);
         return (T)Activator.CreateInstance(typeof(T), true);
     }
 }

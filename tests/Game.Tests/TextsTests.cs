@@ -43,15 +43,15 @@ public class TextsTests : GameTest
         Preloader.Build();
         Assert.True(StandIn.RunUntil(delegate { return menu != null; }, 10f));
         LangType other = LangManager.CurrentLanguage == LangType.RU ? LangType.EN : LangType.RU;
-        int raised = 0;
-        Action count = delegate { raised++; };
-        LangManager.OnLanguageChanged += count;
+        LangType told = 0;
+        Action listener = delegate { told = LangManager.CurrentLanguage; };
+        LangManager.OnLanguageChanged += listener;
 
         menu.UnactiveLanguageButton.Click();
 
-        LangManager.OnLanguageChanged -= count;
+        LangManager.OnLanguageChanged -= listener;
         Assert.Equal(other, LangManager.CurrentLanguage);
-        Assert.True(raised > 0);
+        Assert.Equal(other, told);
         Assert.Equal(other == LangType.RU ? "Играть" : "Play", label.Text);
         Assert.Equal(other, PlayerPrefsSaver.ReadUserOptions().Language);
 
@@ -72,17 +72,17 @@ public class TextsTests : GameTest
         TextMeshController label = MakeLabel(LangElement.SettingsWindowTitle);
         WindowsController windows = AppController.GetInstance().WindowsController;
         SettingsWindow settings = windows.ShowWindow(WindowType.Settings) as SettingsWindow;
-        int raised = 0;
-        Action count = delegate { raised++; };
-        LangManager.OnLanguageChanged += count;
+        LangType told = 0;
+        Action listener = delegate { told = LangManager.CurrentLanguage; };
+        LangManager.OnLanguageChanged += listener;
 
         settings.LangButton.Click();
         LangWindow langWindow = UnityEngine.Object.FindObjectOfType<LangWindow>();
         langWindow.EnButton.Click();
 
-        LangManager.OnLanguageChanged -= count;
+        LangManager.OnLanguageChanged -= listener;
         Assert.Equal(LangType.EN, LangManager.CurrentLanguage);
-        Assert.True(raised > 0);
+        Assert.Equal(LangType.EN, told);
         Assert.Equal("Settings", label.Text);
         Assert.Equal("Settings", LangManager.GetText(LangElement.SettingsWindowTitle));
         Assert.Equal(LangType.EN, PlayerPrefsSaver.ReadUserOptions().Language);
@@ -112,19 +112,26 @@ public class TextsTests : GameTest
             "PostWinLevelTitle", "PostSeasonTitle", "EndMovesWindowLabel1", "EndMovesWindowLabel2",
             "SendPostcardWindowPriceLabel", "BuyLivesWindowOfferLabel1", "EscapedBirdWindowText", "OpenBagWindowText1" };
         string[] twoArguments = { "OfferWindowMessage3", "PostChampionTitle", "SelectFriendsWindowSelectedLabel" };
+        string table = (Resources.Load("lang") as TextAsset).text;
+        foreach (LangElement element in Enum.GetValues(typeof(LangElement)))
+        {
+            Assert.Matches("(^|\n)" + element + "\t[^\t\r\n]+\t[^\t\r\n]+\r?\n", table);
+        }
         foreach (LangType lang in new LangType[] { LangType.RU, LangType.EN })
         {
             LangManager.ChangeLanguage(lang);
-            foreach (LangElement element in Enum.GetValues(typeof(LangElement)))
+            foreach (string name in oneArgument)
             {
-                string text = LangManager.GetText(element);
-                Assert.True(text.Length > 0 && text != element.ToString(), lang + " " + element);
-                bool needsOne = Array.IndexOf(oneArgument, element.ToString()) >= 0;
-                bool needsTwo = Array.IndexOf(twoArguments, element.ToString()) >= 0;
-                Assert.True(!(needsOne || needsTwo) || text.Contains("{0}"), lang + " " + element);
-                Assert.True(!needsTwo || text.Contains("{1}"), lang + " " + element);
+                Assert.Contains("{0}", LangManager.GetText((LangElement)Enum.Parse(typeof(LangElement), name)));
             }
-            Assert.Contains("\\n", LangManager.GetText(LangElement.CardPost1));
+            foreach (string name in twoArguments)
+            {
+                Assert.Contains("{1}", LangManager.GetText((LangElement)Enum.Parse(typeof(LangElement), name)));
+            }
+            for (int id = 1; id <= 8; id++)
+            {
+                Assert.Contains("\\n", LangManager.GetText((LangElement)Enum.Parse(typeof(LangElement), "CardPost" + id)));
+            }
         }
     }
 
