@@ -22,7 +22,7 @@ public class GUILocalizedText : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		// mutated
+		LangManager.OnLanguageChanged += LangManager_OnLanguageChanged;
 		UpdateText();
 	}
 

@@ -71,6 +71,7 @@ namespace UnityEngine
                 bool more;
                 try { more = top.MoveNext(); }
                 catch (Exception e) { StandIn.Report(e); Stop(); return; }
+                if (done) return;
                 if (!more)
                 {
                     stack.Pop();

@@ -2,8 +2,6 @@
 // Instantiate (clones a hierarchy, references inside it remapped), Destroy, DontDestroyOnLoad, FindObjectOfType.
 // Plain, only the members the game calls.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -67,20 +65,14 @@ namespace UnityEngine
             go.transform.root.gameObject.dontDestroyOnLoad = true;
         }
 
-        /// <summary>A component of the type on an active scene object (enabled, for behaviours), or null.</summary>
+        /// <summary>An object of the type, or a component of it, on an active scene object; or null.</summary>
         public static Object FindObjectOfType(Type type)
         {
             foreach (GameObject go in StandIn.Objects.ToArray())
             {
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) return go;
-                foreach (Component c in go.components)
-                {
-                    if (!type.IsInstanceOfType(c)) continue;
-                    Behaviour b = c as Behaviour;
-                    if (b != null && !b.enabled) continue;
-                    return c;
-                }
+                foreach (Component c in go.components) if (type.IsInstanceOfType(c)) return c;
             }
             return null;
         }

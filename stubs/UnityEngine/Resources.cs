@@ -250,7 +250,7 @@ namespace UnityEngine
                 List<KeyValuePair<Component, JsonElement>> values = new List<KeyValuePair<Component, JsonElement>>();
                 GameObject root = Build(doc.RootElement, null, values, Path.GetFileNameWithoutExtension(file), file);
                 foreach (KeyValuePair<Component, JsonElement> p in values)
-                    foreach (JsonProperty v in p.Value.EnumerateObject())
+                    if (p.Value.ValueKind == JsonValueKind.Object) foreach (JsonProperty v in p.Value.EnumerateObject())
                     {
                         FieldInfo f = FindField(p.Key.GetType(), v.Name);
                         if (f == null) { Debug.LogWarning("Prefab " + file + ": " + p.Key.GetType().Name + " has no field " + v.Name); continue; }
@@ -276,7 +276,7 @@ namespace UnityEngine
                     Component c = type == typeof(Transform) ? g.transform : g.GetComponent(type) ?? g.AddComponent(type);
                     JsonElement x;
                     if (ce.TryGetProperty("enabled", out x) && x.ValueKind == JsonValueKind.False && c is Behaviour) ((Behaviour)c).enabled = false;
-                    if (ce.TryGetProperty("fields", out x)) values.Add(new KeyValuePair<Component, JsonElement>(c, x));
+                    values.Add(new KeyValuePair<Component, JsonElement>(c, ce.TryGetProperty("fields", out x) ? x : default(JsonElement)));
                 }
             if (e.TryGetProperty("children", out v))
                 foreach (JsonElement child in v.EnumerateArray()) Build(child, g.transform, values, "GameObject", file);

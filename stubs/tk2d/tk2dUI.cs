@@ -8,10 +8,10 @@ public class tk2dUIItem : MonoBehaviour
 {
     public event Action<tk2dUIItem> OnClickUIItem;
 
-    /// Stand-in only: a touch on this button.
+    /// Stand-in only: a touch on this button (none reaches a disabled or hidden one).
     public void Click()
     {
-        if (OnClickUIItem != null)
+        if (enabled && gameObject.activeInHierarchy && OnClickUIItem != null)
             OnClickUIItem(this);
     }
 }

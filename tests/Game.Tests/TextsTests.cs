@@ -32,6 +32,7 @@ public class TextsTests : GameTest
         TextMeshController label = null;
         StandIn.SceneBuilders["menu"] = delegate
         {
+            StandIn.SceneBuilders.Remove("menu");
             GameObject go = new GameObject("Menu");
             go.SetActive(false);
             menu = go.AddComponent<MenuGUIController>();
@@ -66,8 +67,7 @@ public class TextsTests : GameTest
     [Fact]
     public void LanguageWindowSwitchesTextsAndSavesTheChoice()
     {
-        Preloader.Build();
-        StandIn.Step();
+        StartToMenu();
         LangManager.ChangeLanguage(LangType.RU);
         TextMeshController label = MakeLabel(LangElement.SettingsWindowTitle);
         WindowsController windows = AppController.GetInstance().WindowsController;
@@ -91,8 +91,7 @@ public class TextsTests : GameTest
     [Fact]
     public void LevelStartTitleIsFilledWithTheLevelNumber()
     {
-        Preloader.Build();
-        StandIn.Step();
+        StartToMenu();
         LangManager.ChangeLanguage(LangType.EN);
         AppController app = AppController.GetInstance();
         app.currentSeason = 1;
@@ -133,6 +132,12 @@ public class TextsTests : GameTest
                 Assert.Contains("\\n", LangManager.GetText((LangElement)Enum.Parse(typeof(LangElement), "CardPost" + id)));
             }
         }
+    }
+
+    private static void StartToMenu()
+    {
+        Preloader.Build();
+        Assert.True(StandIn.RunUntil(delegate { return Application.loadedLevelName == "menu"; }, 10f));
     }
 
     /// <summary>
