@@ -32,10 +32,12 @@ namespace UnityEngine
         /// <summary>Nothing opens here; the line is logged.</summary>
         public static void OpenURL(string url) { StandIn.AddLog("Application.OpenURL: " + url); }
 
-        /// <summary>Sends OnApplicationQuit to every behaviour and sets StandIn.QuitRequested.</summary>
+        /// <summary>Sends OnApplicationQuit to every behaviour, writes PlayerPrefs as Unity does on quit,
+        /// and sets StandIn.QuitRequested.</summary>
         public static void Quit()
         {
             StandIn.SendMessageToAll("OnApplicationQuit");
+            PlayerPrefs.Save();
             StandIn.QuitRequested = true;
         }
     }

@@ -45,6 +45,7 @@ namespace UnityEngine
             Log.Clear();
             Exceptions.Clear();
             QuitRequested = false;
+            SceneBuilders.Clear();
             Resources.ClearCache();
             PlayerPrefs.Reload();
         }

@@ -32,7 +32,6 @@ public class TextsTests : GameTest
         TextMeshController label = null;
         StandIn.SceneBuilders["menu"] = delegate
         {
-            StandIn.SceneBuilders.Remove("menu");
             GameObject go = new GameObject("Menu");
             go.SetActive(false);
             menu = go.AddComponent<MenuGUIController>();
