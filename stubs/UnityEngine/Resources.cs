@@ -65,7 +65,7 @@ namespace UnityEngine
         {
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(All))
-                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSaved(f.FieldType))
+                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSaved(f.FieldType))
                         yield return f;
         }
 
@@ -83,7 +83,7 @@ namespace UnityEngine
         static bool IsPlainSerializable(Type t)
         {
             if (t.IsInterface || t.IsAbstract || t.IsGenericTypeDefinition || typeof(Delegate).IsAssignableFrom(t)) return false;
-            return t.IsSerializable && (t.Namespace == null || !t.Namespace.StartsWith("System"));
+            return t.IsDefined(typeof(SerializableAttribute), false) && (t.Namespace == null || !t.Namespace.StartsWith("System"));
         }
 
         static object NewPlain(Type t)
