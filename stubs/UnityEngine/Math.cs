@@ -222,8 +222,6 @@ namespace UnityEngine
     public struct Keyframe
     {
         public float time, value;
-
-        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
     /// <summary>Plain curve: straight lines between keys, constant before the first and after the last
@@ -232,9 +230,6 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
-
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 
         public float Evaluate(float time)
         {
