@@ -11,9 +11,17 @@ public static class Preloader
     /// <summary>
     /// Makes the preloader scene's objects, wired as in the editor, and returns the app root.
     /// Every object is built inactive and switched on at the end, as a scene load wakes its objects.
+    /// Registers the other scenes' builders, so that each load of a scene makes its objects.
     /// </summary>
     public static GameObject Build()
     {
+        StandIn.SceneBuilders["menu"] = MenuScene.Build;
+        StandIn.SceneBuilders["map"] = MapScene.Build;
+        StandIn.SceneBuilders["game"] = GameScene.Build;
+        StandIn.SceneBuilders["seafriends"] = SeaFriendsScene.Build;
+        StandIn.SceneBuilders["cheat"] = CheatScene.Build;
+        StandIn.SceneBuilders["windows_tester"] = WindowsTesterScene.Build;
+
         GameObject root = new GameObject("AppController");
         root.SetActive(false);
         AppController app = root.AddComponent<AppController>();
@@ -70,7 +78,7 @@ public static class Preloader
         return root;
     }
 
-    private static T Part<T>(GameObject root, string name) where T : Component
+    internal static T Part<T>(GameObject root, string name) where T : Component
     {
         GameObject go = new GameObject(name);
         go.transform.parent = root.transform;
@@ -79,7 +87,7 @@ public static class Preloader
         return part;
     }
 
-    private static void Set(object target, string field, object value)
+    internal static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }

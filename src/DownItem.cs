@@ -39,9 +39,7 @@ public class DownItem : MovingItem {
     {
         if (IsBox())
         {
-            // Passes _currentDestroyer, which this class never sets, rather than the destroyer
-            // argument.
-            DamageBox(_currentDestroyer);
+            DamageBox(destroyer);
         }
         base.DamageAsNearItem(destroyer);
     }

@@ -67,7 +67,7 @@ public class FieldGenerator : MonoBehaviour
 		if (i == 0)
 			return true;
 		
-		if (i - 1 >= 0 && mainField [i - 1, j] == ItemType.None)
+		if (i - 1 >= 0 && mainField [i - 1, j] == ItemType.Hole)
 			return true;
 		
 		return false;
@@ -81,7 +81,7 @@ public class FieldGenerator : MonoBehaviour
 		if (i == 8)
 			return true;
 		
-		if (i + 1 < 9 && mainField [i + 1, j] == ItemType.None)
+		if (i + 1 < 9 && mainField [i + 1, j] == ItemType.Hole)
 			return true;
 		
 		return false;
@@ -92,7 +92,7 @@ public class FieldGenerator : MonoBehaviour
 		if (j == 0)
 			return true;
 		
-		if (j - 1 >= 0 && mainField [i, j - 1] == ItemType.None)
+		if (j - 1 >= 0 && mainField [i, j - 1] == ItemType.Hole)
 			return true;
 		
 		return false;
@@ -103,7 +103,7 @@ public class FieldGenerator : MonoBehaviour
 		if (j == 8)
 			return true;
 		
-		if (j + 1 < 9 && mainField [i, j + 1] == ItemType.None)
+		if (j + 1 < 9 && mainField [i, j + 1] == ItemType.Hole)
 			return true;
 		
 		return false;
@@ -324,7 +324,7 @@ public class FieldGenerator : MonoBehaviour
 
 				// Outlines are only drawn around non-empty cells, and only where an outline row
 				// exists.
-				if (loadedField.MainField [i, j] == ItemType.None || j >= Outlines.Length)
+				if (loadedField.MainField [i, j] == ItemType.Hole || j >= Outlines.Length)
 					continue;
 				
 				if (IsFirstInLine (loadedField.MainField, i, j))
@@ -429,7 +429,7 @@ public class FieldGenerator : MonoBehaviour
 				if (loadedField.Bags [i]) {
 					BagsLine.Item [i].SetActive (true);
 					for (int j = 8; j > 0; j--) {
-						if (loadedField.MainField [i, j] == ItemType.None)
+						if (loadedField.MainField [i, j] == ItemType.Hole)
 							BagsLine.Item [i].transform.localPosition += new Vector3 (0f, 70f, 0f);
 						else
 							break;

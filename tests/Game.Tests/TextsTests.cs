@@ -30,6 +30,7 @@ public class TextsTests : GameTest
     {
         MenuGUIController menu = null;
         TextMeshController label = null;
+        Preloader.Build();
         StandIn.SceneBuilders["menu"] = delegate
         {
             GameObject go = new GameObject("Menu");
@@ -40,7 +41,6 @@ public class TextsTests : GameTest
             StandIn.FillPlaceholders(menu);
             go.SetActive(true);
         };
-        Preloader.Build();
         Assert.True(StandIn.RunUntil(delegate { return menu != null; }, 10f));
         LangType other = LangManager.CurrentLanguage == LangType.RU ? LangType.EN : LangType.RU;
         LangType told = 0;
