@@ -1,20 +1,42 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 /// <summary>
-/// Drives the match-3 board and owns its sub-controllers. This is the outline its callers need:
-/// input is never locked, no selection mode runs, the boosters find nothing to act on and the
-/// board reports are ignored.
+/// Drives the match-3 board and owns its sub-controllers. It builds the board from the current
+/// level, swaps two neighbours on a tap or a drag, destroys the lines a swap makes through
+/// TilesDestroyer, lets the pieces fall and new tiles drop in while the falls make new lines, mixes
+/// a board that has no possible move, and reports each move to TaskController.
 /// </summary>
 public class FieldController : MonoBehaviour
 {
+	private const int TILE_POOL_SIZE = 100;
+	private const int EFFECTS_POOL_SIZE = 4;
+	private const int MAX_MIXES_IN_ROW = 5;
+
 	public TaskController TaskController;
 	public FieldSoundController SoundController;
 	public FieldParticlesController ParticlesController;
 	public EffectsPoolController EffectsController;
 	public TilePoolController PoolController;
 	public BonusesController BonusesController;
+	public FieldGenerator FieldGenerator;
+	public FieldTutorialsContoller TutorialsController;
+
+	private BaseItem[,] _mainField = new BaseItem[9, 9];
+	private BaseItem[,] _backField = new BaseItem[9, 9];
+	private LevelFieldData _levelData;
+	private TilesDestroyer _destroyer;
+	private ItemsMoveController _moveController = new ItemsMoveController();
+
+	private SelectableItem _selectedItem;
+	private bool _isStepRunning;
+	private bool _isMoveCounted;
+	private List<BaseItem> _movedItems = new List<BaseItem>();
+	private int[] _newItemsInColumn = new int[9];
+	private int _cascade;
+	private int _mixesInRow;
 
 	/// <summary>
 	/// Colour tiles are the FishBegin..FishEnd range.
@@ -24,21 +46,617 @@ public class FieldController : MonoBehaviour
 		return type >= ItemType.FishBegin && type <= ItemType.FishEnd;
 	}
 
+	/// <summary>
+	/// The board and the goals are ready before any Start, since the bonus bar asks the tutorials
+	/// about the level in its own Start.
+	/// </summary>
+	void Awake()
+	{
+		PoolController.Prepare(TILE_POOL_SIZE);
+		EffectsController.Prepare(EffectType.Fireball, EFFECTS_POOL_SIZE);
+		_levelData = FieldGenerator.GenerateField(_mainField, _backField);
+		_destroyer = new TilesDestroyer(this, _mainField, _backField);
+
+		float scale = FieldGenerator.FieldParent.localScale.x;
+		TaskController.Init(_levelData.Task, scale, _levelData.dX, _levelData.dY);
+		TutorialsController.Init(scale, _levelData.dX, _levelData.dY);
+	}
+
+	/// <summary>
+	/// The goals window opens once the scene is loaded; a board with no possible move is mixed
+	/// before the first move.
+	/// </summary>
+	void Start()
+	{
+		AppController.GetInstance().WindowsController.ShowWindow(WindowType.LevelTasks);
+		_isStepRunning = true;
+		OnBoardStill();
+	}
+
+	/// <summary>
+	/// Input waits while a move runs, while a window is open and once the level is decided.
+	/// </summary>
 	public bool GetInputLockedState()
 	{
+		return _isStepRunning || TaskController.GetIsWinState() || TaskController.GetIsLooseState()
+			|| AppController.GetInstance().WindowsController.WindowsCount() > 0;
+	}
+
+	/// <summary>
+	/// The first tap selects; a tap on a neighbour swaps the two, a tap elsewhere selects that item
+	/// instead and a second tap on the selected item drops it. Returns whether the item should show
+	/// as selected.
+	/// </summary>
+	public bool OnItemSelect(SelectableItem item)
+	{
+		if (!IsFree(item))
+		{
+			return false;
+		}
+
+		SelectableItem selected = _selectedItem;
+		_selectedItem = null;
+		if (selected == item)
+		{
+			return false;
+		}
+
+		if (selected != null)
+		{
+			selected.EnableSelectionIndicator(false);
+			if (IsNear(selected, item))
+			{
+				Swap(selected as MovingItem, item as MovingItem);
+				return false;
+			}
+		}
+
+		_selectedItem = item;
+		return true;
+	}
+
+	/// <summary>
+	/// Dragging from the selected item onto a neighbour swaps the two.
+	/// </summary>
+	public void OnSelectableItemMouseEnter(SelectableItem item)
+	{
+		if (_selectedItem != null && IsFree(item) && IsNear(_selectedItem, item))
+		{
+			SelectableItem selected = _selectedItem;
+			_selectedItem = null;
+			selected.EnableSelectionIndicator(false);
+			Swap(selected as MovingItem, item as MovingItem);
+		}
+	}
+
+	bool IsNear(BaseItem first, BaseItem second)
+	{
+		return Mathf.Abs(first.Coords.I - second.Coords.I) + Mathf.Abs(first.Coords.J - second.Coords.J) == 1;
+	}
+
+	/// <summary>
+	/// Free pieces can be swapped and fall: tiles and down items that no box, wreath, yeti, tape,
+	/// conch or oil holds.
+	/// </summary>
+	bool IsFree(BaseItem item)
+	{
+		Fish fish = item as Fish;
+		if (fish != null)
+		{
+			return !(fish.IsInAquarium() || fish.IsInConch() || fish.IsInOil() || fish.IsBox() || fish.IsWreathItem() || fish.IsYetiItem());
+		}
+		return item is DownItem && !item.IsBox();
+	}
+
+	/// <summary>
+	/// The colour a piece matches by, or None: a colour tile that no box, wreath box or conch covers
+	/// matches; tape and oil break when it does.
+	/// </summary>
+	ItemType GetMatchColor(BaseItem item)
+	{
+		Fish fish = item as Fish;
+		if (fish == null || !IsFish(fish.Type) || fish.IsBox() || fish.IsWreathBox() || fish.IsInConch())
+		{
+			return ItemType.None;
+		}
+		return fish.Type;
+	}
+
+	bool IsBlast(Fish fish)
+	{
+		FigureType type = fish.GetSuperType();
+		return type == FigureType.LongHorizontal || type == FigureType.LongVertical || type == FigureType.Cross;
+	}
+
+	/// <summary>
+	/// Cells of the level: every cell but the holes and the cells past its columns and rows.
+	/// </summary>
+	bool IsBoardCell(int i, int j)
+	{
+		return _levelData.MainField[i, j] != ItemType.None && _levelData.MainField[i, j] != ItemType.Hole;
+	}
+
+	/// <summary>
+	/// Moves the piece to the cell in the grid; its old cell is emptied unless another piece has
+	/// taken it already. The piece slides there with the next MoveItems.
+	/// </summary>
+	void PutItem(BaseItem item, int i, int j)
+	{
+		if (_mainField[item.Coords.I, item.Coords.J] == item)
+		{
+			_mainField[item.Coords.I, item.Coords.J] = null;
+		}
+		_mainField[i, j] = item;
+		item.Coords = new ItemCoords(i, j);
+		if (!_movedItems.Contains(item))
+		{
+			_movedItems.Add(item);
+		}
+	}
+
+	void MoveItems(Action onMoved)
+	{
+		_moveController.Prepare();
+		foreach (BaseItem item in _movedItems)
+		{
+			_moveController.AddItemToMove(new MoveInfo(item as MovingItem, item.Coords));
+		}
+		_moveController.StartMove(onMoved);
+	}
+
+	void Swap(MovingItem first, MovingItem second)
+	{
+		_isStepRunning = true;
+		_movedItems = new List<BaseItem>();
+		ExchangeCells(first, second);
+		first.StartSwapAnimation(true);
+		second.StartSwapAnimation(false);
+		MoveItems(OnSwapMoved);
+	}
+
+	void ExchangeCells(BaseItem first, BaseItem second)
+	{
+		ItemCoords coords = first.Coords;
+		PutItem(first, second.Coords.I, second.Coords.J);
+		PutItem(second, coords.I, coords.J);
+	}
+
+	/// <summary>
+	/// A swap that makes nothing is undone and costs no move; else the move starts.
+	/// </summary>
+	void OnSwapMoved()
+	{
+		ComboInfoContainer combos = GetSwapCombos(_movedItems[0], _movedItems[1]);
+		if (!combos.IsHasCombos())
+		{
+			ExchangeCells(_movedItems[0], _movedItems[1]);
+			MoveItems(OnBoardStill);
+			return;
+		}
+
+		TutorialsController.ReportSwapEnded();
+		TaskController.ReportStepStarted();
+		_isMoveCounted = true;
+		_cascade = 0;
+		DestroyCombos(combos);
+	}
+
+	/// <summary>
+	/// Whether the swap fires by itself: a colour bomb with a tile or another bomb, or two line or
+	/// cross pieces.
+	/// </summary>
+	bool IsSpecialSwap(BaseItem first, BaseItem second)
+	{
+		Fish firstFish = first as Fish;
+		Fish secondFish = second as Fish;
+		if (firstFish == null || secondFish == null)
+		{
+			return false;
+		}
+		if (firstFish.Type == ItemType.RunFish || secondFish.Type == ItemType.RunFish)
+		{
+			return GetMatchColor(firstFish) != ItemType.None || GetMatchColor(secondFish) != ItemType.None || firstFish.Type == secondFish.Type;
+		}
+		return IsBlast(firstFish) && IsBlast(secondFish);
+	}
+
+	/// <summary>
+	/// A colour bomb swapped with a tile takes every tile of that colour, and with another bomb the
+	/// tiles of a random colour; two line or cross pieces fire together as a bigger one; any other
+	/// swap counts the lines it makes.
+	/// </summary>
+	ComboInfoContainer GetSwapCombos(BaseItem first, BaseItem second)
+	{
+		if (!IsSpecialSwap(first, second))
+		{
+			return FindCombos();
+		}
+
+		ComboInfoContainer combos = new ComboInfoContainer();
+		CombinationInfo info = new CombinationInfo();
+		if (second.Type == ItemType.RunFish)
+		{
+			BaseItem bomb = second;
+			second = first;
+			first = bomb;
+		}
+		info.Center = first;
+		if (first.Type != ItemType.RunFish)
+		{
+			MergeBlasts(first as Fish, second as Fish);
+			info.Items.Add(second);
+			combos.Simple.Add(info);
+		}
+		else
+		{
+			if (second.Type == ItemType.RunFish)
+			{
+				info.Items.Add(second);
+				GetRandomColorItems(info.Items);
+			}
+			else
+			{
+				AddColorItems(second.Type, info.Items);
+			}
+			combos.SameColor.Add(info);
+		}
+		return combos;
+	}
+
+	/// <summary>
+	/// Two lines cross each other, a line and a cross sweep three rows and three columns, two
+	/// crosses blow up the 5x5 square around the first.
+	/// </summary>
+	void MergeBlasts(Fish first, Fish second)
+	{
+		bool firstCross = first.GetSuperType() == FigureType.Cross;
+		bool secondCross = second.GetSuperType() == FigureType.Cross;
+		if (firstCross && secondCross)
+		{
+			first.ChangeSuperType(FigureType.DoubleCross, true);
+		}
+		else if (firstCross || secondCross)
+		{
+			first.ChangeSuperType(FigureType.LongCross, true);
+		}
+		else if (first.GetSuperType() == second.GetSuperType())
+		{
+			second.ChangeSuperType(first.GetSuperType() == FigureType.LongHorizontal ? FigureType.LongVertical : FigureType.LongHorizontal, true);
+		}
+	}
+
+	/// <summary>
+	/// Finds every line of three or more tiles of one colour. Lines that share a tile make one
+	/// combination: with a line of five a colour bomb, with crossing lines a cross, with a line of
+	/// four a line piece along it, else a simple match. The new piece is made from a tile that has
+	/// just moved where there is one.
+	/// </summary>
+	ComboInfoContainer FindCombos()
+	{
+		List<List<BaseItem>> lines = new List<List<BaseItem>>();
+		for (int n = 0; n < 9; n++)
+		{
+			AddLines(lines, n, true);
+			AddLines(lines, n, false);
+		}
+
+		ComboInfoContainer combos = new ComboInfoContainer();
+		while (lines.Count > 0)
+		{
+			List<List<BaseItem>> group = new List<List<BaseItem>>();
+			group.Add(lines[0]);
+			lines.RemoveAt(0);
+			for (int g = 0; g < group.Count; g++)
+			{
+				for (int l = lines.Count - 1; l >= 0; l--)
+				{
+					if (lines[l].Exists(group[g].Contains))
+					{
+						group.Add(lines[l]);
+						lines.RemoveAt(l);
+					}
+				}
+			}
+			AddCombination(combos, group);
+		}
+		return combos;
+	}
+
+	/// <summary>
+	/// Adds the runs of three or more along row n (horizontal) or column n.
+	/// </summary>
+	void AddLines(List<List<BaseItem>> lines, int n, bool horizontal)
+	{
+		List<BaseItem> line = new List<BaseItem>();
+		for (int k = 0; k <= 9; k++)
+		{
+			BaseItem item = k == 9 ? null : horizontal ? _mainField[k, n] : _mainField[n, k];
+			ItemType color = GetMatchColor(item);
+			if (line.Count > 0 && color != GetMatchColor(line[0]))
+			{
+				if (line.Count >= 3)
+				{
+					lines.Add(line);
+				}
+				line = new List<BaseItem>();
+			}
+			if (color != ItemType.None)
+			{
+				line.Add(item);
+			}
+		}
+	}
+
+	void AddCombination(ComboInfoContainer combos, List<List<BaseItem>> group)
+	{
+		List<BaseItem> longest = group[0];
+		List<BaseItem> crossing = new List<BaseItem>();
+		foreach (List<BaseItem> line in group)
+		{
+			if (line.Count > longest.Count)
+			{
+				longest = line;
+			}
+			foreach (List<BaseItem> other in group)
+			{
+				if (other != line)
+				{
+					crossing.AddRange(line.FindAll(other.Contains));
+				}
+			}
+		}
+
+		CombinationInfo info = new CombinationInfo();
+		List<CombinationInfo> kind = combos.Simple;
+		if (longest.Count >= 5)
+		{
+			kind = combos.SuperLong;
+		}
+		else if (crossing.Count > 0)
+		{
+			kind = combos.Crosses;
+			longest = crossing;
+		}
+		else if (longest.Count == 4)
+		{
+			kind = longest[0].Coords.J == longest[1].Coords.J ? combos.LongHorizontal : combos.LongVertical;
+		}
+
+		info.Center = longest.Find(_movedItems.Contains);
+		if (info.Center == null)
+		{
+			info.Center = longest[longest.Count / 2];
+		}
+		foreach (List<BaseItem> line in group)
+		{
+			foreach (BaseItem item in line)
+			{
+				if (item != info.Center && !info.Items.Contains(item))
+				{
+					info.Items.Add(item);
+				}
+			}
+		}
+		kind.Add(info);
+	}
+
+	void DestroyCombos(ComboInfoContainer combos)
+	{
+		SoundManager.PlayComboSound(_cascade);
+		_cascade++;
+		_destroyer.StartDestroyAnimation(combos, Fall);
+	}
+
+	/// <summary>
+	/// Each empty cell takes the nearest free piece above it, falling through holes, or a new tile
+	/// from above the board when nothing fixed is in the way; an empty cell under a fixed piece takes
+	/// a free piece resting beside it one row up. Then every piece slides to its cell at once.
+	/// </summary>
+	void Fall()
+	{
+		_movedItems = new List<BaseItem>();
+		_newItemsInColumn = new int[9];
+		bool isFilled = true;
+		while (isFilled)
+		{
+			isFilled = false;
+			for (int j = 8; j >= 0; j--)
+			{
+				for (int i = 0; i < 9; i++)
+				{
+					if (_mainField[i, j] == null && IsBoardCell(i, j) && FillCell(i, j))
+					{
+						isFilled = true;
+					}
+				}
+			}
+		}
+		MoveItems(OnFallEnded);
+	}
+
+	bool FillCell(int i, int j)
+	{
+		for (int k = j - 1; k >= 0; k--)
+		{
+			BaseItem item = _mainField[i, k];
+			if (item == null || item.Type == ItemType.Hole)
+			{
+				continue;
+			}
+			if (!IsFree(item))
+			{
+				return FillFromSide(i, j);
+			}
+			PutItem(item, i, j);
+			return true;
+		}
+
+		// New tiles queue up above the column, the first one lowest.
+		_newItemsInColumn[i]++;
+		MovingItem newItem = PoolController.GetFreeItem();
+		Vector3 start = BaseItem.GetLocalPosition(new ItemCoords(i, -_newItemsInColumn[i]));
+		newItem.InitAtPosition(new ItemCoords(i, j), start, FieldGenerator.FieldParent, FieldGenerator.GetRandomizedItem(), this);
+		PutItem(newItem, i, j);
+		return true;
+	}
+
+	bool FillFromSide(int i, int j)
+	{
+		for (int n = i - 1; n <= i + 1; n += 2)
+		{
+			if (n >= 0 && n < 9 && _mainField[n, j] != null && IsFree(_mainField[n, j - 1]))
+			{
+				PutItem(_mainField[n, j - 1], i, j);
+				return true;
+			}
+		}
 		return false;
 	}
 
 	/// <summary>
-	/// Returns whether the item should show as selected.
+	/// Lines made by the fall are destroyed in turn, each cascade charging the dragon.
 	/// </summary>
-	public bool OnItemSelect(SelectableItem item)
+	void OnFallEnded()
 	{
+		ComboInfoContainer combos = FindCombos();
+		if (combos.IsHasCombos())
+		{
+			BonusesController.OnAutoCombination(combos.NoBootsLength());
+			DestroyCombos(combos);
+		}
+		else
+		{
+			OnBoardStill();
+		}
+	}
+
+	/// <summary>
+	/// A still board with no possible move is mixed; else the move ends and is reported.
+	/// </summary>
+	void OnBoardStill()
+	{
+		if (!TaskController.GetIsWinState() && !HasPossibleMove())
+		{
+			Mix();
+			return;
+		}
+
+		_mixesInRow = 0;
+		_isStepRunning = false;
+		if (_isMoveCounted)
+		{
+			_isMoveCounted = false;
+			TaskController.ReportStepFinished();
+			TutorialsController.ReportStepFinished();
+		}
+	}
+
+	/// <summary>
+	/// Whether a swap of two free neighbours makes a line or fires by itself.
+	/// </summary>
+	bool HasPossibleMove()
+	{
+		ItemType[,] colors = new ItemType[9, 9];
+		for (int i = 0; i < 9; i++)
+		{
+			for (int j = 0; j < 9; j++)
+			{
+				colors[i, j] = GetMatchColor(_mainField[i, j]);
+			}
+		}
+
+		for (int i = 0; i < 9; i++)
+		{
+			for (int j = 0; j < 9; j++)
+			{
+				for (int d = 0; d < 2; d++)
+				{
+					int ni = i + 1 - d;
+					int nj = j + d;
+					if (ni > 8 || nj > 8 || !IsFree(_mainField[i, j]) || !IsFree(_mainField[ni, nj]))
+					{
+						continue;
+					}
+					if (IsSpecialSwap(_mainField[i, j], _mainField[ni, nj]))
+					{
+						return true;
+					}
+
+					ItemType color = colors[i, j];
+					colors[i, j] = colors[ni, nj];
+					colors[ni, nj] = color;
+					bool isLine = IsLineAt(colors, i, j) || IsLineAt(colors, ni, nj);
+					colors[ni, nj] = colors[i, j];
+					colors[i, j] = color;
+					if (isLine)
+					{
+						return true;
+					}
+				}
+			}
+		}
 		return false;
 	}
 
-	public void OnSelectableItemMouseEnter(SelectableItem item)
+	bool IsLineAt(ItemType[,] colors, int i, int j)
 	{
+		if (colors[i, j] == ItemType.None)
+		{
+			return false;
+		}
+		return CountSame(colors, i, j, 1, 0) + CountSame(colors, i, j, -1, 0) >= 2
+			|| CountSame(colors, i, j, 0, 1) + CountSame(colors, i, j, 0, -1) >= 2;
+	}
+
+	int CountSame(ItemType[,] colors, int i, int j, int di, int dj)
+	{
+		int count = 0;
+		for (int k = 1; i + k * di >= 0 && i + k * di < 9 && j + k * dj >= 0 && j + k * dj < 9; k++)
+		{
+			if (colors[i + k * di, j + k * dj] != colors[i, j])
+			{
+				break;
+			}
+			count++;
+		}
+		return count;
+	}
+
+	/// <summary>
+	/// Shuffles the free tiles over their cells. A board still without a move after five mixes in
+	/// a row loses the level.
+	/// </summary>
+	void Mix()
+	{
+		if (_mixesInRow == MAX_MIXES_IN_ROW)
+		{
+			_mixesInRow = 0;
+			_isStepRunning = false;
+			_isMoveCounted = false;
+			TaskController.Report5MixesInRow();
+			return;
+		}
+
+		_mixesInRow++;
+		List<BaseItem> items = new List<BaseItem>();
+		List<ItemCoords> cells = new List<ItemCoords>();
+		foreach (BaseItem item in _mainField)
+		{
+			if (item is Fish && IsFree(item))
+			{
+				items.Add(item);
+				cells.Add(item.Coords);
+			}
+		}
+
+		_movedItems = new List<BaseItem>();
+		for (int n = cells.Count - 1; n >= 0; n--)
+		{
+			int k = Random.Range(0, n + 1);
+			PutItem(items[k], cells[n].I, cells[n].J);
+			items.RemoveAt(k);
+		}
+		MoveItems(OnFallEnded);
 	}
 
 	/// <summary>
@@ -61,9 +679,19 @@ public class FieldController : MonoBehaviour
 	{
 	}
 
+	/// <summary>
+	/// Whether no cell of the level lies above these coordinates in their column.
+	/// </summary>
 	public bool IsOnTop(ItemCoords coords)
 	{
-		return false;
+		for (int j = 0; j < coords.J; j++)
+		{
+			if (IsBoardCell(coords.I, j))
+			{
+				return false;
+			}
+		}
+		return true;
 	}
 
 	/// <summary>
@@ -71,7 +699,7 @@ public class FieldController : MonoBehaviour
 	/// </summary>
 	public BaseItem GetMainFieldItem(BaseItem backItem)
 	{
-		return null;
+		return _mainField[backItem.Coords.I, backItem.Coords.J];
 	}
 
 	/// <summary>
@@ -79,7 +707,7 @@ public class FieldController : MonoBehaviour
 	/// </summary>
 	public BaseItem GetBackFieldItem(BaseItem mainItem)
 	{
-		return null;
+		return _backField[mainItem.Coords.I, mainItem.Coords.J];
 	}
 
 	/// <summary>
@@ -87,7 +715,29 @@ public class FieldController : MonoBehaviour
 	/// </summary>
 	public int GetRandomColorItems(List<BaseItem> items)
 	{
-		return 0;
+		List<ItemType> colors = FieldGenerator.GetAvailableFishColors();
+		if (colors.Count == 0)
+		{
+			return 0;
+		}
+		return AddColorItems(colors[Random.Range(0, colors.Count)], items);
+	}
+
+	/// <summary>
+	/// Adds the tiles of this colour that can match and are not in items yet; returns how many.
+	/// </summary>
+	int AddColorItems(ItemType color, List<BaseItem> items)
+	{
+		int count = 0;
+		foreach (BaseItem item in _mainField)
+		{
+			if (GetMatchColor(item) == color && !items.Contains(item))
+			{
+				items.Add(item);
+				count++;
+			}
+		}
+		return count;
 	}
 
 	public void CountDownItem()

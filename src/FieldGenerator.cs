@@ -59,6 +59,14 @@ public class FieldGenerator : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A cell with no piece in the level: a hole, or a cell past the level's columns and rows.
+	/// </summary>
+	bool IsEmpty (ItemType type)
+	{
+		return type == ItemType.None || type == ItemType.Hole;
+	}
+
+	/// <summary>
 	/// "Line" runs along the first index i; a cell is first when it sits on edge 0 or its i-1
 	/// neighbour is empty.
 	/// </summary>
@@ -67,7 +75,7 @@ public class FieldGenerator : MonoBehaviour
 		if (i == 0)
 			return true;
 		
-		if (i - 1 >= 0 && mainField [i - 1, j] == ItemType.Hole)
+		if (i - 1 >= 0 && IsEmpty (mainField [i - 1, j]))
 			return true;
 		
 		return false;
@@ -81,7 +89,7 @@ public class FieldGenerator : MonoBehaviour
 		if (i == 8)
 			return true;
 		
-		if (i + 1 < 9 && mainField [i + 1, j] == ItemType.Hole)
+		if (i + 1 < 9 && IsEmpty (mainField [i + 1, j]))
 			return true;
 		
 		return false;
@@ -92,7 +100,7 @@ public class FieldGenerator : MonoBehaviour
 		if (j == 0)
 			return true;
 		
-		if (j - 1 >= 0 && mainField [i, j - 1] == ItemType.Hole)
+		if (j - 1 >= 0 && IsEmpty (mainField [i, j - 1]))
 			return true;
 		
 		return false;
@@ -103,7 +111,7 @@ public class FieldGenerator : MonoBehaviour
 		if (j == 8)
 			return true;
 		
-		if (j + 1 < 9 && mainField [i, j + 1] == ItemType.Hole)
+		if (j + 1 < 9 && IsEmpty (mainField [i, j + 1]))
 			return true;
 		
 		return false;
@@ -324,7 +332,7 @@ public class FieldGenerator : MonoBehaviour
 
 				// Outlines are only drawn around non-empty cells, and only where an outline row
 				// exists.
-				if (loadedField.MainField [i, j] == ItemType.Hole || j >= Outlines.Length)
+				if (IsEmpty (loadedField.MainField [i, j]) || j >= Outlines.Length)
 					continue;
 				
 				if (IsFirstInLine (loadedField.MainField, i, j))
@@ -429,7 +437,7 @@ public class FieldGenerator : MonoBehaviour
 				if (loadedField.Bags [i]) {
 					BagsLine.Item [i].SetActive (true);
 					for (int j = 8; j > 0; j--) {
-						if (loadedField.MainField [i, j] == ItemType.Hole)
+						if (IsEmpty (loadedField.MainField [i, j]))
 							BagsLine.Item [i].transform.localPosition += new Vector3 (0f, 70f, 0f);
 						else
 							break;
