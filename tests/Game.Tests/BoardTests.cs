@@ -10,11 +10,15 @@ using Xunit;
 /// The board: the game is given its own levels the way it loads a stored remote set, starts as the
 /// program does, and reaches the game scene through StartBattle; taps go to the pieces as a touch
 /// would. Rows are written top to bottom, one letter a tile (Red, Blue, Yellow, Orange, Green,
-/// Purple), '.' a hole, '?' a random tile; new tiles come only in green and purple.
+/// Purple), '.' a hole, '?' a random tile; new tiles come in green and purple (and red where no
+/// red is counted), so they never count for a goal a test checks.
 /// </summary>
 public class BoardTests : GameTest
 {
-    // No line, a red line at the top made by swapping (2,0) with (3,0), no line from (4,4) with (5,4).
+    private const string GreenPurple = "{\"green\":1,\"purple\":1}";
+    private const string GreenPurpleRed = "{\"green\":1,\"purple\":1,\"red\":1}";
+
+    // No line; swapping (2,0) with (3,0) makes a red line at the top, (4,4) with (5,4) no line.
     private static readonly string[] Plain =
     {
         "RRYROYBYB", "YBBOYYBBY", "YOOYOOYBY", "BBYOOBBOO", "OYBOBYYOB",
@@ -29,10 +33,18 @@ public class BoardTests : GameTest
         "BYBBYBYBB", "YBRRYYBYY", "BYRBBYYBB", "RRYROBOYO",
     };
 
+    // Swapping (2,7) with (2,8) makes five yellows in the last row; (7,0) with (7,1) makes blue
+    // lines crossing at (7,1); the oranges are not refilled.
+    private static readonly string[] Bomb =
+    {
+        "BYYBYYBBY", "YYBBYBBOY", "YBBYBBYBB", "BYYBOYBBY", "BYBBYBBYY",
+        "YBYYBBYBB", "YYBYBYBYO", "BBYBYYBBY", "YYOYYBYYB",
+    };
+
     private AppController app;
     private FieldController field;
 
-    private static string Level(string[] rows, int moves, string targets, string more = "")
+    private static string Level(string[] rows, int moves, string targets, string refill, string more = "")
     {
         Dictionary<char, string> tiles = new Dictionary<char, string>
         {
@@ -42,7 +54,7 @@ public class BoardTests : GameTest
         };
         string items = string.Join(",", rows.Select(row => "[" + string.Join(",", row.Select(c => tiles[c])) + "]"));
         return "{\"cols\":" + rows[0].Length + ",\"rows\":" + rows.Length + ",\"moves\":" + moves
-            + ",\"bronze\":500,\"silver\":1000,\"gold\":100000,\"factor\":{\"green\":1,\"purple\":1},\"items\":["
+            + ",\"bronze\":500,\"silver\":1000,\"gold\":100000,\"factor\":" + refill + ",\"items\":["
             + items + "],\"targets\":" + targets + more + "}";
     }
 
@@ -116,7 +128,7 @@ public class BoardTests : GameTest
     [Fact]
     public void TheBoardIsBuiltAsTheLevelSays()
     {
-        Play(Level(Plain, 20, "{\"red\":{\"count\":10}}"));
+        Play(Level(Plain, 20, "{\"red\":{\"count\":10}}", GreenPurple));
 
         for (int j = 0; j < 9; j++)
         {
@@ -131,7 +143,7 @@ public class BoardTests : GameTest
     [Fact]
     public void AMatchingSwapDestroysTheLineScoresCountsTheGoalRefillsAndUsesAMove()
     {
-        Play(Level(Plain, 20, "{\"red\":{\"count\":10}}"));
+        Play(Level(Plain, 20, "{\"red\":{\"count\":10}}", GreenPurple));
 
         Swap(2, 0, 3, 0);
 
@@ -149,9 +161,9 @@ public class BoardTests : GameTest
     }
 
     [Fact]
-    public void ASwapThatMakesNoLineIsUndoneAndCostsNothing()
+    public void ASwapThatMakesNoLineIsUndoneAndCostsNothingWhileTheLastMoveEndsTheMoves()
     {
-        Play(Level(Plain, 20, "{\"red\":{\"count\":10}}"));
+        Play(Level(Plain, 1, "{\"red\":{\"count\":10}}", GreenPurple));
         Fish first = At(4, 4);
         Fish second = At(5, 4);
         Fish elsewhere = At(0, 0);
@@ -166,15 +178,20 @@ public class BoardTests : GameTest
         Assert.Same(first, At(4, 4));
         Assert.Same(second, At(5, 4));
         Assert.Equal(BaseItem.GetLocalPosition(new ItemCoords(5, 4)), second.transform.localPosition);
-        Assert.Equal(20, field.TaskController.GetCurrentMoves());
+        Assert.Equal(1, field.TaskController.GetCurrentMoves());
         Assert.Equal(0, field.TaskController.GetCurrentPoints());
+
+        Tap(At(2, 0));
+        Tap(At(3, 0));
+        Assert.True(StandIn.RunUntil(() => app.WindowsController.HasActiveWindow(WindowType.EndMoves), 10f));
+        Assert.Equal(0, field.TaskController.GetCurrentMoves());
         NoExceptions();
     }
 
     [Fact]
     public void FourInALineMakeALinePieceThatClearsItsRowWhenMatched()
     {
-        Play(Level(Line, 20, "{\"orange\":{\"count\":5}}"));
+        Play(Level(Line, 20, "{\"orange\":{\"count\":5}}", GreenPurpleRed));
 
         Swap(2, 7, 2, 8);
 
@@ -192,9 +209,30 @@ public class BoardTests : GameTest
     }
 
     [Fact]
+    public void FiveInALineMakeAColourBombCrossingLinesACrossAndTheBombTakesEveryTileOfItsPartnersColour()
+    {
+        Play(Level(Bomb, 20, "{\"orange\":{\"count\":50}}", GreenPurpleRed));
+
+        Swap(2, 7, 2, 8);
+        Assert.Equal(ItemType.RunFish, At(2, 8).Type);
+        Assert.Equal(FigureType.SuperLong, At(2, 8).GetSuperType());
+
+        Swap(7, 0, 7, 1);
+        Assert.Equal(FigureType.Cross, At(7, 3).GetSuperType());
+        Assert.Equal(ItemType.BlueTile, At(7, 3).Type);
+        int oranges = field.FieldGenerator.FieldParent.GetComponentsInChildren<Fish>().Count(fish => fish.Type == ItemType.OrangeTile);
+
+        Swap(2, 8, 2, 7);
+        Assert.DoesNotContain(field.FieldGenerator.FieldParent.GetComponentsInChildren<Fish>(), fish => fish.Type == ItemType.OrangeTile);
+        Assert.Equal(50 - oranges, Target(TaskColor.orange));
+        Assert.Equal(17, field.TaskController.GetCurrentMoves());
+        NoExceptions();
+    }
+
+    [Fact]
     public void MeetingTheGoalsWithMovesLeftRecordsStarsAndScore()
     {
-        Play(Level(Plain, 20, "{\"red\":{\"count\":3}}"));
+        Play(Level(Plain, 20, "{\"red\":{\"count\":3}}", GreenPurple));
 
         // A drag: pressed on one tile, the pointer enters its neighbour.
         WaitForInput();
@@ -215,7 +253,7 @@ public class BoardTests : GameTest
     [Fact]
     public void ABoardWithNoPossibleMoveIsMixedAndFiveMixesInARowLoseTheLevel()
     {
-        Play(Level(new[] { "RB", "YO" }, 20, "{\"red\":{\"count\":1}}"));
+        Play(Level(new[] { "RB", "YO" }, 20, "{\"red\":{\"count\":1}}", GreenPurple));
 
         Assert.True(StandIn.RunUntil(() => app.WindowsController.HasActiveWindow(WindowType.LooseLevel), 10f));
         Assert.True(app.WindowsController.HasActiveWindow(WindowType.LooseLevel));
@@ -227,7 +265,7 @@ public class BoardTests : GameTest
     public void ALevelWithHolesAndBagsIsBuiltAsItsDataSays()
     {
         string[] rows = { "??????.?", "????????", "???.????", "????????", "????????", "????????", "?.??????", "?.??????" };
-        Play(Level(rows, 20, "{\"bag\":{\"count\":1}}", ",\"targetOutputs\":[false,true,false,true,false,false,false,false]"));
+        Play(Level(rows, 20, "{\"bag\":{\"count\":1}}", GreenPurpleRed, ",\"targetOutputs\":[false,true,false,true,false,false,false,false]"));
 
         Func<int, int, bool> cell = (i, j) => i >= 0 && i < 8 && j >= 0 && j < 8 && rows[j][i] != '.';
         FieldGenerator generator = field.FieldGenerator;
