@@ -30,9 +30,12 @@ namespace UnityEngine
         static string pendingLoad;
         static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
 
-        /// <summary>Destroys every object without messages and starts over at time 0 in "preloader".</summary>
+        /// <summary>Destroys every object (OnDisable, OnDestroy, as the app's end does, so that no handler stays on a
+        /// static event) and starts over at time 0 in "preloader".</summary>
         public static void Reset()
         {
+            foreach (GameObject g in Objects.ToArray())
+                if (!g.destroyed && ReferenceEquals(g.transform.parentT, null)) DestroyNow(g, true);
             foreach (GameObject g in Objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             Objects.Clear();
             Coroutines.Clear();
