@@ -38,12 +38,22 @@ public class PaymentController : MonoBehaviour
     {
         ShopController.OnItemPurchaseSucceded += OnItemPurchaseSucceded;
         ShopController.OnItemPurchaseFailed += OnItemPurchaseFailed;        
+        ShopController.OnQueryInventorySucceded += OnShopQueryInventorySucceded;
     }
 
     private void OnDisable()
     {
         ShopController.OnItemPurchaseSucceded -= OnItemPurchaseSucceded;
         ShopController.OnItemPurchaseFailed -= OnItemPurchaseFailed;
+        ShopController.OnQueryInventorySucceded -= OnShopQueryInventorySucceded;
+    }
+
+    private void OnShopQueryInventorySucceded()
+    {
+        if (OnQueryInventorySucceded != null)
+        {
+            OnQueryInventorySucceded();
+        }
     }
 
     private void OnItemPurchaseFailed(ShopTypes obj)

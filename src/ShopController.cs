@@ -32,6 +32,7 @@ public class ShopController : MonoBehaviour
     public static event Action<PurchaseData> OnItemPurchaseSucceded;
     public static event Action<ShopTypes> OnItemPurchaseFailed;
     public static event Action<string> OnBillingNotSupported;
+    public static event Action OnQueryInventorySucceded;
 
     public static bool IsProcessingPayment { get; set; }
     private static string _purchaseError;
@@ -163,6 +164,11 @@ public class ShopController : MonoBehaviour
                     Debug.Log(inventory.GetSkuDetails(curSku).ToString());
                 }
             }
+        }
+
+        if (OnQueryInventorySucceded != null)
+        {
+            OnQueryInventorySucceded();
         }
 
         var items = inventory.GetAllOwnedSkus();

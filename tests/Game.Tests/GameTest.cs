@@ -6,7 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of every test: a fresh engine stand-in with its own PlayerPrefs folder.
+/// Base of every test: a fresh engine stand-in with its own PlayerPrefs folder; the store is left unpaid.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         StandIn.Reset();
+        OnePF.OpenIAB.StandInPays = false;
         if (Directory.Exists(StandIn.DataPath))
         {
             Directory.Delete(StandIn.DataPath, true);
