@@ -4,7 +4,22 @@ using UnityEngine;
 
 public static class WindowsTesterScene
 {
+    /// <summary>
+    /// Makes the tester: its scroll area, content, window point and exit button, and the button
+    /// prefab it clones once per window type (a template kept under an inactive holder).
+    /// </summary>
     public static void Build()
     {
+        new GameObject("Main Camera").AddComponent<Camera>();
+
+        GameObject root = new GameObject("WindowsTester");
+        root.SetActive(false);
+        WindowsTester tester = root.AddComponent<WindowsTester>();
+        GameObject templates = new GameObject("Templates");
+        templates.transform.parent = root.transform;
+        templates.SetActive(false);
+        Preloader.Set(tester, "_buttonPrefab", Preloader.Part<WindowsTestButton>(templates, "WindowsTestButton").gameObject);
+        StandIn.FillPlaceholders(tester);
+        root.SetActive(true);
     }
 }

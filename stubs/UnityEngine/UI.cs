@@ -1,10 +1,22 @@
-// Stand-in for Unity UI (namespace UnityEngine.UI: Text, Button, InputField), UnityEngine.Events.UnityEvent<T0>
-// and the UnityEngine.SceneManagement namespace: plain state that draws nothing; only the members the game calls.
+// Stand-in for Unity UI (namespace UnityEngine.UI: Text, Button, InputField), UnityEngine.Events.UnityEvent(<T0>)
+// and the UnityEngine.SceneManagement namespace: plain state that draws nothing; only the members the game calls or its scenes wire.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
+    public class UnityEvent
+    {
+        readonly List<Action> listeners = new List<Action>();
+
+        public void AddListener(Action call) { listeners.Add(call); }
+
+        public void Invoke()
+        {
+            foreach (Action l in listeners.ToArray()) l();
+        }
+    }
+
     public class UnityEvent<T0>
     {
         readonly List<Action<T0>> listeners = new List<Action<T0>>();
@@ -30,6 +42,11 @@ namespace UnityEngine.UI
     {
         [SerializeField] bool m_Interactable = true;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+
+        /// <summary>The listeners a scene wires in the editor (the host adds them); a click is onClick.Invoke().</summary>
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        public class ButtonClickedEvent : UnityEngine.Events.UnityEvent { }
     }
 
     public class InputField : MonoBehaviour

@@ -28,31 +28,24 @@ public class TextsTests : GameTest
     [Fact]
     public void MenuLanguageButtonSwitchesTextsAndTheNextStartKeepsIt()
     {
-        MenuGUIController menu = null;
-        TextMeshController label = null;
-        Preloader.Build();
-        StandIn.SceneBuilders["menu"] = delegate
-        {
-            GameObject go = new GameObject("Menu");
-            go.SetActive(false);
-            menu = go.AddComponent<MenuGUIController>();
-            label = MakeLabel(LangElement.PlayLabel);
-            menu.LocalizedTexts = new GUILocalizedText[] { label.GetComponent<GUILocalizedText>() };
-            StandIn.FillPlaceholders(menu);
-            go.SetActive(true);
-        };
-        Assert.True(StandIn.RunUntil(delegate { return menu != null; }, 10f));
+        StartToMenu();
+        MenuGUIController menu = UnityEngine.Object.FindObjectOfType<MenuGUIController>();
+        TextMeshController label = menu.PlayAsGuestButton.GetComponentInChildren<TextMeshController>();
         LangType other = LangManager.CurrentLanguage == LangType.RU ? LangType.EN : LangType.RU;
         LangType told = 0;
         Action listener = delegate { told = LangManager.CurrentLanguage; };
         LangManager.OnLanguageChanged += listener;
 
+        menu.LanguageButton.Click();
+        Assert.True(menu.LangAnimator.GetBool("active"));
         menu.UnactiveLanguageButton.Click();
 
         LangManager.OnLanguageChanged -= listener;
         Assert.Equal(other, LangManager.CurrentLanguage);
         Assert.Equal(other, told);
-        Assert.Equal(other == LangType.RU ? "Играть" : "Play", label.Text);
+        Assert.Equal(other == LangType.RU ? "Играть как гость" : "Play as guest", label.Text);
+        Assert.Equal(other == LangType.RU ? "logoRu" : "logoEn", menu.LogoSprite[0].SpriteName);
+        Assert.False(menu.LangAnimator.GetBool("active"));
         Assert.Equal(other, PlayerPrefsSaver.ReadUserOptions().Language);
 
         // The next start reads the saved choice.
@@ -68,7 +61,7 @@ public class TextsTests : GameTest
     {
         StartToMenu();
         LangManager.ChangeLanguage(LangType.RU);
-        TextMeshController label = MakeLabel(LangElement.SettingsWindowTitle);
+        TextMeshController label = UnityEngine.Object.FindObjectOfType<MenuGUIController>().PlayAsGuestButton.GetComponentInChildren<TextMeshController>();
         WindowsController windows = AppController.GetInstance().WindowsController;
         SettingsWindow settings = windows.ShowWindow(WindowType.Settings) as SettingsWindow;
         LangType told = 0;
@@ -82,7 +75,7 @@ public class TextsTests : GameTest
         LangManager.OnLanguageChanged -= listener;
         Assert.Equal(LangType.EN, LangManager.CurrentLanguage);
         Assert.Equal(LangType.EN, told);
-        Assert.Equal("Settings", label.Text);
+        Assert.Equal("Play as guest", label.Text);
         Assert.Equal("Settings", LangManager.GetText(LangElement.SettingsWindowTitle));
         Assert.Equal(LangType.EN, PlayerPrefsSaver.ReadUserOptions().Language);
     }
@@ -137,19 +130,5 @@ public class TextsTests : GameTest
     {
         Preloader.Build();
         Assert.True(StandIn.RunUntil(delegate { return Application.loadedLevelName == "menu"; }, 10f));
-    }
-
-    /// <summary>
-    /// A label as a scene or prefab holds it: TextMesh, TextMeshController and GUILocalizedText.
-    /// </summary>
-    private static TextMeshController MakeLabel(LangElement element)
-    {
-        GameObject go = new GameObject("Label");
-        go.SetActive(false);
-        go.AddComponent<TextMesh>();
-        TextMeshController label = go.AddComponent<TextMeshController>();
-        go.AddComponent<GUILocalizedText>().Element = element;
-        go.SetActive(true);
-        return label;
     }
 }

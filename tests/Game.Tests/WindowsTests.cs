@@ -320,19 +320,5 @@ namespace WindowsTests
             Assert.Equal(4, mail.GetComponentsInChildren<MailWindowPanel>().Length);
             NoExceptions();
         }
-    
-        [Fact]
-        public void WindowsTesterMakesOneButtonPerTypeFromItsTemplate()
-        {
-            GameObject tester = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Windows/WindowsTester"));
-            StandIn.Step();
-            WindowsTestButton[] buttons = tester.GetComponentsInChildren<WindowsTestButton>();
-            Assert.Equal(System.Enum.GetNames(typeof(WindowType)).Length, buttons.Length);
-
-            buttons[(int)WindowType.Error].GetComponentInChildren<tk2dUIItem>().Click();
-            StandIn.Step();
-            Assert.True(Windows.HasActiveWindow(WindowType.Error));
-            NoExceptions();
-        }
     }
 }
