@@ -30,8 +30,8 @@ public class SavedFishesController : MonoBehaviour {
     {
         for (int i = 0; i < 5; ++i)
         {
-            // Levels 9, 19, 29 and 39 of seasons 0 to 4 each hold one sea friend. The icons have
-            // ids a1 to e4.
+            // Seasons 0 to 4 each hold four sea friends, icons a1 to e4: "levels" 9, 19, 29 and 39
+            // give the ids, and the friends are saved at half of them, levels 4, 9, 14 and 19.
             EnableFish(i, 9);
             EnableFish(i, 19);
             EnableFish(i, 29);
@@ -49,8 +49,8 @@ public class SavedFishesController : MonoBehaviour {
         {
             fishTransform = SecondStage.transform.FindChild(id);
         }
-        // The icon shows only once the level has a score above zero.
-        fishTransform.gameObject.SetActive(UserDataHolder.GetScoreForLevel(season, level) > 0);
+        // The icon shows only once the friend's level has a score above zero.
+        fishTransform.gameObject.SetActive(UserDataHolder.GetScoreForLevel(season, level / 2) > 0);
     }
 
     void OnEnable()

@@ -162,6 +162,45 @@ public class ScenesTests : GameTest
         Assert.Equal(0, windows.WindowsCount());
     }
 
+    [Fact]
+    public void SeaFriendsOpenFromTheMapShowTheScoredFriendsPageAndExitToTheMap()
+    {
+        StartToMenu();
+        Win(0, 4);
+        Win(3, 13);
+        Win(3, 14);
+        AppController.GetInstance().LoadSceneAsync("seafriends"); // TEMP until the map lands
+        Assert.True(StandIn.RunUntil(delegate { return Application.loadedLevelName == "seafriends"; }, 5f));
+        StandIn.Step();
+        SavedFishesController fishes = UnityEngine.Object.FindObjectOfType<SavedFishesController>();
+
+        foreach (tk2dSprite icon in fishes.GetComponentsInChildren<tk2dSprite>(true))
+        {
+            Assert.True(icon.gameObject.activeSelf == (icon.name == "a1" || icon.name == "d3"), icon.name);
+        }
+        Assert.True(fishes.FirstStage.activeSelf && !fishes.SecondStage.activeSelf);
+        fishes.RightButton.Click();
+        Assert.True(fishes.SecondStage.activeSelf && !fishes.FirstStage.activeSelf);
+        fishes.LeftButton.Click();
+        Assert.True(fishes.FirstStage.activeSelf && fishes.RightButton.gameObject.activeSelf);
+
+        fishes.ExitButton.Click();
+        Assert.True(StandIn.RunUntil(delegate { return Application.loadedLevelName == "map"; }, 5f));
+        NoExceptions();
+    }
+
+    /// <summary>A won level, as the end of a level reports it.</summary>
+    private static void Win(int season, int level)
+    {
+        LevelEndData data = new LevelEndData();
+        data.IsWin = true;
+        data.Season = season;
+        data.LevelNumber = level;
+        data.Points = 1000;
+        data.Stars = 1;
+        UserDataHolder.EndBattle(data);
+    }
+
     /// <summary>A touch on one of the cheat scene's uGUI buttons.</summary>
     private static void Press(string button)
     {
