@@ -91,7 +91,8 @@ public class ScenesTests : GameTest
         WindowsController windows = AppController.GetInstance().WindowsController;
 
         menu.ExitButton.Click();
-        menu.ExitButton.Click();
+        // The Android back key asks the same; the open question is not asked twice.
+        Input.PressKey(KeyCode.Escape);
         StandIn.Step();
         Assert.Equal(1, windows.WindowsCount());
         Assert.False(StandIn.QuitRequested);
