@@ -4,8 +4,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The menu, cheat and window-tester scenes (issue 13), reached from the start through the game's
-/// own loads and driven through their own buttons.
+/// The menu, sea-friends, cheat and window-tester scenes (issue 13), reached from the start through
+/// the game's own loads and driven through their own buttons.
 /// </summary>
 public class ScenesTests : GameTest
 {
