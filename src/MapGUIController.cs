@@ -1148,13 +1148,7 @@ public class MapGUIController : MonoBehaviour
 
     private void OnQuestWindowClosed(bool result)
     {
-        if (result)
-        {
-            var rewardWindow = AppController.GetInstance().WindowsController.ShowWindow(WindowType.Reward) as RewardWindow;
-            // A completed quest pays 500 coins. The button is then refreshed so a finished quest
-            // hides it.
-            rewardWindow.Init(RewardTypes.Coins, 500);
-        }
+        // The quest window shows its own 500-coin reward; a finished quest hides the button.
         RefreshQuestButton();
     }
 

@@ -534,10 +534,10 @@ public class UserDataHolder {
         package.Lives = true;
 
         _userData.Lives = package.Count;
+        _userData.Coins -= 80;
 
         CalculateLives();
 
-        _userData.Coins -= 80;
         FireOnCoinsChangedEvent();
 
         return package;

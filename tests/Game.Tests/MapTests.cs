@@ -202,4 +202,323 @@ namespace MapTests
             NoExceptions();
         }
     }
+
+    /// <summary>Starting a level from its button; the paywall at the end of a season.</summary>
+    public class LevelStart : MapTest
+    {
+        [Fact]
+        public void APassedLevelOpensItsStartWindowWhosePlaySpendsALifeAndLoadsTheGame()
+        {
+            Start(Progress(0, 6, 2));
+
+            Map.Buttons[3].Click();
+            LevelStartWindow window = Window<LevelStartWindow>(WindowType.LevelStart);
+            StandIn.Step();
+            Assert.Equal(3, App.currentLevel);
+            Assert.Equal(App.GetTaskForLevel(0, 3).Targets.Count, window.TaskPanel.GetComponentsInChildren<TaskPanelNode>().Length);
+            Assert.Equal("Star_corner", window.Stars[1].SpriteName);
+            Assert.Equal("", window.Stars[2].SpriteName);
+
+            window.playButton.Click();
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "game", 5f));
+            Assert.Equal(4, UserDataHolder.GetLives());
+            Assert.Equal(LevelType.Normal, App.currentLevelVersion);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void ANewLevelStartsTheBattleAtOnceAndALockedOneDoesNothing()
+        {
+            Start(Progress(0, 6, 2));
+
+            Map.Buttons[7].Click();
+            Assert.Equal("map", Application.loadedLevelName);
+            Assert.Equal(0, App.WindowsController.WindowsCount());
+
+            Map.Buttons[6].Click();
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "game", 5f));
+            Assert.Equal(6, App.currentLevel);
+            Assert.Equal(4, UserDataHolder.GetLives());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void PaywallLevelIsTriedOnceADayThenTheSeasonIsSoldAndAnOpenSeasonScrollsOn()
+        {
+            Start(Progress(0, 20, 1));
+            tk2dUIItem paywall = Part<PlayPaywallButtonController>().GetComponentInChildren<tk2dUIItem>();
+            Assert.Equal(paywall.transform.parent.position, Map.CharacterIndicator.transform.position);
+
+            paywall.Click();
+            Assert.Equal(LevelType.PayWall, App.currentLevelVersion);
+            Window<BaseLevelWindow>(WindowType.PaywallLevelStart).playButton.Click();
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "game", 5f));
+            Assert.Equal(4, UserDataHolder.GetLives());
+
+            ToMap();
+            paywall = Part<PlayPaywallButtonController>().GetComponentInChildren<tk2dUIItem>();
+            paywall.Click();
+            ClosedSeasonWindow closed = Window<ClosedSeasonWindow>(WindowType.OpenSeason);
+            StandIn.Run(1.5f);
+            Assert.False(App.WindowsController.HasActiveWindow(WindowType.PaywallLevelStart));
+            Assert.True(closed != null, "no attempt today: the season is offered");
+
+            closed.transform.Find("_purchaseButton").GetComponent<tk2dUIItem>().Click();
+            StandIn.Step();
+            Assert.True(UserDataHolder.IsSeasonOpened(0));
+            Assert.Equal(160, UserDataHolder.GetCoins());
+            Assert.Equal(1, Map.GetCurrentSeason());
+            Assert.True(App.WindowsController.HasActiveWindow(WindowType.SeasonDescription));
+
+            Part<SeasonDescriptionWindow>().Close();
+            StandIn.Step();
+            Map.SeasonDecreaseButton.Click();
+            paywall.Click();
+            StandIn.Run(2f);
+            Assert.Equal(1, Map.GetCurrentSeason());
+            NoExceptions();
+        }
+    }
+
+    /// <summary>The rules the map's jobs rest on.</summary>
+    public class MapRules : MapTest
+    {
+        [Theory]
+        [InlineData(19, 0, false)]
+        [InlineData(20, 25 * 60, true)]
+        public void ThePaywallLevelOpensAfterTheSeasonsLastLevelAndADayAfterTheLastTry(int passed, int triedMinutesAgo, bool opens)
+        {
+            UserData saved = Progress(0, passed, 1);
+            saved.Seasons[0].PaywallLevel.AttemptDate = triedMinutesAgo > 0 ? Ago(triedMinutesAgo) : "";
+            Start(saved);
+
+            Part<PlayPaywallButtonController>().GetComponentInChildren<tk2dUIItem>().Click();
+            Assert.Equal(opens, App.WindowsController.HasActiveWindow(WindowType.PaywallLevelStart));
+            Assert.Equal(opens ? 1 : 0, App.WindowsController.WindowsCount());
+        }
+
+        [Theory]
+        [InlineData(6, 1)]
+        [InlineData(3, 3)]
+        public void TheGiftStreakWrapsAfterItsSeventhDayAndRestartsAfterABreak(int streakDay, int daysAgo)
+        {
+            UserData saved = Progress(0, 3, 1);
+            saved.VisitTime = Ago(daysAgo * 24 * 60);
+            saved.DayGift = streakDay;
+            Start(saved);
+
+            Window<EverydayGiftWindow>(WindowType.EverydayGift).OkButton.Click();
+            Assert.Equal(250 + Constants.EVERYDAY_GIFTS[0].Count, UserDataHolder.GetCoins());
+            Assert.Equal(0, PlayerPrefsSaver.ReadUserData().DayGift);
+        }
+
+        [Fact]
+        public void LivesRefillNoFurtherThanFive()
+        {
+            UserData saved = Progress(0, 3, 1);
+            saved.Lives = 1;
+            saved.LiveTime = Ago(10 * 60);
+            Start(saved);
+
+            LivesPanelController panel = Part<LivesPanelController>();
+            Assert.Equal(5, UserDataHolder.GetLives());
+            Assert.True(panel.FullLivesText.gameObject.activeSelf);
+            Assert.False(panel.TimerText.gameObject.activeSelf);
+            NoExceptions();
+        }
+    }
+
+    /// <summary>Lives: their refill, the panel, buying them.</summary>
+    public class Lives : MapTest
+    {
+        private static int Seconds(string mmss)
+        {
+            string[] parts = mmss.Split(':');
+            return int.Parse(parts[0]) * 60 + int.Parse(parts[1]);
+        }
+
+        [Fact]
+        public void ALifeComesBackEvery30MinutesAndThePanelCountsDownToTheNext()
+        {
+            UserData saved = Progress(0, 3, 1);
+            saved.Lives = 2;
+            saved.LiveTime = Ago(65);
+            Start(saved);
+
+            LivesPanelController panel = Part<LivesPanelController>();
+            Assert.Equal(4, UserDataHolder.GetLives());
+            Assert.Equal("4", panel.LivesText.Text);
+            Assert.True(panel.Bubbles[3].activeSelf && !panel.Bubbles[4].activeSelf);
+            int left = Seconds(panel.TimerText.Text);
+            Assert.InRange(left, 25 * 60 - 3, 25 * 60);
+            StandIn.Run(3.5f);
+            Assert.Equal(left - 3, Seconds(panel.TimerText.Text));
+            NoExceptions();
+        }
+
+        [Fact]
+        public void WithNoLivesALevelOffersLivesFor80CoinsAndTheRefillIsKept()
+        {
+            UserData saved = Progress(0, 3, 1);
+            saved.Lives = 0;
+            Start(saved);
+
+            Map.Buttons[3].Click();
+            BuyLivesWindow window = Window<BuyLivesWindow>(WindowType.BuyLives);
+            StandIn.Step();
+            Assert.Equal("map", Application.loadedLevelName);
+            window.BuyButton.Click();
+            StandIn.Step();
+
+            Assert.Equal(5, UserDataHolder.GetLives());
+            Assert.Equal(170, UserDataHolder.GetCoins());
+            Assert.Equal(170, PlayerPrefsSaver.ReadUserData().Coins);
+            Assert.Equal("170", Part<CoinsPanelController>().CoinsText.Text);
+            Assert.True(App.WindowsController.HasActiveWindow(WindowType.Reward));
+            NoExceptions();
+        }
+
+        [Fact]
+        public void TooFewCoinsForLivesOpenTheBank()
+        {
+            UserData saved = Progress(0, 3, 1);
+            saved.Lives = 3;
+            saved.Coins = 79;
+            Start(saved);
+
+            Part<LivesPanelController>().LivesButton.Click();
+            Window<BuyLivesWindow>(WindowType.BuyLives).BuyButton.Click();
+            StandIn.Step();
+            Assert.True(App.WindowsController.HasActiveWindow(WindowType.Bank));
+            Assert.Equal(3, UserDataHolder.GetLives());
+            Assert.Equal(79, UserDataHolder.GetCoins());
+            NoExceptions();
+        }
+    }
+
+    /// <summary>The daily gift, the quest and the gift bags.</summary>
+    public class Gifts : MapTest
+    {
+        /// <summary>Progress last seen yesterday, on the given day of the gift streak.</summary>
+        private static UserData Yesterday(int streakDay)
+        {
+            UserData saved = Progress(0, 3, 1);
+            saved.VisitTime = Ago(24 * 60);
+            saved.DayGift = streakDay;
+            return saved;
+        }
+
+        [Fact]
+        public void TheFirstArrivalOfADayShowsTheStreakDayAndGivesItsGiftOnce()
+        {
+            Start(Yesterday(2));
+
+            EverydayGiftWindow window = Window<EverydayGiftWindow>(WindowType.EverydayGift);
+            StandIn.Step();
+            window.OkButton.Click();
+            StandIn.Step();
+            Assert.Equal(260, UserDataHolder.GetCoins());
+            Assert.Equal(3, PlayerPrefsSaver.ReadUserData().DayGift);
+            Assert.Equal("10", Part<RewardWindow>().GetComponentInChildren<TextMeshController>().Text);
+
+            StandIn.Run(4f);
+            Input.PressKey(KeyCode.Escape);
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "menu", 5f));
+            ToMap();
+            Assert.Equal(0, App.WindowsController.WindowsCount());
+            Assert.Equal(260, UserDataHolder.GetCoins());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void TheSecondDaysMovesReachTheNextLevel()
+        {
+            Start(Yesterday(0));
+
+            Window<EverydayGiftWindow>(WindowType.EverydayGift).OkButton.Click();
+            StandIn.Run(4f);
+            Map.Buttons[3].Click();
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "game", 5f));
+
+            int moves = App.GetTaskForLevel(0, 3).Moves;
+            Assert.Equal(App.GetTaskForLevel(0, 3).Moves + Constants.EVERYDAY_GIFTS[1].Count, moves);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void TheQuestShowsItsConditionsAndPays500CoinsOnce()
+        {
+            Start(Progress(0, 10, 1));
+
+            Map.ViralQuestButton.Click();
+            QuestWindow quest = Window<QuestWindow>(WindowType.Quest);
+            Assert.Equal("500", quest.CoinsText.Text);
+            Assert.True(quest.Completed[1].activeSelf);
+            Assert.False(quest.Completed[2].activeSelf);
+            Assert.False(quest.OkButton.gameObject.activeSelf);
+            quest.Close();
+            StandIn.Step();
+
+            // What a login with three friends in the game reports.
+            ViralController.Report3FriendsInGame();
+            Map.ViralQuestButton.Click();
+            quest = Window<QuestWindow>(WindowType.Quest);
+            Assert.True(quest.Completed[2].activeSelf);
+            quest.OkButton.Click();
+            StandIn.Step();
+            Assert.Equal(750, UserDataHolder.GetCoins());
+            Assert.Equal(1, App.WindowsController.WindowsCount());
+            Assert.True(App.WindowsController.HasActiveWindow(WindowType.Reward));
+            Assert.False(Map.ViralQuestButton.gameObject.activeSelf);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void GiftBagTooltipsShowTheSeasonsStarsAgainstTheirGoals()
+        {
+            Start(Progress(0, 9, 3));
+
+            GiftsBagController[] bags = Map.GiftsBags;
+            Assert.False(bags[0].ToolTipButton.enabled);
+            bags[1].ToolTipButton.Click();
+            Assert.True(bags[1].ToolTipObject.activeSelf);
+            Assert.Equal("27/40", bags[1].StarsLabel.Text);
+            Assert.Equal(string.Format(LangManager.GetText(LangElement.GiftsBagToolTipText), 40), bags[1].StarsAmountLabel.Text);
+
+            Input.SetMouse(new Vector3(360f, 50f, 0f), true);
+            StandIn.Step();
+            Input.SetMouse(new Vector3(360f, 50f, 0f), false);
+            Assert.False(bags[1].ToolTipObject.activeSelf);
+            NoExceptions();
+        }
+    }
+
+    /// <summary>The map's buttons that lead elsewhere.</summary>
+    public class MapButtons : MapTest
+    {
+        [Fact]
+        public void CoinsOpenTheBankShopTheBoosterShopEscapeTheMenuAndSeaFriendsItsScene()
+        {
+            Start(Progress(0, 3, 1));
+
+            Part<CoinsPanelController>().CoinsButton.Click();
+            Window<BankWindow>(WindowType.Bank);
+            Input.PressKey(KeyCode.Escape);
+            StandIn.Step();
+            Assert.Equal("map", Application.loadedLevelName);
+            Part<BankWindow>().Close();
+            StandIn.Step();
+
+            Map.ShopButton.Click();
+            Window<BuyBonusWindow>(WindowType.BuyBonus).Close();
+            StandIn.Step();
+            Input.PressKey(KeyCode.Escape);
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "menu", 5f));
+
+            ToMap();
+            NoExceptions();
+            Map.SeafriendsButton.Click();
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "seafriends", 5f));
+        }
+    }
 }

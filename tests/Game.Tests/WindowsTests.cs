@@ -88,6 +88,8 @@ namespace WindowsTests
         {
             BaseWindow settings = Open<SettingsWindow>(WindowType.Settings);
             BaseWindow help = Open<BaseWindow>(WindowType.Help);
+            // Today's gift is taken, so the map opens no window of its own on arrival.
+            UserDataHolder.ConsumeEveryDayGift(UserDataHolder.GetEverdayGiftData());
             App.LoadSceneAsync("map");
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "map", 5f));
             StandIn.Run(1f);
