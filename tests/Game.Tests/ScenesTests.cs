@@ -166,11 +166,14 @@ public class ScenesTests : GameTest
     [Fact]
     public void SeaFriendsOpenFromTheMapShowTheScoredFriendsPageAndExitToTheMap()
     {
-        StartToMenu();
+        MenuGUIController menu = StartToMenu();
         Win(0, 4);
         Win(3, 13);
         Win(3, 14);
-        AppController.GetInstance().LoadSceneAsync("seafriends"); // TEMP until the map lands
+        menu.PlayAsGuestButton.Click();
+        Assert.True(StandIn.RunUntil(delegate { return Application.loadedLevelName == "map"; }, 5f));
+        StandIn.Step();
+        UnityEngine.Object.FindObjectOfType<MapGUIController>().SeafriendsButton.Click();
         Assert.True(StandIn.RunUntil(delegate { return Application.loadedLevelName == "seafriends"; }, 5f));
         StandIn.Step();
         SavedFishesController fishes = UnityEngine.Object.FindObjectOfType<SavedFishesController>();
