@@ -63,10 +63,10 @@ namespace MapTests
             }
         }
 
-        /// <summary>What the menu's Play button does.</summary>
+        /// <summary>The menu's Play as guest button (the menu of a player who never logged in).</summary>
         protected void ToMap()
         {
-            App.LoadSceneAsync("map");
+            Object.FindObjectOfType<MenuGUIController>().PlayAsGuestButton.Click();
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "map", 5f));
             StandIn.Step();
             Map = Object.FindObjectOfType<MapGUIController>();
@@ -255,7 +255,11 @@ namespace MapTests
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "game", 5f));
             Assert.Equal(4, UserDataHolder.GetLives());
 
-            ToMap();
+            // Back to the map as the level's end does (PostLevelWindowHelper.LoadMap).
+            App.LoadSceneAsync("map");
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "map", 5f));
+            StandIn.Step();
+            Map = Object.FindObjectOfType<MapGUIController>();
             paywall = Part<PlayPaywallButtonController>().GetComponentInChildren<tk2dUIItem>();
             paywall.Click();
             ClosedSeasonWindow closed = Window<ClosedSeasonWindow>(WindowType.OpenSeason);
