@@ -1,64 +1,61 @@
 using System;
+using System.Reflection;
 using OnePF;
 using TellaVio;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace PaymentsTests
 {
     /// <summary>
-    /// Payment tests start the app as the first scene does and run frames until the menu scene is
-    /// loaded. The billing stand-in is unpaid unless a test sets OpenIAB.StandInPays itself.
+    /// Payment tests start as the map tests do and reach the bank, the booster shop, the chest and the
+    /// offers through the map. The billing stand-in is unpaid unless a test sets OpenIAB.StandInPays.
     /// </summary>
-    public abstract class PaymentsTest : GameTest
+    public abstract class PaymentsTest : MapTests.MapTest
     {
-        protected AppController App;
-        protected WindowsController Windows;
-
-        protected PaymentsTest()
-        {
-            Preloader.Build();
-            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "menu", 20f), "start-up reaches the menu");
-            StandIn.Step();
-            App = AppController.GetInstance();
-            Windows = App.WindowsController;
-            StandIn.Exceptions.Clear();
-        }
-
-        /// <summary>A part the prefab's editor wiring holds, found under its owner by its field name.</summary>
-        protected static T Part<T>(Component owner, string field) where T : Component
+        /// <summary>A part the editor wired into a private field, found under its owner by the field's name.</summary>
+        protected static T Wired<T>(Component owner, string field) where T : Component
         {
             return owner.transform.Find(field).GetComponent<T>();
         }
 
-        protected static void NoExceptions()
+        protected BankWindow OpenBank()
         {
-            Assert.True(StandIn.Exceptions.Count == 0, string.Join("\n", StandIn.Exceptions));
+            Part<CoinsPanelController>().CoinsButton.Click();
+            StandIn.Step();
+            return Window<BankWindow>(WindowType.Bank);
+        }
+
+        protected static void Buy(BankWindow bank, PurchaseType type)
+        {
+            Wired<tk2dUIItem>(Array.Find(bank._buttons, b => b.Type == type), "buttonPurchase").Click();
+            StandIn.Step();
+        }
+
+        protected static void ShowsCoins(int coins)
+        {
+            Assert.Equal(coins, UserDataHolder.GetCoins());
+            Assert.Equal(coins, PlayerPrefsSaver.ReadUserData().Coins);
+            Assert.Equal(coins.ToString(), Part<CoinsPanelController>().CoinsText.Text);
         }
     }
 
     /// <summary>The bank: store prices, coin packages bought unpaid and paid.</summary>
     public class Bank : PaymentsTest
     {
-        private BasePackageButton OpenBankAt(PurchaseType type)
-        {
-            BankWindow bank = Windows.ShowWindow(WindowType.Bank) as BankWindow;
-            StandIn.Step();
-            return Array.Find(bank._buttons, b => b.Type == type);
-        }
-
         [Fact]
         public void BankListsItsPackagesWithTheStorePrices()
         {
+            Start(Progress(0, 3, 1));
             string[] crossed = { "0.99", "4.95", "9.90", "14.85" };
-            BankWindow bank = Windows.ShowWindow(WindowType.Bank) as BankWindow;
-            StandIn.Step();
+            BankWindow bank = OpenBank();
             Assert.Equal(4, bank._buttons.Length);
             for (int i = 0; i < bank._buttons.Length; i++)
             {
                 Assert.Equal((PurchaseType)i, bank._buttons[i].Type);
-                Assert.Equal("$0.99", Part<TextMeshController>(bank._buttons[i], "realPrice").Text);
-                Assert.Equal(crossed[i], Part<TextMeshController>(bank._buttons[i], "crossedPrice").Text);
+                Assert.Equal("$0.99", Wired<TextMeshController>(bank._buttons[i], "realPrice").Text);
+                Assert.Equal(crossed[i], Wired<TextMeshController>(bank._buttons[i], "crossedPrice").Text);
             }
             NoExceptions();
         }
@@ -66,46 +63,40 @@ namespace PaymentsTests
         [Fact]
         public void UnpaidPackageShowsPaymentFailedAndAddsNothingAndTheNextTryGoesThrough()
         {
-            int coins = UserDataHolder.GetCoins();
-            BasePackageButton package = OpenBankAt(PurchaseType.CoinsPackage2);
+            Start(Progress(0, 3, 1));
+            Buy(OpenBank(), PurchaseType.CoinsPackage2);
 
-            Part<tk2dUIItem>(package, "buttonPurchase").Click();
-            StandIn.Step();
-            Assert.False(Windows.HasActiveWindow(WindowType.Bank));
-            ErrorWindow error = UnityEngine.Object.FindObjectOfType<ErrorWindow>();
+            Assert.False(App.WindowsController.HasActiveWindow(WindowType.Bank));
+            ErrorWindow error = Window<ErrorWindow>(WindowType.Error);
             Assert.Equal(LangManager.GetText(LangElement.PurchaseFailedMessage), error.MessageTextMesh.Text);
-            Assert.Equal(coins, UserDataHolder.GetCoins());
-            Assert.Equal(coins, PlayerPrefsSaver.ReadUserData().Coins);
+            ShowsCoins(250);
             Assert.Equal(0f, PlayerPrefsSaver.ReadActionsData().TotalPurchased);
 
             // A failure ends the payment in progress, so the next request reaches the store.
             error.OkButton.Click();
             StandIn.Step();
-            Part<tk2dUIItem>(OpenBankAt(PurchaseType.CoinsPackage1), "buttonPurchase").Click();
-            StandIn.Step();
-            Assert.True(Windows.HasActiveWindow(WindowType.Error));
-            Assert.Equal(coins, UserDataHolder.GetCoins());
+            Buy(OpenBank(), PurchaseType.CoinsPackage1);
+            Window<ErrorWindow>(WindowType.Error);
+            ShowsCoins(250);
             NoExceptions();
         }
 
         [Fact]
         public void PaidPackageAddsSavesAndShowsTheCoinsAndRecordsThePurchase()
         {
-            int coins = UserDataHolder.GetCoins();
+            Start(Progress(0, 3, 1));
             PurchaseData paid = null;
             Action<PurchaseData> onPaid = delegate(PurchaseData data) { paid = data; };
-            ShopController.OnItemPurchaseSucceded += onPaid;
-            BasePackageButton package = OpenBankAt(PurchaseType.CoinsPackage3);
+            BankWindow bank = OpenBank();
 
             OpenIAB.StandInPays = true;
-            Part<tk2dUIItem>(package, "buttonPurchase").Click();
+            ShopController.OnItemPurchaseSucceded += onPaid;
+            Buy(bank, PurchaseType.CoinsPackage3);
             ShopController.OnItemPurchaseSucceded -= onPaid;
-            StandIn.Step();
 
-            Assert.Equal(coins + 1000, UserDataHolder.GetCoins());
-            Assert.Equal(coins + 1000, PlayerPrefsSaver.ReadUserData().Coins);
-            Assert.False(Windows.HasActiveWindow(WindowType.Bank));
-            RewardWindow reward = UnityEngine.Object.FindObjectOfType<RewardWindow>();
+            ShowsCoins(1250);
+            Assert.False(App.WindowsController.HasActiveWindow(WindowType.Bank));
+            RewardWindow reward = Window<RewardWindow>(WindowType.Reward);
             Assert.Equal("item_coins", reward.RewardIcon.SpriteName);
             Assert.Equal("1000", reward.RewardText.Text);
             // The store's details of the paid SKU are passed on.
@@ -140,39 +131,42 @@ namespace PaymentsTests
     public class Offers : PaymentsTest
     {
         [Fact]
-        public void PaidNoviceOfferAddsCoinsAndBoostersAndRecordsTheFirstOffer()
+        public void LaunchOfferOnTheMapSellsCoinsAndBoostersAndRecordsTheFirstOffer()
         {
-            int coins = UserDataHolder.GetCoins();
-            int single = UserDataHolder.GetBonus(BonusTypes.Single);
-            int line = UserDataHolder.GetBonus(BonusTypes.Line);
-            int mixer = UserDataHolder.GetBonus(BonusTypes.Mixer);
-            OfferWindow offer = Windows.ShowWindow(WindowType.Offers) as OfferWindow;
-            offer.Init(OfferType.Novice);
-            StandIn.Step();
-            Assert.Equal("$0.99", Part<TextMeshController>(offer, "_priceTextMesh").Text);
+            // The first map opening of a new process, with level 8 passed.
+            typeof(MapGUIController).GetField("firstLaunch", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            PlayerPrefsSaver.WriteUserData(Progress(0, 8, 1));
+            Preloader.Build();
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "menu", 20f));
+            App = AppController.GetInstance();
+            ToMap();
 
+            OfferWindow offer = Window<OfferWindow>(WindowType.Offers);
+            StandIn.Step();
+            Assert.Equal(LangManager.GetText(LangElement.OfferWindowHeader1), Wired<TextMeshController>(offer, "_headerTextMesh").Text);
+            Assert.Equal("$0.99", Wired<TextMeshController>(offer, "_priceTextMesh").Text);
             OpenIAB.StandInPays = true;
-            Part<tk2dUIItem>(offer, "_buyButton").Click();
+            Wired<tk2dUIItem>(offer, "_buyButton").Click();
             StandIn.Step();
 
-            Assert.Equal(coins + 50, UserDataHolder.GetCoins());
+            ShowsCoins(300);
             UserData saved = PlayerPrefsSaver.ReadUserData();
-            Assert.Equal(coins + 50, saved.Coins);
-            Assert.Equal(new[] { single + 1, line + 1, mixer + 1 }, new[] { saved.SingeBonus, saved.LineBonus, saved.Tornados });
+            Assert.Equal(new[] { 2, 2, 2 }, new[] { saved.SingeBonus, saved.LineBonus, saved.Tornados });
             Assert.True(PlayerPrefsSaver.ReadActionsData().IsFirstActionPurchased);
             // Two rewards, the boosters' on top of the coins'.
-            Assert.Equal(2, Windows.WindowsCount());
-            RewardWindow reward = UnityEngine.Object.FindObjectOfType<RewardWindow>();
+            Assert.Equal(2, App.WindowsController.WindowsCount());
+            RewardWindow reward = Window<RewardWindow>(WindowType.Reward);
             Assert.Equal("item_boosters", reward.RewardIcon.SpriteName);
             reward.OkButton.Click();
             StandIn.Step();
-            Assert.Equal("50", UnityEngine.Object.FindObjectOfType<RewardWindow>().RewardText.Text);
+            Assert.Equal("50", Window<RewardWindow>(WindowType.Reward).RewardText.Text);
             NoExceptions();
         }
 
         [Fact]
         public void EachOfferAppearsUnderItsConditions()
         {
+            Start(Progress(0, 7, 1));
             OffersController offers = App.ActionsController;
             Func<OfferType> release = delegate
             {
@@ -212,6 +206,20 @@ namespace PaymentsTests
             Assert.Equal(OfferType.Double, release());
             NoExceptions();
         }
+
+        [Fact]
+        public void ChestButtonSellsTheBiggestOfferPackage()
+        {
+            Start(Progress(0, 3, 1));
+            OpenIAB.StandInPays = true;
+            Map.ChestButton.Click();
+            StandIn.Step();
+
+            ShowsCoins(2250);
+            Assert.Equal("2000", Window<RewardWindow>(WindowType.Reward).RewardText.Text);
+            Assert.Equal(0.99f, PlayerPrefsSaver.ReadActionsData().TotalPurchased);
+            NoExceptions();
+        }
     }
 
     /// <summary>The booster shop sells packages for coins.</summary>
@@ -220,29 +228,25 @@ namespace PaymentsTests
         [Fact]
         public void BoosterShopPagesAndSellsThePackageShownForCoins()
         {
-            int coins = UserDataHolder.GetCoins();
-            int tornados = UserDataHolder.GetBonus(BonusTypes.Mixer);
-            BuyBonusWindow shop = Windows.ShowWindow(WindowType.BuyBonus) as BuyBonusWindow;
-            shop.Init((int)BonusTypes.Replacer, delegate { });
+            Start(Progress(0, 3, 1));
+            Map.ShopButton.Click();
+            BuyBonusWindow shop = Window<BuyBonusWindow>(WindowType.BuyBonus);
             StandIn.Step();
 
-            // Paging wraps: past the last offer comes the first, before the first the last.
+            // Paging wraps: before the first offer comes the last, after the last the first.
+            shop.PrevButton.Click();
+            Assert.Equal("400", shop.TextOffer1.Text);
             shop.NextButton.Click();
             Assert.Equal("190", shop.TextOffer1.Text);
-            shop.PrevButton.Click();
-            shop.PrevButton.Click();
-            Assert.Equal("90", shop.TextOffer1.Text);
-            Assert.Equal("230", shop.TextOffer2.Text);
 
-            shop.BuyButton2.Click();
+            shop.BuyButton1.Click();
             StandIn.Step();
-            Assert.Equal(coins - 230, UserDataHolder.GetCoins());
-            Assert.Equal(tornados + 9, UserDataHolder.GetBonus(BonusTypes.Mixer));
-            Assert.Equal(coins - 230, PlayerPrefsSaver.ReadUserData().Coins);
-            Assert.False(Windows.HasActiveWindow(WindowType.BuyBonus));
-            RewardWindow reward = UnityEngine.Object.FindObjectOfType<RewardWindow>();
-            Assert.Equal("Wind", reward.RewardIcon.SpriteName);
-            Assert.Equal("9", reward.RewardText.Text);
+            ShowsCoins(60);
+            Assert.Equal(4, PlayerPrefsSaver.ReadUserData().SingeBonus);
+            Assert.False(App.WindowsController.HasActiveWindow(WindowType.BuyBonus));
+            RewardWindow reward = Window<RewardWindow>(WindowType.Reward);
+            Assert.Equal("Snow_ball", reward.RewardIcon.SpriteName);
+            Assert.Equal("3", reward.RewardText.Text);
             NoExceptions();
         }
     }
