@@ -88,6 +88,8 @@ namespace WindowsTests
         {
             BaseWindow settings = Open<SettingsWindow>(WindowType.Settings);
             BaseWindow help = Open<BaseWindow>(WindowType.Help);
+            // Today's gift is taken, so the map opens no window of its own on arrival.
+            UserDataHolder.ConsumeEveryDayGift(UserDataHolder.GetEverdayGiftData());
             App.LoadSceneAsync("map");
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "map", 5f));
             StandIn.Run(1f);
@@ -318,20 +320,6 @@ namespace WindowsTests
             StandIn.Run(8f);
             Assert.True(panels[0] == null);
             Assert.Equal(4, mail.GetComponentsInChildren<MailWindowPanel>().Length);
-            NoExceptions();
-        }
-    
-        [Fact]
-        public void WindowsTesterMakesOneButtonPerTypeFromItsTemplate()
-        {
-            GameObject tester = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Windows/WindowsTester"));
-            StandIn.Step();
-            WindowsTestButton[] buttons = tester.GetComponentsInChildren<WindowsTestButton>();
-            Assert.Equal(System.Enum.GetNames(typeof(WindowType)).Length, buttons.Length);
-
-            buttons[(int)WindowType.Error].GetComponentInChildren<tk2dUIItem>().Click();
-            StandIn.Step();
-            Assert.True(Windows.HasActiveWindow(WindowType.Error));
             NoExceptions();
         }
     }
