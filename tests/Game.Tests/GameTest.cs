@@ -14,6 +14,10 @@ public abstract class GameTest : IDisposable
     {
         StandIn.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         StandIn.Reset();
+        // What the game keeps in statics for the rest of a process: the season last played and
+        // the season last viewed on the map.
+        UserDataHolder.LastPlayedSeason = -1;
+        UserDataHolder.PreviousSeason = -1;
     }
 
     public void Dispose()

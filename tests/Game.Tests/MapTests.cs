@@ -444,7 +444,7 @@ namespace MapTests
             Map.Buttons[3].Click();
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "game", 5f));
 
-            int moves = App.GetTaskForLevel(0, 3).Moves;
+            int moves = Object.FindObjectOfType<TaskController>().GetCurrentMoves();
             Assert.Equal(App.GetTaskForLevel(0, 3).Moves + Constants.EVERYDAY_GIFTS[1].Count, moves);
             NoExceptions();
         }
