@@ -31,8 +31,7 @@ public class LevelExitWindow : BaseWindow
     private void PrepareEvent(TaskController tc)
     {
         AppController appController = AppController.GetInstance(); 
-        // On PayWall levels _startEvent is not rebuilt, so SendAnalytics sends whatever it held
-        // before, null on the first call.
+        // On PayWall levels no event is built, so none is sent.
         if (appController.currentLevelVersion == LevelType.PayWall)
         {
             return;
@@ -60,7 +59,10 @@ public class LevelExitWindow : BaseWindow
         AppController appController = AppController.GetInstance();
 
         PrepareEvent(tc);
-        appController.AnalyticsSender.SendEvent(_startEvent);
+        if (_startEvent != null)
+        {
+            appController.AnalyticsSender.SendEvent(_startEvent);
+        }
     }
 
     protected override void OnEnable()

@@ -255,8 +255,13 @@ namespace MapTests
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "game", 5f));
             Assert.Equal(4, UserDataHolder.GetLives());
 
-            // Back to the map as the level's end does (PostLevelWindowHelper.LoadMap).
-            App.LoadSceneAsync("map");
+            // Back to the map by leaving the level: its exit button, then the loss window's close.
+            StandIn.Step();
+            Assert.True(StandIn.RunUntil(() => App.WindowsController.WindowsCount() == 0, 5f));
+            Part<FieldGUIController>().ExitButton.Click();
+            StandIn.Step();
+            Window<LevelExitWindow>(WindowType.LevelExit).levelExitButton.Click();
+            Window<LooseWindow>(WindowType.LooseLevel).CloseButton.Click();
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "map", 5f));
             StandIn.Step();
             Map = Object.FindObjectOfType<MapGUIController>();
