@@ -93,6 +93,19 @@ public class EndOfLevelTests : FieldTest
     }
 
     [Fact]
+    public void OnAPassedLevelTheWinsNextOpensTheNextLevelsStartWindowOnTheMap()
+    {
+        Play(Level(Plain, 20, ThreeRed, NoRed), 3, LevelType.Normal, Progress(6, 5, 250));
+
+        MakeTheRedLine();
+        Window<WinWindow>(WindowType.WinLevel).playButton.Click();
+        OnTheMap();
+        Window<LevelStartWindow>(WindowType.LevelStart);
+        Assert.Equal(4, app.currentLevel);
+        NoExceptions();
+    }
+
+    [Fact]
     public void AfterAWinComeTheChampionTheWinTheRateAndTheOpenedBagWindowsInTurn()
     {
         // The season's last level, played first with one star on each level before it; a friend
@@ -154,6 +167,7 @@ public class EndOfLevelTests : FieldTest
 
         LooseWindow loss = Window<LooseWindow>(WindowType.LooseLevel);
         Assert.True(field.TaskController.GetIsLooseState());
+        Assert.Contains("end battle!", StandIn.Log);
         Assert.Equal("Back", loss.ReplayButtonText.Text);
         int timer = 0;
         Assert.False(UserDataHolder.IsPaywallAttemptAvaliable(0, ref timer));
