@@ -38,6 +38,15 @@ public class FieldController : MonoBehaviour
 	private int _cascade;
 	private int _mixesInRow;
 
+	private List<Yeti> _yetis = new List<Yeti>();
+	private int _destroyedTiles;
+	private int _downItemsMade;
+	private int _lastDownItemAt;
+	private bool _arePiecesMoved;
+	private int _piecesMoving;
+	private bool _isOilDamaged;
+	private bool _isBossDamaged;
+
 	/// <summary>
 	/// Colour tiles are the FishBegin..FishEnd range.
 	/// </summary>
@@ -56,6 +65,7 @@ public class FieldController : MonoBehaviour
 		EffectsController.Prepare(EffectType.Fireball, EFFECTS_POOL_SIZE);
 		_levelData = FieldGenerator.GenerateField(_mainField, _backField);
 		_destroyer = new TilesDestroyer(this, _mainField, _backField);
+		_yetis.AddRange(FieldGenerator.FieldParent.GetComponentsInChildren<Yeti>(true));
 
 		float scale = FieldGenerator.FieldParent.localScale.x;
 		TaskController.Init(_levelData.Task, scale, _levelData.dX, _levelData.dY);
@@ -359,7 +369,27 @@ public class FieldController : MonoBehaviour
 			}
 			AddCombination(combos, group);
 		}
+		AddBoots(combos);
 		return combos;
+	}
+
+	/// <summary>
+	/// A down item resting on the last cell of a column with a bag falls into the bag.
+	/// </summary>
+	void AddBoots(ComboInfoContainer combos)
+	{
+		for (int i = 0; i < 9; i++)
+		{
+			int j = 8;
+			while (j > 0 && !IsBoardCell(i, j))
+			{
+				j--;
+			}
+			if (_levelData.Bags[i] && _mainField[i, j] is DownItem && IsFree(_mainField[i, j]))
+			{
+				combos.Boots.Add(_mainField[i, j]);
+			}
+		}
 	}
 
 	/// <summary>
@@ -456,6 +486,14 @@ public class FieldController : MonoBehaviour
 	{
 		_movedItems = new List<BaseItem>();
 		_newItemsInColumn = new int[9];
+		foreach (BaseItem item in _mainField)
+		{
+			Elf elf = item as Elf;
+			if (elf != null && elf.IsNeedToMoveUp())
+			{
+				ClimbElf(elf);
+			}
+		}
 		bool isFilled = true;
 		while (isFilled)
 		{
@@ -493,9 +531,9 @@ public class FieldController : MonoBehaviour
 
 		// New tiles queue up above the column, the first one lowest.
 		_newItemsInColumn[i]++;
-		MovingItem newItem = PoolController.GetFreeItem();
+		MovingItem newItem = GetNewItem(i);
 		Vector3 start = BaseItem.GetLocalPosition(new ItemCoords(i, -_newItemsInColumn[i]));
-		newItem.InitAtPosition(new ItemCoords(i, j), start, FieldGenerator.FieldParent, FieldGenerator.GetRandomizedItem(), this);
+		newItem.InitAtPosition(new ItemCoords(i, j), start, FieldGenerator.FieldParent, newItem is DownItem ? ItemType.DownItem : FieldGenerator.GetRandomizedItem(), this);
 		PutItem(newItem, i, j);
 		return true;
 	}
@@ -542,10 +580,16 @@ public class FieldController : MonoBehaviour
 		}
 
 		_mixesInRow = 0;
+		if (_isMoveCounted && !_arePiecesMoved && !TaskController.GetIsWinState())
+		{
+			MovePieces();
+			return;
+		}
 		_isStepRunning = false;
 		if (_isMoveCounted)
 		{
 			_isMoveCounted = false;
+			_arePiecesMoved = false;
 			TaskController.ReportStepFinished();
 			TutorialsController.ReportStepFinished();
 		}
@@ -660,6 +704,314 @@ public class FieldController : MonoBehaviour
 	}
 
 	/// <summary>
+	/// After a move the pieces take their turn: echinus counters count down and one reaching zero
+	/// loses the level; birds jump up a row, and a bird on the top row escapes; yetis jump to a
+	/// tile around them; spirits take a tile of their colour beside them; a boss that was not hit
+	/// flies to another tile; oil that was not hit spreads to a tile beside it; then the
+	/// generators spawn. The board falls again once every piece has landed.
+	/// </summary>
+	void MovePieces()
+	{
+		_arePiecesMoved = true;
+		_movedItems = new List<BaseItem>();
+		_piecesMoving = 1;
+		List<BaseItem> pieces = new List<BaseItem>();
+		for (int j = 0; j < 9; j++)
+		{
+			for (int i = 0; i < 9; i++)
+			{
+				if (_mainField[i, j] != null)
+				{
+					pieces.Add(_mainField[i, j]);
+				}
+			}
+		}
+
+		foreach (BaseItem piece in pieces)
+		{
+			Fish fish = piece as Fish;
+			if (fish != null && fish.IsEchinus() && fish.DecreaseEchinus())
+			{
+				_isStepRunning = false;
+				_isMoveCounted = false;
+				TaskController.ReportEchinusExplode();
+				return;
+			}
+		}
+
+		List<Fish> oil = new List<Fish>();
+		int birds = 0;
+		int elves = 0;
+		foreach (BaseItem piece in pieces)
+		{
+			Fish fish = piece as Fish;
+			if (fish != null && fish.IsInOil())
+			{
+				oil.Add(fish);
+			}
+			if (fish != null && fish.IsBirdToy())
+			{
+				birds++;
+				MoveBird(fish);
+			}
+			else if (piece is Elf)
+			{
+				elves++;
+			}
+			else if (piece is Spirit)
+			{
+				MoveSpirit(piece as Spirit);
+			}
+			else if (piece is Boss && !_isBossDamaged)
+			{
+				MoveBoss(piece as Boss);
+			}
+		}
+
+		foreach (Yeti yeti in _yetis)
+		{
+			List<Fish> tiles = new List<Fish>();
+			foreach (ItemCoords move in yeti.GetAllPossibleMoves())
+			{
+				int i = yeti.Coords.I + move.I;
+				int j = yeti.Coords.J + move.J;
+				if (i >= 0 && i < 9 && j >= 0 && j < 9 && yeti.CanStepOn(_mainField[i, j]))
+				{
+					tiles.Add(_mainField[i, j] as Fish);
+				}
+			}
+			if (yeti.IsCanMove() && tiles.Count > 0)
+			{
+				yeti.JumpToItem(tiles[Random.Range(0, tiles.Count)]);
+				_movedItems.Add(yeti);
+			}
+		}
+
+		if (!_isOilDamaged)
+		{
+			List<Fish> tiles = new List<Fish>();
+			foreach (Fish fish in oil)
+			{
+				AddPlainTilesAround(fish.Coords, tiles);
+			}
+			if (tiles.Count > 0)
+			{
+				tiles[Random.Range(0, tiles.Count)].SetOilState(true);
+			}
+		}
+		_isOilDamaged = false;
+		_isBossDamaged = false;
+
+		foreach (BirdToyGenerator generator in _levelData.BirdGenerators)
+		{
+			BaseItem item = _mainField[generator.GetPos().I, generator.GetPos().J];
+			if (IsPlainTile(item))
+			{
+				generator.TryGenerate(birds, item as Fish, _destroyedTiles);
+			}
+		}
+		foreach (ElfGenerator generator in _levelData.ElfGenerators)
+		{
+			BaseItem item = _mainField[generator.GetPos().I, generator.GetPos().J];
+			if (IsPlainTile(item) && generator.CanGenerate(elves, _destroyedTiles))
+			{
+				Elf elf = FieldGenerator.GenerateElf();
+				elf.Init(item.Coords, FieldGenerator.FieldParent, ItemType.Elf, this);
+				_mainField[item.Coords.I, item.Coords.J] = elf;
+				_movedItems.Remove(item);
+				PoolController.ReleaseItem(item as MovingItem);
+				elf.PlaySpawnAnimation();
+			}
+		}
+		foreach (YetiGenerator generator in _levelData.YetiGenerators)
+		{
+			YetiHome home = _mainField[generator.GetPos().I, generator.GetPos().J] as YetiHome;
+			if (home != null && generator.CanGenerate(_yetis.Count, _destroyedTiles))
+			{
+				_yetis.Add(home.GetYeti(generator.IsAlphaYeti(Random.Range(0f, 1f))));
+			}
+		}
+		MoveItems(OnPieceMoved);
+	}
+
+	void OnPieceMoved(Fish piece)
+	{
+		OnPieceMoved();
+	}
+
+	void OnPieceMoved()
+	{
+		_piecesMoving--;
+		if (_piecesMoving == 0)
+		{
+			Fall();
+		}
+	}
+
+	/// <summary>
+	/// A plain colour tile free to move: the kind generators turn into their piece and spirits,
+	/// the boss and oil take.
+	/// </summary>
+	bool IsPlainTile(BaseItem item)
+	{
+		Fish fish = item as Fish;
+		return fish != null && IsFish(fish.Type) && fish.GetSuperType() == FigureType.Simple && IsFree(fish);
+	}
+
+	void AddPlainTilesAround(ItemCoords coords, List<Fish> tiles)
+	{
+		for (int d = 0; d < 4; d++)
+		{
+			int i = coords.I + (d == 0 ? 1 : d == 1 ? -1 : 0);
+			int j = coords.J + (d == 2 ? 1 : d == 3 ? -1 : 0);
+			if (i >= 0 && i < 9 && j >= 0 && j < 9 && IsPlainTile(_mainField[i, j]))
+			{
+				tiles.Add(_mainField[i, j] as Fish);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The piece takes the cell and what was there goes to the piece's cell; the piece gets there
+	/// by its own animation, the other with the next MoveItems.
+	/// </summary>
+	void TakeCell(BaseItem piece, int i, int j)
+	{
+		ItemCoords coords = piece.Coords;
+		BaseItem other = _mainField[i, j];
+		PutItem(piece, i, j);
+		_movedItems.Remove(piece);
+		if (other != null)
+		{
+			PutItem(other, coords.I, coords.J);
+		}
+	}
+
+	/// <summary>
+	/// A hit elf climbs to the cell above, unless a piece that cannot move is there.
+	/// </summary>
+	void ClimbElf(Elf elf)
+	{
+		BaseItem above = _mainField[elf.Coords.I, elf.Coords.J - 1];
+		if (above != null && !IsFree(above))
+		{
+			elf.DontMove();
+			return;
+		}
+		TakeCell(elf, elf.Coords.I, elf.Coords.J - 1);
+		elf.MoveUpStart();
+	}
+
+	/// <summary>
+	/// A free bird jumps to the cell above when what is there can move; from the top row it
+	/// escapes, and the level goes on only if the player buys it back, which finds it.
+	/// </summary>
+	void MoveBird(Fish bird)
+	{
+		if (!IsFree(bird))
+		{
+			return;
+		}
+		if (IsOnTop(bird.Coords))
+		{
+			_piecesMoving++;
+			bird.SetEscaped(true);
+			bird.BirdPlayJumpAnimation(null, OnBirdEscaped);
+			return;
+		}
+		BaseItem above = _mainField[bird.Coords.I, bird.Coords.J - 1];
+		if (above == null || IsFree(above))
+		{
+			_piecesMoving++;
+			TakeCell(bird, bird.Coords.I, bird.Coords.J - 1);
+			bird.BirdPlayJumpAnimation(null, OnPieceMoved);
+		}
+	}
+
+	void OnBirdEscaped(Fish bird)
+	{
+		TaskController.PostLevelHelper.ShowEscapedBirdWindow(delegate
+		{
+			bird.SetEscaped(false);
+			_destroyer.StartSingleDestroyAnimation(bird, OnPieceMoved);
+		});
+	}
+
+	/// <summary>
+	/// A spirit that has not taken its fill flies to a tile of its colour beside it (any colour
+	/// for the coloured spirit) and takes it.
+	/// </summary>
+	void MoveSpirit(Spirit spirit)
+	{
+		List<Fish> tiles = new List<Fish>();
+		AddPlainTilesAround(spirit.Coords, tiles);
+		// The spirits are listed in the same colour order as the tiles.
+		tiles.RemoveAll(fish => spirit.Type != ItemType.SpiritColored && fish.Type != ItemType.RedTile + (spirit.Type - ItemType.SpiritRed));
+		if (spirit.Ready || tiles.Count == 0)
+		{
+			return;
+		}
+
+		Fish tile = tiles[Random.Range(0, tiles.Count)];
+		_piecesMoving++;
+		_mainField[tile.Coords.I, tile.Coords.J] = null;
+		TakeCell(spirit, tile.Coords.I, tile.Coords.J);
+		spirit.MoveToTarget(spirit.Coords, delegate(Spirit taker)
+		{
+			taker.TakeItem();
+			PoolController.ReleaseItem(tile);
+			OnPieceMoved();
+		});
+	}
+
+	/// <summary>
+	/// A boss that was not hit during the move comes round and flies to a random tile, which takes
+	/// its place.
+	/// </summary>
+	void MoveBoss(Boss boss)
+	{
+		boss.Stun(false);
+		List<Fish> tiles = new List<Fish>();
+		foreach (BaseItem item in _mainField)
+		{
+			if (IsPlainTile(item))
+			{
+				tiles.Add(item as Fish);
+			}
+		}
+		if (tiles.Count == 0)
+		{
+			return;
+		}
+
+		Fish tile = tiles[Random.Range(0, tiles.Count)];
+		_piecesMoving++;
+		TakeCell(boss, tile.Coords.I, tile.Coords.J);
+		boss.MoveToTarget(boss.Coords, OnPieceMoved);
+	}
+
+	/// <summary>
+	/// A down item comes down a column the level drops them into, in place of a new tile, once
+	/// `step` tiles have been destroyed since the last one, while fewer than the level's maximum
+	/// have come and fewer than its maximum on the board are there.
+	/// </summary>
+	MovingItem GetNewItem(int i)
+	{
+		DownItemGenerationData drops = _levelData.DownItemGeneration;
+		if (drops.TargetInputs[i] && _downItemsMade < drops.Quantity && drops.OnFieldDownItems < drops.MaxOnField
+			&& _destroyedTiles - _lastDownItemAt >= drops.Period)
+		{
+			_downItemsMade++;
+			_lastDownItemAt = _destroyedTiles;
+			drops.OnFieldDownItems++;
+			DownItem item = FieldGenerator.GenerateDownItem();
+			item.DisplayTypeSelf = FieldGenerator.GetRandomizedDownItemDisplayType();
+			return item;
+		}
+		return PoolController.GetFreeItem();
+	}
+
+	/// <summary>
 	/// The next selected item goes to onSelected; a null item means the selection was cancelled.
 	/// </summary>
 	public void PrepareSelectionMode(Action<SelectableItem> onSelected, SelectionFilter filter)
@@ -740,24 +1092,32 @@ public class FieldController : MonoBehaviour
 		return count;
 	}
 
+	/// <summary>
+	/// Counts a destroyed tile; the generators and the down items are paced by this count.
+	/// </summary>
 	public void CountDownItem()
 	{
+		_destroyedTiles++;
 	}
 
 	public void ReportDownItemDestroyed()
 	{
+		_levelData.DownItemGeneration.OnFieldDownItems--;
 	}
 
 	public void OnOilDamaged()
 	{
+		_isOilDamaged = true;
 	}
 
 	public void OnBossDamaged()
 	{
+		_isBossDamaged = true;
 	}
 
 	public void RemoveYeti(Yeti yeti)
 	{
+		_yetis.Remove(yeti);
 	}
 
 	public void PrepareHoop(SelectableItem item, Tail tail)

@@ -370,6 +370,15 @@ public class FieldGenerator : MonoBehaviour
 
 		} 
 
+		// Yetis stand on the tiles the level puts them on, inside the tile's box if it has one; a
+		// yeti of type 2 is an alpha.
+		foreach (LevelYetiData yetiData in loadedField.Yetis) {
+			Yeti yeti = GenerateYeti ();
+			yeti.AlphaYeti = yetiData.Type == 2;
+			yeti.Init (new ItemCoords (yetiData.I, yetiData.J), FieldParent, ItemType.Yeti, FieldController);
+			SetYetiItem (yeti, mainField [yetiData.I, yetiData.J]);
+		}
+
 
 		// A wreath covers the 2x2 block starting at its coordinates, so coords.I and coords.J must
 		// each be at most 7.
