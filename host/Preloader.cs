@@ -50,6 +50,11 @@ public static class Preloader
         app.TitleMusic = Part<AudioSource>(root, "TitleMusic");
         app.GameMusic = Part<AudioSource>(root, "GameMusic");
         app.AnalyticsSender = Part<AnalyticsSender>(root, "AnalyticsSender");
+        app.AnalyticsSender.AndroidAppId = "com.example.app";
+        app.AnalyticsSender.bundle_version = "1.0";
+        app.AnalyticsSender.Sandbox = true;
+        app.AnalyticsSender.AdjustAndroidToken = "YOUR_ADJUST_ANDROID_TOKEN";
+        app.AnalyticsSender.AdjsutIosToken = "YOUR_ADJUST_IOS_TOKEN";
         app.ActionsController = Part<OffersController>(root, "ActionsController");
         app.RemoteLevelLoader = Part<RemoteLevelLoader>(root, "RemoteLevelLoader");
         Part<NotificationSender>(root, "NotificationSender");

@@ -110,9 +110,9 @@ public class AnalyticsSender : MonoBehaviour
             }
             
         }
-        // The worker is built for the side effect of its constructor, which configures the shared
-        // event tracker; it is not added to _workers.
+        // The worker's constructor also configures the shared event tracker.
         CustomAnalyticsWorker worker = new CustomAnalyticsWorker(data);
+        _workers.Add(worker);
     }
 
     private void OnDeviceIdToken(string id)
@@ -218,6 +218,11 @@ public class AnalyticsSender : MonoBehaviour
 
     public void SendEvent(AnalyticsEvent @event)
     {
+        AddRenviTroMetadata(@event);
+        foreach (IAnalyticsWorker worker in _workers)
+        {
+            worker.SendObject(@event);
+        }
     }
 
     /// <summary>

@@ -1,5 +1,5 @@
-// Stand-in for Unity Ads 1.x (namespace UnityEngine.Advertisements): supported, ready once initialized,
-// and every ad shown is watched to the end (the result callback gets ShowResult.Finished at once).
+// Stand-in for Unity Ads 1.x (namespace UnityEngine.Advertisements): supported, ready once initialized;
+// an ad shown ends at once with the result a test's own call has put in StandInResult (skipped unless set).
 using System;
 
 namespace UnityEngine.Advertisements
@@ -13,8 +13,11 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
+        /// Stand-in only: how the next ads shown end; set by a test, reset by StandIn.Reset.
+        public static ShowResult StandInResult = ShowResult.Skipped;
+
         public static bool isSupported { get { return true; } }
-        public static bool isInitialized { get; private set; }
+        public static bool isInitialized { get; internal set; }
 
         public static void Initialize(string appId, bool testMode = false) { isInitialized = true; }
 
@@ -23,7 +26,7 @@ namespace UnityEngine.Advertisements
         public static void Show(string zoneId = null, ShowOptions options = null)
         {
             if (options != null && options.resultCallback != null)
-                options.resultCallback(ShowResult.Finished);
+                options.resultCallback(StandInResult);
         }
     }
 }

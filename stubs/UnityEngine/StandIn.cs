@@ -30,7 +30,8 @@ namespace UnityEngine
         static string pendingLoad;
         static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
 
-        /// <summary>Destroys every object without messages and starts over at time 0 in "preloader".</summary>
+        /// <summary>Destroys every object without messages and starts over at time 0 in "preloader"; the ad, tracker
+        /// and notification stand-ins forget what they were given.</summary>
         public static void Reset()
         {
             foreach (GameObject g in Objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
@@ -48,6 +49,10 @@ namespace UnityEngine
             SceneBuilders.Clear();
             Resources.ClearCache();
             PlayerPrefs.Reload();
+            Advertisements.Advertisement.isInitialized = false;
+            Advertisements.Advertisement.StandInResult = Advertisements.ShowResult.Skipped;
+            ru.brileren.RenviTro.EventTracker.Instance.Sent.Clear();
+            LocalNotificationManager.Scheduled.Clear();
         }
 
         /// <summary>One frame: Start, Update, coroutines, LateUpdate, end-of-frame coroutines, destroys, a

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using com.adjust.sdk;
+using JsonObject;
+using ru.brileren.RenviTro;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Xunit;
+
+/// <summary>
+/// Analytics, Adjust, local notifications, ads and cross-promotion, from the host's start.
+/// </summary>
+public class ServicesTests : GameTest
+{
+    private static void StartGame()
+    {
+        Preloader.Build();
+        Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == AppController.MENU_SCENE_NAME, 5f));
+    }
+
+    private static List<JSON> TrackedEvents()
+    {
+        List<JSON> events = new List<JSON>();
+        foreach (string json in EventTracker.Instance.Sent)
+        {
+            events.Add(new JSON(json));
+        }
+        return events;
+    }
+
+    /// <summary>
+    /// Runs the body with the local clock in a fixed-offset zone where it is the given hour now,
+    /// since reminders are scheduled only by day.
+    /// </summary>
+    private static void AtLocalHour(int hour, Action body)
+    {
+        string saved = Environment.GetEnvironmentVariable("TZ");
+        int offset = hour - DateTime.UtcNow.Hour;
+        if (offset < -12) offset += 24;
+        if (offset > 14) offset -= 24;
+        Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            body();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", saved);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    [Fact]
+    public void StartUpEventsReachTheTrackerWithIdEnvironmentAndLevel()
+    {
+        StartGame();
+
+        List<JSON> events = TrackedEvents();
+        Assert.Equal(new[] { "1.1", "1.2", "1.3", "1.4", "1.5" }, events.ConvertAll(e => e.ToString("event_id")).ToArray());
+        JSON run = events[0];
+        Assert.Equal("run", run.ToString("event"));
+        Assert.Equal("sandbox", run.ToString("environment"));
+        Assert.Equal(0, run.ToInt("level"));
+        Assert.Equal(1, events[3].ToInt("max_level"));
+        Assert.Equal("com.example.app", run.ToString("app_id"));
+        Assert.Equal("YOUR_ADJUST_ANDROID_TOKEN", Adjust.AppToken);
+        Assert.Equal(AdjustUtil.AdjustEnvironment.Sandbox, Adjust.Environment);
+        Assert.True(Advertisement.isInitialized);
+        Assert.Empty(StandIn.Exceptions);
+    }
+
+    [Fact]
+    public void PauseWithALifeMissingSchedulesTheLivesReminderAndResumeCancelsIt()
+    {
+        AtLocalHour(13, delegate
+        {
+            StartGame();
+            UserDataHolder.StartBattle();
+
+            StandIn.SendMessageToAll("OnApplicationPause", true);
+
+            LocalNotificationManager.Notification lives = LocalNotificationManager.Scheduled[0];
+            Assert.Equal(LangManager.GetText(LangElement.LocalNotificationLives), lives.Text);
+            Assert.Equal(LangManager.GetText(LangElement.AppName), lives.Title);
+            Assert.InRange(lives.DelaySeconds, 30 * 60 - 5, 30 * 60);
+            Assert.Equal(8, LocalNotificationManager.Scheduled.Count);
+
+            StandIn.SendMessageToAll("OnApplicationPause", false);
+
+            Assert.Empty(LocalNotificationManager.Scheduled);
+            Assert.Empty(StandIn.Exceptions);
+        });
+    }
+
+    [Fact]
+    public void NoReminderIsScheduledAtNightNorForLivesWhenThereAreFive()
+    {
+        AtLocalHour(22, delegate
+        {
+            StartGame();
+            StandIn.SendMessageToAll("OnApplicationPause", true);
+            Assert.Empty(LocalNotificationManager.Scheduled);
+        });
+        StandIn.Reset();
+        AtLocalHour(13, delegate
+        {
+            StartGame();
+            StandIn.SendMessageToAll("OnApplicationPause", true);
+            Assert.Equal(7, LocalNotificationManager.Scheduled.Count);
+            Assert.DoesNotContain(LocalNotificationManager.Scheduled, n => n.Text == LangManager.GetText(LangElement.LocalNotificationLives));
+        });
+    }
+}
