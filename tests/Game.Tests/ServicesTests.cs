@@ -112,3 +112,39 @@ public class ServicesTests : GameTest
         });
     }
 }
+
+/// <summary>
+/// The rewarded video behind the map's free-coins button.
+/// </summary>
+public class AdsTests : MapTests.MapTest
+{
+    [Fact]
+    public void AfterThreeBattlesTheFreeCoinsAdGivesTenCoinsWhenFinishedAndNothingWhenSkipped()
+    {
+        Start(Progress(0, 6, 2));
+        Assert.False(Map.FreeCoinsButton.gameObject.activeInHierarchy);
+        for (int i = 0; i < 3; i++)
+        {
+            Map.Buttons[6].Click();
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "game", 5f));
+            ToMap();
+        }
+        Assert.True(Map.FreeCoinsButton.gameObject.activeInHierarchy);
+        int coins = UserDataHolder.GetCoins();
+
+        Map.FreeCoinsButton.Click();
+        Window<AdWindow>(WindowType.Ad).transform.Find("_actionButton").GetComponent<tk2dUIItem>().Click();
+        StandIn.Run(1.5f);
+        Assert.Equal(coins, UserDataHolder.GetCoins());
+        Assert.True(Map.FreeCoinsButton.gameObject.activeInHierarchy);
+
+        Advertisement.StandInResult = ShowResult.Finished;
+        Map.FreeCoinsButton.Click();
+        Window<AdWindow>(WindowType.Ad).transform.Find("_actionButton").GetComponent<tk2dUIItem>().Click();
+        Assert.Equal(coins + 10, UserDataHolder.GetCoins());
+        Assert.True(App.WindowsController.HasActiveWindow(WindowType.Reward));
+        Assert.False(Map.FreeCoinsButton.gameObject.activeInHierarchy);
+        Assert.Equal(0, PlayerPrefs.GetInt("ad_sessions"));
+        NoExceptions();
+    }
+}
