@@ -6,6 +6,7 @@ using ru.brileren.RenviTro;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Analytics, Adjust, local notifications, ads and cross-promotion, from the host's start.
@@ -127,7 +128,11 @@ public class AdsTests : MapTests.MapTest
         {
             Map.Buttons[6].Click();
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "game", 5f));
-            ToMap();
+            // Back as the post-level windows go.
+            App.LoadSceneAsync("map");
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "map", 5f));
+            StandIn.Step();
+            Map = Object.FindObjectOfType<MapGUIController>();
         }
         Assert.True(Map.FreeCoinsButton.gameObject.activeInHierarchy);
         int coins = UserDataHolder.GetCoins();
