@@ -10,6 +10,11 @@ public class CrossPromo : MonoBehaviour
 
 	const int clientId = 140;
 	const string promoUrl = "http://crosspromo.obviren.ru/v1";
+
+	/// <summary>
+	/// The cross-promo feed's address, a setting that defaults to promoUrl.
+	/// </summary>
+	public static string FeedUrl = promoUrl;
 	const string bannerCode = "mobile-popup-portrait-960";
 	const string CROSSPROMO_VERSION = "U.1.0";
 
@@ -99,7 +104,7 @@ public class CrossPromo : MonoBehaviour
 
 	private IEnumerator StartPreloading()
 	{
-		string url = promoUrl + "?clientId=" + clientId + "&acceptedFormats=" + bannerCode + "&targetLocale=" + LangManager.GetCurrentLanguageISO();
+		string url = FeedUrl + "?clientId=" + clientId + "&acceptedFormats=" + bannerCode + "&targetLocale=" + LangManager.GetCurrentLanguageISO();
 		SocialProfile user = AppController.GetInstance().SocialWorker.GetCurrentSocialProfile();
 		if (user != null)
 		{

@@ -8,6 +8,11 @@ using IntegrationData;
 public class FacebookMobileAdapter : BaseSocialAdapter
 {
     private const string FBAPI = "https://graph.facebook.com/v2.2";
+
+    /// <summary>
+    /// The Graph API address, a setting that defaults to FBAPI.
+    /// </summary>
+    public static string GraphUrl = FBAPI;
     private const string PROFILE_FORMAT = "name,picture.width(100).height(100),first_name,last_name,gender,location,birthday,age_range";
     private const string INVITABLE_FRIENDS = "me/invitable_friends?fields=name,picture.width(100).height(100),first_name,last_name";
 
@@ -230,7 +235,7 @@ public class FacebookMobileAdapter : BaseSocialAdapter
     {
         var dictionary = new Dictionary<string, string>(2);
         dictionary.Add("access_token", _accessToken);
-        dictionary.Add("fields", PROFILE_FORMAT);
+        dictionary.Add("fields", options.InApp ? PROFILE_FORMAT + ",installed" : PROFILE_FORMAT);
         string url = string.Empty;
         if(!options.InApp)
         {
@@ -537,7 +542,7 @@ public class FacebookMobileAdapter : BaseSocialAdapter
     private  string PrepareRequset(string query, Dictionary<string, string> args = null)
     {
         StringBuilder builder = new StringBuilder();
-        builder.Append(FBAPI);
+        builder.Append(GraphUrl);
         builder.AppendFormat("{0}?", query);
         if (args != null)
         {

@@ -136,7 +136,7 @@ public class RemoteLevelLoader : MonoBehaviour
         request.fields.Add("params", true);
 
         byte[] postData = Encoding.UTF8.GetBytes(request.serialized);
-        WWW www = new WWW("https://game-server.example/", postData);
+        WWW www = new WWW(ServerConnector.ServerUrl, postData);
         yield return www;
 
         if (string.IsNullOrEmpty(www.error))
@@ -178,7 +178,7 @@ public class RemoteLevelLoader : MonoBehaviour
         request.fields.Add("params", true);
 
         byte[] postData = Encoding.UTF8.GetBytes(request.serialized);
-        WWW www = new WWW("https://game-server.example/", postData);
+        WWW www = new WWW(ServerConnector.ServerUrl, postData);
         yield return www;
 
         if (string.IsNullOrEmpty(www.error))

@@ -9,13 +9,18 @@ public class ServerConnector : MonoBehaviour
 {
     public const string SERVER_URL = "https://game-server.example/";
 
+    /// <summary>
+    /// The game server's address, a setting that defaults to SERVER_URL.
+    /// </summary>
+    public static string ServerUrl = SERVER_URL;
+
     [SerializeField]
     private RequestManager _manager;
 
     public void Send(string message, System.Action<string> callback)
     {
         ManagedRequestData request = new ManagedRequestData();
-        request.Request.url = SERVER_URL;
+        request.Request.url = ServerUrl;
         request.Callback = callback;
         request.Request.postData = Encoding.UTF8.GetBytes(message);
         _manager.AddRequest(request);

@@ -471,7 +471,7 @@ public class SocialWorker : MonoBehaviour
         if (_userProfile != null)
         {
             data.FirstName = _userProfile.FirstName;
-            data.FirstName = _userProfile.LastName; ;
+            data.LastName = _userProfile.LastName;
             data.sex = _userProfile.Sex;
         }
 
@@ -1052,6 +1052,10 @@ public class SocialWorker : MonoBehaviour
             // subscribers must follow the event's order.
             OnMessageAccepted(data, type, isRequest, success);
         }
+        if (OnConsumeMessagePackFinished != null)
+        {
+            OnConsumeMessagePackFinished(success);
+        }
 
         // Rewards are granted locally only for accepted responses, and only after the server
         // confirmed them.
@@ -1406,6 +1410,7 @@ public class SocialWorker : MonoBehaviour
 
     public void ShowNoInternetMessage()
     {
+        AppController.GetInstance().ShowNoInternetWindow();
     }
 
     /// <summary>

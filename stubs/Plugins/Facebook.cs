@@ -1,6 +1,7 @@
 // Stand-in for the Facebook Unity SDK (old 5.x/6.x API: FB, FBResult, Facebook delegates): no network.
-// Init succeeds at once; Login logs in a local user with a made-up token; Feed and AppRequest answer
-// with a made-up post id / request id. Graph calls go over WWW, not through here.
+// Init succeeds at once; Login signs in the user StandInUserId with the token the Graph stand-in
+// (StandInServer) knows for that user; Feed and AppRequest answer with a made-up post id / request id.
+// Graph calls go over WWW, not through here.
 using System.Collections.Generic;
 
 namespace Facebook
@@ -29,6 +30,8 @@ public static class FB
     public static bool IsInitialized { get; private set; }
     public static bool IsLoggedIn { get; private set; }
     public static string AccessToken { get; private set; }
+    /// <summary>Stand-in only: the user who signs in (one of StandInServer.Users).</summary>
+    public static string StandInUserId = StandInServer.Users[0][0];
 
     public static void Init(Facebook.InitDelegate onInitComplete, Facebook.HideUnityDelegate onHideUnity = null)
     {
@@ -40,7 +43,7 @@ public static class FB
     public static void Login(string scope, Facebook.FacebookDelegate callback)
     {
         IsLoggedIn = true;
-        AccessToken = "standin-facebook-access-token";
+        AccessToken = StandInServer.TokenOf(StandInUserId);
         if (callback != null)
             callback(new FBResult("{\"access_token\":\"" + AccessToken + "\",\"is_logged_in\":true}"));
     }

@@ -6,22 +6,29 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of every test: a fresh engine stand-in with its own PlayerPrefs folder.
+/// Base of every test: a fresh engine stand-in with its own PlayerPrefs folder, and a fresh stand-in
+/// server that the game's hosts point at.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
+    protected readonly StandInServer Server = new StandInServer();
+    /// <summary>The test's data folder; a test may put other devices' folders under it.</summary>
+    protected readonly string DataRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
     protected GameTest()
     {
-        StandIn.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Program.UseServer(Server.Url);
+        StandIn.DataPath = DataRoot;
         StandIn.Reset();
     }
 
     public void Dispose()
     {
+        Server.Dispose();
         StandIn.Reset();
-        if (Directory.Exists(StandIn.DataPath))
+        if (Directory.Exists(DataRoot))
         {
-            Directory.Delete(StandIn.DataPath, true);
+            Directory.Delete(DataRoot, true);
         }
     }
 }
