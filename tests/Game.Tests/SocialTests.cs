@@ -57,7 +57,7 @@ public class SocialTests : GameTest
         Assert.Equal(new[] { Boris }, app.SocialWorker.GetAppFriends().Select(f => f.Uid));
         Assert.Equal(new[] { "100003", "100004" }, app.SocialWorker.GetInvitableFriends().Select(f => f.Uid));
         Assert.True(app.SocialWorker.ServerWorker.IsAuthorized());
-        Assert.Contains(StandIn.Log, line => line.Contains("\"first_name\":\"Anna\"") && line.Contains("\"last_name\":\"Berg\""));
+        Assert.Contains(StandIn.Log, line => line.StartsWith("auth_message") && line.Contains("\"first_name\":\"Anna\"") && line.Contains("\"last_name\":\"Berg\""));
 
         StandIn.Reset();
         Preloader.Build();
@@ -93,6 +93,105 @@ public class SocialTests : GameTest
 
         Assert.Equal(5000, UserDataHolder.GetScoreForLevel(0, 0));
         Assert.Equal(7000, UserDataHolder.GetScoreForLevel(0, 1));
+        Assert.Empty(StandIn.Exceptions);
+    }
+    [Fact]
+    public void ASessionTheServerNoLongerKnowsSignsInAgainAndTheSyncGoesThrough()
+    {
+        AppController app = StartOn(Anna);
+        LogIn(app);
+        UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Season = 0, LevelNumber = 0, Points = 5000, Stars = 2 });
+
+        using (StandInServer restarted = new StandInServer())
+        {
+            Program.UseServer(restarted.Url);
+            Assert.True(Sync(app));
+            app = StartOn(Anna + "-tablet");
+            FB.StandInUserId = Anna;
+            LogIn(app);
+        }
+
+        Assert.Equal(5000, UserDataHolder.GetScoreForLevel(0, 0));
+        Assert.Empty(StandIn.Exceptions);
+    }
+
+    private static bool Ask(AppController app, PostMessageType type, string friend)
+    {
+        bool? sent = null;
+        app.SocialWorker.OnSendMessageFinished += (data, t, ok) => sent = ok;
+        InviteData ask = new InviteData("", "");
+        ask.UserIds = new[] { friend };
+        app.SocialWorker.SendPostMessage(ask, type);
+        Assert.True(StandIn.RunUntil(() => sent != null, 5f));
+        return sent.Value;
+    }
+
+    private static bool Accept(AppController app, PostMessageType type, bool request, string friend)
+    {
+        bool? accepted = null;
+        app.SocialWorker.OnMessageAccepted += (data, t, isRequest, ok) => accepted = ok;
+        InviteData answer = new InviteData("", "");
+        answer.UserIds = new[] { friend };
+        app.SocialWorker.AcceptPost(answer, type, request);
+        Assert.True(StandIn.RunUntil(() => accepted != null, 5f));
+        return accepted.Value;
+    }
+
+    [Fact]
+    public void AFriendAsksForLivesYouAcceptAndTheFriendGetsThemOnTheNextSync()
+    {
+        LogIn(StartOn(Anna));
+        AppController app = StartOn(Boris);
+        LogIn(app);
+        UserDataHolder.StartBattle();
+        UserDataHolder.StartBattle();
+        Assert.True(Ask(app, PostMessageType.Lives, Anna));
+
+        app = StartOn(Anna);
+        Assert.True(Sync(app));
+        Assert.Equal(new[] { Boris }, app.SocialWorker.Reqeusts[PostMessageType.Lives]);
+        Assert.True(Accept(app, PostMessageType.Lives, true, Boris));
+
+        app = StartOn(Boris);
+        Assert.True(Sync(app));
+        Assert.Equal(new[] { Anna }, app.SocialWorker.Responses[PostMessageType.Lives]);
+        Assert.True(Accept(app, PostMessageType.Lives, false, Anna));
+
+        Assert.Equal(4, UserDataHolder.GetLives());
+        Assert.Equal(0, app.SocialWorker.GetTotalMessagesCount());
+        Assert.Empty(StandIn.Exceptions);
+    }
+
+    [Fact]
+    public void AKeyFromAFriendOpensTheNextSeasonOnceTheSeasonIsPlayedThrough()
+    {
+        LogIn(StartOn(Anna));
+        AppController app = StartOn(Boris);
+        LogIn(app);
+        UserDataHolder.Cheat(1, 20);
+        Assert.True(Ask(app, PostMessageType.Paywall, Anna));
+
+        app = StartOn(Anna);
+        Assert.True(Sync(app));
+        Assert.True(Accept(app, PostMessageType.Paywall, true, Boris));
+
+        app = StartOn(Boris);
+        Assert.True(Sync(app));
+        Assert.True(Accept(app, PostMessageType.Paywall, false, Anna));
+
+        Assert.True(UserDataHolder.IsSeasonOpened(0));
+        Assert.Empty(StandIn.Exceptions);
+    }
+
+    [Fact]
+    public void AChangedLevelSetOnTheServerReplacesTheBundledOne()
+    {
+        Server.Levels = Server.Levels.Replace("\"moves\":15,", "\"moves\":33,");
+
+        AppController app = StartOn(Anna);
+
+        Assert.True(StandIn.RunUntil(() => PlayerPrefs.HasKey(RemoteLevelLoader.LOCAL_LEVELS_KEY), 5f));
+        Assert.Equal(33, app.GetTaskForLevel(0, 0).Moves);
         Assert.Empty(StandIn.Exceptions);
     }
 }
