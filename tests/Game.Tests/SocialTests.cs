@@ -2,185 +2,246 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Social and the game server, through Integration and ServerWorker against the stand-in server.
-/// Each player plays on a device of their own: a data folder of its own, one server for all.
+/// Each player plays on a device of their own (a data folder of its own); the server is shared.
 /// </summary>
-public class SocialTests : GameTest
+public class SocialTests : MapTests.MapTest
 {
     private const string Anna = "100001";
     private const string Boris = "100002";
 
-    /// <summary>Starts the game on the user's device, where the Facebook sign-in gives that user.</summary>
-    private AppController StartOn(string user)
+    public SocialTests()
+    {
+        StandIn.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+    }
+
+    /// <summary>
+    /// Starts the game on the device, where the Facebook sign-in gives the user, with the saved progress
+    /// (else what the device holds), and goes to the map, which syncs a player who logged in before.
+    /// </summary>
+    private void OpenOn(string device, string user, UserData saved = null)
     {
         PlayerPrefs.Save();
-        StandIn.DataPath = Path.Combine(DataRoot, user);
+        StandIn.DataPath = Path.Combine(DataRoot, device);
         StandIn.Reset();
         FB.StandInUserId = user;
-        Preloader.Build();
-        Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == AppController.MENU_SCENE_NAME, 5f));
-        return AppController.GetInstance();
+        Start(saved ?? PlayerPrefsSaver.ReadUserData());
+        Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
     }
 
-    private static LoginResponse LogIn(AppController app)
+    /// <summary>The map's mail button asks a player who never logged in to log in.</summary>
+    private void LogInFromTheMap()
     {
-        LoginResponse result = null;
-        app.SocialWorker.Login(SocialNetworkType.Facebook, r => result = r);
-        Assert.True(StandIn.RunUntil(() => result != null, 5f));
-        return result;
+        Map.MailButton.MainButton.Click();
+        Window<AuthWindow>(WindowType.Auth).FacebookButton.Click();
+        Assert.True(StandIn.RunUntil(() => !App.WindowsController.HasActiveWindow(WindowType.Auth), 5f));
     }
 
-    private static bool Sync(AppController app)
+    /// <summary>The friend picker starts with every friend it lists selected; Send sends to them.</summary>
+    private string[] SendToListedFriends()
     {
-        bool? result = null;
-        app.SocialWorker.OnServerSyncFinished += ok => result = ok;
-        app.SocialWorker.StartSync();
-        Assert.True(StandIn.RunUntil(() => result != null, 5f));
-        return result.Value;
+        SelectFriendsWindow picker = Window<SelectFriendsWindow>(WindowType.InviteFriends);
+        StandIn.Step();
+        string[] listed = picker.FriendsList.GetSelectedItems().Select(f => f.Uid).ToArray();
+        picker.SendButton.Click();
+        Assert.True(StandIn.RunUntil(() => picker == null, 5f));
+        return listed;
+    }
+
+    /// <summary>Opens the mailbox and presses the first panel's button; true when the mailbox shows success.</summary>
+    private bool AcceptFirstMail()
+    {
+        Map.MailButton.MainButton.Click();
+        MailWindow mail = Window<MailWindow>(WindowType.Mail);
+        bool? done = null;
+        mail.Indication.OnAnimationFinished += ok => done = ok;
+        mail.GetComponentInChildren<MailWindowPanel>().transform.Find("_mainButton").GetComponent<tk2dUIItem>().Click();
+        Assert.True(StandIn.RunUntil(() => done != null, 5f));
+        mail.CloseButton.Click();
+        StandIn.Step();
+        return done.Value;
     }
 
     [Fact]
     public void LogInGetsProfileFriendsSessionFirstLoginCoinsAndIsRestoredOnTheNextStart()
     {
-        LogIn(StartOn(Boris));
-        AppController app = StartOn(Anna);
-        app.SocialWorker.ServerWorker.DebugMode = true;
+        OpenOn(Boris, Boris, Progress(0, 3, 3));
+        LogInFromTheMap();
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
+        App.SocialWorker.ServerWorker.DebugMode = true;
         int coins = UserDataHolder.GetCoins();
 
-        LoginResponse response = LogIn(app);
+        LogInFromTheMap();
 
-        Assert.Equal(BaseResponse.CODE_SUCCESS, response.Code);
         Assert.Equal(coins + 300, UserDataHolder.GetCoins());
-        Assert.Equal("Anna", app.SocialWorker.GetCurrentSocialProfile().FirstName);
-        Assert.Equal(new[] { Boris }, app.SocialWorker.GetAppFriends().Select(f => f.Uid));
-        Assert.Equal(new[] { "100003", "100004" }, app.SocialWorker.GetInvitableFriends().Select(f => f.Uid));
-        Assert.True(app.SocialWorker.ServerWorker.IsAuthorized());
+        Assert.Equal("Anna", App.SocialWorker.GetCurrentSocialProfile().FirstName);
+        Assert.Equal(new[] { Boris }, App.SocialWorker.GetAppFriends().Select(f => f.Uid));
+        Assert.Equal(new[] { "100003", "100004" }, App.SocialWorker.GetInvitableFriends().Select(f => f.Uid));
+        Assert.True(App.SocialWorker.ServerWorker.IsAuthorized());
         Assert.Contains(StandIn.Log, line => line.StartsWith("auth_message") && line.Contains("\"first_name\":\"Anna\"") && line.Contains("\"last_name\":\"Berg\""));
 
-        StandIn.Reset();
-        Preloader.Build();
-        StandIn.RunUntil(() => Application.loadedLevelName == AppController.MENU_SCENE_NAME, 5f);
-        response = LogIn(AppController.GetInstance());
+        OpenOn(Anna, Anna);
 
-        Assert.True(response.IsTryRefreshSession);
-        Assert.Equal(BaseResponse.CODE_SUCCESS, response.Code);
+        Assert.True(App.SocialWorker.IsLogined());
+        Assert.True(App.SocialWorker.ServerWorker.IsAuthorized());
         Assert.Equal(coins + 300, UserDataHolder.GetCoins());
-        Assert.Empty(StandIn.Exceptions);
+        NoExceptions();
     }
 
     [Fact]
     public void ProgressPlayedOfflineMergesOnTheNextSyncAndSurvivesAnotherDevice()
     {
-        AppController app = StartOn(Anna);
-        LogIn(app);
+        OpenOn(Anna, Anna, Progress(0, 0, 0));
+        LogInFromTheMap();
         StandIn.Reachability = NetworkReachability.NotReachable;
         UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Season = 0, LevelNumber = 0, Points = 5000, Stars = 2 });
-        Assert.False(Sync(app));
+        ToMap();
         StandIn.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Assert.True(Sync(app));
+        ToMap();
+        Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
 
-        app = StartOn(Anna + "-tablet");
-        FB.StandInUserId = Anna;
-        LogIn(app);
+        OpenOn(Anna + "-tablet", Anna, Progress(0, 0, 0));
+        LogInFromTheMap();
         Assert.Equal(5000, UserDataHolder.GetScoreForLevel(0, 0));
         UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Season = 0, LevelNumber = 1, Points = 7000, Stars = 3 });
-        Assert.True(Sync(app));
+        ToMap();
+        Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
 
-        app = StartOn(Anna);
-        Assert.True(Sync(app));
+        OpenOn(Anna, Anna);
 
         Assert.Equal(5000, UserDataHolder.GetScoreForLevel(0, 0));
         Assert.Equal(7000, UserDataHolder.GetScoreForLevel(0, 1));
-        Assert.Empty(StandIn.Exceptions);
+        NoExceptions();
     }
+
     [Fact]
     public void ASessionTheServerNoLongerKnowsSignsInAgainAndTheSyncGoesThrough()
     {
-        AppController app = StartOn(Anna);
-        LogIn(app);
+        OpenOn(Anna, Anna, Progress(0, 0, 0));
+        LogInFromTheMap();
         UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Season = 0, LevelNumber = 0, Points = 5000, Stars = 2 });
 
         using (StandInServer restarted = new StandInServer())
         {
             Program.UseServer(restarted.Url);
-            Assert.True(Sync(app));
-            app = StartOn(Anna + "-tablet");
-            FB.StandInUserId = Anna;
-            LogIn(app);
+            ToMap();
+            Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
+            OpenOn(Anna + "-tablet", Anna, Progress(0, 0, 0));
+            LogInFromTheMap();
         }
 
         Assert.Equal(5000, UserDataHolder.GetScoreForLevel(0, 0));
-        Assert.Empty(StandIn.Exceptions);
-    }
-
-    private static bool Ask(AppController app, PostMessageType type, string friend)
-    {
-        bool? sent = null;
-        app.SocialWorker.OnSendMessageFinished += (data, t, ok) => sent = ok;
-        InviteData ask = new InviteData("", "");
-        ask.UserIds = new[] { friend };
-        app.SocialWorker.SendPostMessage(ask, type);
-        Assert.True(StandIn.RunUntil(() => sent != null, 5f));
-        return sent.Value;
-    }
-
-    private static bool Accept(AppController app, PostMessageType type, bool request, string friend)
-    {
-        bool? accepted = null;
-        app.SocialWorker.OnMessageAccepted += (data, t, isRequest, ok) => accepted = ok;
-        InviteData answer = new InviteData("", "");
-        answer.UserIds = new[] { friend };
-        app.SocialWorker.AcceptPost(answer, type, request);
-        Assert.True(StandIn.RunUntil(() => accepted != null, 5f));
-        return accepted.Value;
+        NoExceptions();
     }
 
     [Fact]
-    public void AFriendAsksForLivesYouAcceptAndTheFriendGetsThemOnTheNextSync()
+    public void AFriendAsksForLivesYouAcceptInTheMailboxAndTheFriendGetsThemOnTheNextSync()
     {
-        LogIn(StartOn(Anna));
-        AppController app = StartOn(Boris);
-        LogIn(app);
-        UserDataHolder.StartBattle();
-        UserDataHolder.StartBattle();
-        Assert.True(Ask(app, PostMessageType.Lives, Anna));
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
+        LogInFromTheMap();
+        UserData saved = Progress(0, 3, 3);
+        saved.Lives = 2;
+        OpenOn(Boris, Boris, saved);
+        LogInFromTheMap();
+        Map.BuyLivesWindow.Click();
+        Window<BuyLivesWindow>(WindowType.BuyLives).AskFriendButton.Click();
+        Assert.Equal(new[] { Anna }, SendToListedFriends());
 
-        app = StartOn(Anna);
-        Assert.True(Sync(app));
-        Assert.Equal(new[] { Boris }, app.SocialWorker.Reqeusts[PostMessageType.Lives]);
-        Assert.True(Accept(app, PostMessageType.Lives, true, Boris));
+        OpenOn(Anna, Anna);
+        Assert.Equal(new[] { Boris }, App.SocialWorker.Reqeusts[PostMessageType.Lives]);
+        Assert.True(AcceptFirstMail());
 
-        app = StartOn(Boris);
-        Assert.True(Sync(app));
-        Assert.Equal(new[] { Anna }, app.SocialWorker.Responses[PostMessageType.Lives]);
-        Assert.True(Accept(app, PostMessageType.Lives, false, Anna));
+        OpenOn(Boris, Boris);
+        Assert.True(AcceptFirstMail());
 
-        Assert.Equal(4, UserDataHolder.GetLives());
-        Assert.Equal(0, app.SocialWorker.GetTotalMessagesCount());
-        Assert.Empty(StandIn.Exceptions);
+        Assert.Equal(3, UserDataHolder.GetLives());
+        Assert.Equal(0, App.SocialWorker.GetTotalMessagesCount());
+        NoExceptions();
     }
 
     [Fact]
     public void AKeyFromAFriendOpensTheNextSeasonOnceTheSeasonIsPlayedThrough()
     {
-        LogIn(StartOn(Anna));
-        AppController app = StartOn(Boris);
-        LogIn(app);
-        UserDataHolder.Cheat(1, 20);
-        Assert.True(Ask(app, PostMessageType.Paywall, Anna));
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
+        LogInFromTheMap();
+        UserData saved = Progress(0, 20, 3);
+        saved.Seasons[0].PaywallLevel.AttemptDate = Ago(60);
+        OpenOn(Boris, Boris, saved);
+        LogInFromTheMap();
+        Part<PlayPaywallButtonController>().GetComponentInChildren<tk2dUIItem>().Click();
+        Window<ClosedSeasonWindow>(WindowType.OpenSeason).transform.Find("_askButton").GetComponent<tk2dUIItem>().Click();
+        Assert.Equal(new[] { Anna }, SendToListedFriends());
 
-        app = StartOn(Anna);
-        Assert.True(Sync(app));
-        Assert.True(Accept(app, PostMessageType.Paywall, true, Boris));
+        OpenOn(Anna, Anna);
+        Assert.True(AcceptFirstMail());
 
-        app = StartOn(Boris);
-        Assert.True(Sync(app));
-        Assert.True(Accept(app, PostMessageType.Paywall, false, Anna));
+        OpenOn(Boris, Boris);
+        Assert.Equal(new[] { Anna }, App.SocialWorker.Responses[PostMessageType.Paywall]);
+        Assert.True(AcceptFirstMail());
 
         Assert.True(UserDataHolder.IsSeasonOpened(0));
-        Assert.Empty(StandIn.Exceptions);
+        Assert.Equal(1, Map.GetCurrentSeason());
+        NoExceptions();
+    }
+
+    [Fact]
+    public void InvitingSendsTheGameToTheFriendsWhoDoNotPlayIt()
+    {
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
+        LogInFromTheMap();
+
+        Map.InviteButton.Click();
+
+        Assert.Equal(new[] { Boris, "100003", "100004" }, SendToListedFriends());
+        NoExceptions();
+    }
+
+    [Fact]
+    public void APaidPostcardTakesItsCoinsOnlyAfterTheWallPostAndOfflineTheNoInternetWindowShows()
+    {
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
+        LogInFromTheMap();
+        int coins = UserDataHolder.GetCoins();
+        Map.PostcardsButton.Click();
+        StandIn.Step();
+        tk2dUIItem paidCard = Window<SendPostcardWindow>(WindowType.SendPostcard).transform.Find("_slots1").Find("_mainButton").GetComponent<tk2dUIItem>();
+
+        StandIn.Reachability = NetworkReachability.NotReachable;
+        paidCard.Click();
+        StandIn.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Assert.Equal(coins, UserDataHolder.GetCoins());
+        Window<ErrorWindow>(WindowType.Error).CloseButton.Click();
+        StandIn.Step();
+        paidCard.Click();
+
+        Assert.Equal(coins - 30, UserDataHolder.GetCoins());
+        NoExceptions();
+    }
+
+    [Fact]
+    public void FriendsBestScoresFillTheLevelStartMiniTopAndTheirAvatarsLoad()
+    {
+        OpenOn(Boris, Boris, Progress(0, 3, 3));
+        LogInFromTheMap();
+        UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Season = 0, LevelNumber = 0, Points = 7000, Stars = 3 });
+        ToMap();
+        Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
+        LogInFromTheMap();
+
+        Map.Buttons[0].Click();
+        LevelStartWindow start = Window<LevelStartWindow>(WindowType.LevelStart);
+        StandIn.Run(1f);
+
+        MiniTopItem[] items = start.GetComponentsInChildren<MiniTopItem>();
+        Assert.Equal(new[] { "7000", "6000", "1000" }, items.Select(i => i.GetComponentInChildren<TextMeshController>().Text));
+        Renderer avatar = items[0].transform.Find("_realAvatarRenderer").GetComponent<Renderer>();
+        Assert.True(avatar.enabled);
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "avatars", "Facebook" + Boris + ".png")));
+        NoExceptions();
     }
 
     [Fact]
@@ -188,10 +249,10 @@ public class SocialTests : GameTest
     {
         Server.Levels = Server.Levels.Replace("\"moves\":15,", "\"moves\":33,");
 
-        AppController app = StartOn(Anna);
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
 
         Assert.True(StandIn.RunUntil(() => PlayerPrefs.HasKey(RemoteLevelLoader.LOCAL_LEVELS_KEY), 5f));
-        Assert.Equal(33, app.GetTaskForLevel(0, 0).Moves);
-        Assert.Empty(StandIn.Exceptions);
+        Assert.Equal(33, App.GetTaskForLevel(0, 0).Moves);
+        NoExceptions();
     }
 }
