@@ -20,7 +20,7 @@ public class SocialTests : MapTests.MapTest
 
     /// <summary>
     /// Starts the game on the device, where the Facebook sign-in gives the user, with the saved progress
-    /// (else what the device holds), and goes to the map, which syncs a player who logged in before.
+    /// (else what the device holds), up to the menu.
     /// </summary>
     private void OpenOn(string device, string user, UserData saved = null)
     {
@@ -28,16 +28,47 @@ public class SocialTests : MapTests.MapTest
         StandIn.DataPath = Path.Combine(DataRoot, device);
         StandIn.Reset();
         FB.StandInUserId = user;
-        Start(saved ?? PlayerPrefsSaver.ReadUserData());
+        if (saved != null)
+        {
+            PlayerPrefsSaver.WriteUserData(saved);
+        }
+        Preloader.Build();
+        Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "menu", 5f));
+        StandIn.Step();
+        App = AppController.GetInstance();
+    }
+
+    private void LogInFromTheMenu()
+    {
+        MenuGUIController menu = Object.FindObjectOfType<MenuGUIController>();
+        menu.AuthButton.Click();
+        Window<AuthWindow>(WindowType.Auth).FacebookButton.Click();
+        Assert.True(StandIn.RunUntil(() => menu.PlayButton.gameObject.activeSelf, 5f));
+    }
+
+    /// <summary>The menu's Play button (Play as guest before a login) to the map, which syncs a player who logged in before.</summary>
+    private void Play()
+    {
+        MenuGUIController menu = Object.FindObjectOfType<MenuGUIController>();
+        (menu.PlayButton.gameObject.activeSelf ? menu.PlayButton : menu.PlayAsGuestButton).Click();
+        Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "map", 5f));
+        StandIn.Step();
+        Map = Object.FindObjectOfType<MapGUIController>();
+        OfferWindow offer = Object.FindObjectOfType<OfferWindow>();
+        if (offer != null)
+        {
+            offer.Close();
+            StandIn.Step();
+        }
         Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
     }
 
-    /// <summary>The map's mail button asks a player who never logged in to log in.</summary>
-    private void LogInFromTheMap()
+    /// <summary>The game comes back from the background: the map syncs again.</summary>
+    private void Resume()
     {
-        Map.MailButton.MainButton.Click();
-        Window<AuthWindow>(WindowType.Auth).FacebookButton.Click();
-        Assert.True(StandIn.RunUntil(() => !App.WindowsController.HasActiveWindow(WindowType.Auth), 5f));
+        StandIn.SendMessageToAll("OnApplicationPause", true);
+        StandIn.SendMessageToAll("OnApplicationPause", false);
+        Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
     }
 
     /// <summary>The friend picker starts with every friend it lists selected; Send sends to them.</summary>
@@ -66,28 +97,37 @@ public class SocialTests : MapTests.MapTest
     }
 
     [Fact]
-    public void LogInGetsProfileFriendsSessionFirstLoginCoinsAndIsRestoredOnTheNextStart()
+    public void LogInFromTheMenuGetsProfileFriendsSessionAndTheFirstLoginCoinsAndLogOutFromSettings()
     {
         OpenOn(Boris, Boris, Progress(0, 3, 3));
-        LogInFromTheMap();
+        LogInFromTheMenu();
         OpenOn(Anna, Anna, Progress(0, 3, 3));
         App.SocialWorker.ServerWorker.DebugMode = true;
         int coins = UserDataHolder.GetCoins();
 
-        LogInFromTheMap();
+        LogInFromTheMenu();
 
         Assert.Equal(coins + 300, UserDataHolder.GetCoins());
+        Assert.True(App.WindowsController.HasActiveWindow(WindowType.Reward));
         Assert.Equal("Anna", App.SocialWorker.GetCurrentSocialProfile().FirstName);
         Assert.Equal(new[] { Boris }, App.SocialWorker.GetAppFriends().Select(f => f.Uid));
         Assert.Equal(new[] { "100003", "100004" }, App.SocialWorker.GetInvitableFriends().Select(f => f.Uid));
         Assert.True(App.SocialWorker.ServerWorker.IsAuthorized());
         Assert.Contains(StandIn.Log, line => line.StartsWith("auth_message") && line.Contains("\"first_name\":\"Anna\"") && line.Contains("\"last_name\":\"Berg\""));
+        Assert.Equal(Anna, PlayerPrefsSaver.ReadSocialData().UserId);
 
         OpenOn(Anna, Anna);
-
+        Play();
         Assert.True(App.SocialWorker.IsLogined());
         Assert.True(App.SocialWorker.ServerWorker.IsAuthorized());
         Assert.Equal(coins + 300, UserDataHolder.GetCoins());
+
+        Map.SettingsPanel.OpenSettingsButton.Click();
+        Window<SettingsWindow>(WindowType.Settings).LogoutButton.Click();
+        Assert.True(StandIn.RunUntil(() => !App.SocialWorker.WasLoginedBefore(), 5f));
+        Assert.False(App.SocialWorker.IsLogined());
+        Assert.False(PlayerPrefs.HasKey("FB"));
+        Assert.Empty(App.SocialWorker.GetAppFriends());
         NoExceptions();
     }
 
@@ -95,22 +135,23 @@ public class SocialTests : MapTests.MapTest
     public void ProgressPlayedOfflineMergesOnTheNextSyncAndSurvivesAnotherDevice()
     {
         OpenOn(Anna, Anna, Progress(0, 0, 0));
-        LogInFromTheMap();
+        LogInFromTheMenu();
+        Play();
         StandIn.Reachability = NetworkReachability.NotReachable;
         UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Season = 0, LevelNumber = 0, Points = 5000, Stars = 2 });
-        ToMap();
+        Resume();
         StandIn.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        ToMap();
-        Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
+        Resume();
 
         OpenOn(Anna + "-tablet", Anna, Progress(0, 0, 0));
-        LogInFromTheMap();
+        LogInFromTheMenu();
         Assert.Equal(5000, UserDataHolder.GetScoreForLevel(0, 0));
+        Play();
         UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Season = 0, LevelNumber = 1, Points = 7000, Stars = 3 });
-        ToMap();
-        Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
+        Resume();
 
         OpenOn(Anna, Anna);
+        Play();
 
         Assert.Equal(5000, UserDataHolder.GetScoreForLevel(0, 0));
         Assert.Equal(7000, UserDataHolder.GetScoreForLevel(0, 1));
@@ -121,16 +162,16 @@ public class SocialTests : MapTests.MapTest
     public void ASessionTheServerNoLongerKnowsSignsInAgainAndTheSyncGoesThrough()
     {
         OpenOn(Anna, Anna, Progress(0, 0, 0));
-        LogInFromTheMap();
+        LogInFromTheMenu();
+        Play();
         UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Season = 0, LevelNumber = 0, Points = 5000, Stars = 2 });
 
         using (StandInServer restarted = new StandInServer())
         {
             Program.UseServer(restarted.Url);
-            ToMap();
-            Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
+            Resume();
             OpenOn(Anna + "-tablet", Anna, Progress(0, 0, 0));
-            LogInFromTheMap();
+            LogInFromTheMenu();
         }
 
         Assert.Equal(5000, UserDataHolder.GetScoreForLevel(0, 0));
@@ -141,20 +182,23 @@ public class SocialTests : MapTests.MapTest
     public void AFriendAsksForLivesYouAcceptInTheMailboxAndTheFriendGetsThemOnTheNextSync()
     {
         OpenOn(Anna, Anna, Progress(0, 3, 3));
-        LogInFromTheMap();
+        LogInFromTheMenu();
         UserData saved = Progress(0, 3, 3);
         saved.Lives = 2;
         OpenOn(Boris, Boris, saved);
-        LogInFromTheMap();
+        LogInFromTheMenu();
+        Play();
         Map.BuyLivesWindow.Click();
         Window<BuyLivesWindow>(WindowType.BuyLives).AskFriendButton.Click();
         Assert.Equal(new[] { Anna }, SendToListedFriends());
 
         OpenOn(Anna, Anna);
+        Play();
         Assert.Equal(new[] { Boris }, App.SocialWorker.Reqeusts[PostMessageType.Lives]);
         Assert.True(AcceptFirstMail());
 
         OpenOn(Boris, Boris);
+        Play();
         Assert.True(AcceptFirstMail());
 
         Assert.Equal(3, UserDataHolder.GetLives());
@@ -166,19 +210,22 @@ public class SocialTests : MapTests.MapTest
     public void AKeyFromAFriendOpensTheNextSeasonOnceTheSeasonIsPlayedThrough()
     {
         OpenOn(Anna, Anna, Progress(0, 3, 3));
-        LogInFromTheMap();
+        LogInFromTheMenu();
         UserData saved = Progress(0, 20, 3);
         saved.Seasons[0].PaywallLevel.AttemptDate = Ago(60);
         OpenOn(Boris, Boris, saved);
-        LogInFromTheMap();
+        LogInFromTheMenu();
+        Play();
         Part<PlayPaywallButtonController>().GetComponentInChildren<tk2dUIItem>().Click();
         Window<ClosedSeasonWindow>(WindowType.OpenSeason).transform.Find("_askButton").GetComponent<tk2dUIItem>().Click();
         Assert.Equal(new[] { Anna }, SendToListedFriends());
 
         OpenOn(Anna, Anna);
+        Play();
         Assert.True(AcceptFirstMail());
 
         OpenOn(Boris, Boris);
+        Play();
         Assert.Equal(new[] { Anna }, App.SocialWorker.Responses[PostMessageType.Paywall]);
         Assert.True(AcceptFirstMail());
 
@@ -191,7 +238,8 @@ public class SocialTests : MapTests.MapTest
     public void InvitingSendsTheGameToTheFriendsWhoDoNotPlayIt()
     {
         OpenOn(Anna, Anna, Progress(0, 3, 3));
-        LogInFromTheMap();
+        LogInFromTheMenu();
+        Play();
 
         Map.InviteButton.Click();
 
@@ -203,7 +251,8 @@ public class SocialTests : MapTests.MapTest
     public void APaidPostcardTakesItsCoinsOnlyAfterTheWallPostAndOfflineTheNoInternetWindowShows()
     {
         OpenOn(Anna, Anna, Progress(0, 3, 3));
-        LogInFromTheMap();
+        LogInFromTheMenu();
+        Play();
         int coins = UserDataHolder.GetCoins();
         Map.PostcardsButton.Click();
         StandIn.Step();
@@ -225,12 +274,13 @@ public class SocialTests : MapTests.MapTest
     public void FriendsBestScoresFillTheLevelStartMiniTopAndTheirAvatarsLoad()
     {
         OpenOn(Boris, Boris, Progress(0, 3, 3));
-        LogInFromTheMap();
+        LogInFromTheMenu();
+        Play();
         UserDataHolder.EndBattle(new LevelEndData { IsWin = true, Season = 0, LevelNumber = 0, Points = 7000, Stars = 3 });
-        ToMap();
-        Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
+        Resume();
         OpenOn(Anna, Anna, Progress(0, 3, 3));
-        LogInFromTheMap();
+        LogInFromTheMenu();
+        Play();
 
         Map.Buttons[0].Click();
         LevelStartWindow start = Window<LevelStartWindow>(WindowType.LevelStart);
@@ -238,8 +288,7 @@ public class SocialTests : MapTests.MapTest
 
         MiniTopItem[] items = start.GetComponentsInChildren<MiniTopItem>();
         Assert.Equal(new[] { "7000", "6000", "1000" }, items.Select(i => i.GetComponentInChildren<TextMeshController>().Text));
-        Renderer avatar = items[0].transform.Find("_realAvatarRenderer").GetComponent<Renderer>();
-        Assert.True(avatar.enabled);
+        Assert.True(items[0].transform.Find("_realAvatarRenderer").GetComponent<Renderer>().enabled);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "avatars", "Facebook" + Boris + ".png")));
         NoExceptions();
     }
