@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// Base of every test: a fresh engine stand-in with its own PlayerPrefs folder, and a fresh stand-in
-/// server that the game's hosts point at.
+/// server that the game's hosts point at; the store is left unpaid.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -26,6 +26,7 @@ public abstract class GameTest : IDisposable
     {
         Server.Dispose();
         StandIn.Reset();
+        OnePF.OpenIAB.StandInPays = false;
         if (Directory.Exists(DataRoot))
         {
             Directory.Delete(DataRoot, true);
