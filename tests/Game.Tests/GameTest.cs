@@ -20,6 +20,10 @@ public abstract class GameTest : IDisposable
         Program.UseServer(Server.Url);
         StandIn.DataPath = DataRoot;
         StandIn.Reset();
+        // What the game keeps in statics for the rest of a process: the season last played and
+        // the season last viewed on the map.
+        UserDataHolder.LastPlayedSeason = -1;
+        UserDataHolder.PreviousSeason = -1;
     }
 
     public void Dispose()
