@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -290,6 +291,42 @@ public class SocialTests : MapTests.MapTest
         Assert.Equal(new[] { "7000", "6000", "1000" }, items.Select(i => i.GetComponentInChildren<TextMeshController>().Text));
         Assert.True(items[0].transform.Find("_realAvatarRenderer").GetComponent<Renderer>().enabled);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "avatars", "Facebook" + Boris + ".png")));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void AWinIsPostedToTheWallFromTheWinWindow()
+    {
+        // The server's set makes level 4 a quick one: swapping the top row's third and fourth pieces
+        // makes the three reds it asks for.
+        JsonNode set = JsonNode.Parse(Server.Levels);
+        set["data"]["seasons"][0]["levels"][3] = JsonNode.Parse("{\"cols\":4,\"rows\":3,\"moves\":5,\"bronze\":500,\"silver\":1000,"
+            + "\"gold\":100000,\"factor\":{\"green\":1,\"purple\":1},\"targets\":{\"red\":{\"count\":3}},\"items\":["
+            + "[{\"tile\":\"red\"},{\"tile\":\"red\"},{\"tile\":\"yellow\"},{\"tile\":\"red\"}],"
+            + "[{\"tile\":\"yellow\"},{\"tile\":\"blue\"},{\"tile\":\"blue\"},{\"tile\":\"yellow\"}],"
+            + "[{\"tile\":\"blue\"},{\"tile\":\"yellow\"},{\"tile\":\"yellow\"},{\"tile\":\"blue\"}]]}");
+        Server.Levels = set.ToJsonString();
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
+        LogInFromTheMenu();
+        Play();
+        Map.Buttons[3].Click();
+        Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == AppController.GAME_SCENE_NAME, 5f));
+        FieldController field = Object.FindObjectOfType<FieldController>();
+        Assert.True(StandIn.RunUntil(() => !field.GetInputLockedState(), 20f));
+        foreach (Fish fish in field.FieldGenerator.FieldParent.GetComponentsInChildren<Fish>().Where(f => f.Coords.J == 0 && f.Coords.I >= 2))
+        {
+            fish.gameObject.SendMessage("OnMouseDown");
+        }
+        Assert.True(StandIn.RunUntil(() => App.WindowsController.HasActiveWindow(WindowType.WinLevel), 30f));
+        WinWindow win = Window<WinWindow>(WindowType.WinLevel);
+        int shared = ViralController.GetViralActionId();
+
+        win.ShareCheckbox.IsOn = true;
+        win.playButton.Click();
+        StandIn.Step();
+
+        Assert.False(App.WindowsController.HasActiveWindow(WindowType.WinLevel));
+        Assert.Equal(shared + 1, ViralController.GetViralActionId());
         NoExceptions();
     }
 
