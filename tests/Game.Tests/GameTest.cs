@@ -24,6 +24,7 @@ public abstract class GameTest : IDisposable
         // the season last viewed on the map.
         UserDataHolder.LastPlayedSeason = -1;
         UserDataHolder.PreviousSeason = -1;
+        FB.StandInUserId = StandInServer.Users[0][0];
     }
 
     public void Dispose()
