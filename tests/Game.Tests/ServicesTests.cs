@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using com.adjust.sdk;
 using JsonObject;
 using ru.brileren.RenviTro;
@@ -19,7 +22,7 @@ public class ServicesTests : GameTest
         Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == AppController.MENU_SCENE_NAME, 5f));
     }
 
-    private static List<JSON> TrackedEvents()
+    internal static List<JSON> TrackedEvents()
     {
         List<JSON> events = new List<JSON>();
         foreach (string json in EventTracker.Instance.Sent)
@@ -150,6 +153,40 @@ public class AdsTests : MapTests.MapTest
         Assert.True(App.WindowsController.HasActiveWindow(WindowType.Reward));
         Assert.False(Map.FreeCoinsButton.gameObject.activeInHierarchy);
         Assert.Equal(0, PlayerPrefs.GetInt("ad_sessions"));
+        NoExceptions();
+    }
+}
+
+/// <summary>
+/// The cross-promotion banner: fetched from the feed at start, cached, shown on the first map of the run.
+/// </summary>
+public class CrossPromoTests : MapTests.MapTest
+{
+    [Fact]
+    public void ABannerFromTheFeedIsCachedShownOnTheMapAndItsClickOpensItsUrlAndIsTracked()
+    {
+        PlayerPrefsSaver.WriteUserData(Progress(0, 6, 2));
+        Preloader.Build();
+        Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "menu", 5f));
+        App = AppController.GetInstance();
+        StandIn.Run(2f);
+        string[] cached = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "crosspromo"));
+        Assert.Single(cached);
+
+        ToMap();
+        CrossPromoWindow window = Window<CrossPromoWindow>(WindowType.CrossPromo);
+        JsonNode banner = Server.Banners.First(b => (string)b["Url"] == window.GooglePlayURL);
+        Assert.EndsWith(((string)banner["DisplayInfo"]["path"]).Replace('/', '-'), cached[0]);
+        window.PlayButton.Click();
+
+        Assert.Contains("Application.OpenURL: " + window.GooglePlayURL, StandIn.Log);
+        List<JSON> events = ServicesTests.TrackedEvents().FindAll(e => e.ToString("app") == "crosspromo");
+        Assert.Equal(new[] { "show", "click" }, events.ConvertAll(e => e.ToString("event")).ToArray());
+        Assert.Equal(banner["ID"].ToString(), events[1].ToString("banner_id"));
+        Assert.Equal(-1, UserDataHolder.GetCrossPromoData());
+        // The next banner is preloaded at once, and not the one shown today.
+        StandIn.Run(1f);
+        Assert.Equal(2, Directory.GetFiles(Path.Combine(Application.persistentDataPath, "crosspromo")).Length);
         NoExceptions();
     }
 }
