@@ -55,9 +55,9 @@ public class PiecesTests : FieldTest
         return field.TaskController.GetTaskValues().Single(target => target.Type == type).Quantity;
     }
 
-    private T[] Pieces<T>() where T : Component
+    private T[] Pieces<T>(bool hidden = false) where T : Component
     {
-        return field.FieldGenerator.FieldParent.GetComponentsInChildren<T>();
+        return field.FieldGenerator.FieldParent.GetComponentsInChildren<T>(hidden);
     }
 
     /// <summary>
@@ -132,6 +132,27 @@ public class PiecesTests : FieldTest
         Assert.Equal(ItemType.OrangeTile, bird.Type);
         IsAt(bird, 4, 2);
         Assert.Equal(ItemType.BlueTile, At(4, 3).Type);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void ABirdOrAHitElfUnderATileThatCannotMoveAndABoxedYetiStayWhereTheyAre()
+    {
+        Play(Level(Board("T@0,2", "b@0,3", "U@4,0", "E@4,1", "z@4,3"), 20, "{\"red\":{\"count\":10}}", GreenPurple, "",
+            Cells("T{'tile':'blue','tape':1}", "b{'tile':'bird_orange'}", "U{'tile':'yellow','tape':1}", "E{'tile':'elf'}",
+                "z{'tile':'orange','yeti':1,'box':2}")));
+        Fish bird = At(0, 3);
+        Yeti yeti = Pieces<Yeti>(true).Single();
+
+        FirstMove();
+        StandIn.Run(1f);
+
+        IsAt(bird, 0, 3);
+        Elf elf = Pieces<Elf>().Single();
+        IsAt(elf, 4, 1);
+        Assert.False(elf.IsNeedToMoveUp());
+        IsAt(yeti, 4, 3);
+        Assert.Same(yeti, At(4, 3).GetYeti());
         NoExceptions();
     }
 
