@@ -1,15 +1,23 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The board: its building, swaps, lines, super pieces, falls and mixes.
+/// The board: the game is given its own levels the way it loads a stored remote set, starts as the
+/// program does, and reaches the game scene through StartBattle; taps go to the pieces as a touch
+/// would. Rows are written top to bottom, one letter a tile (Red, Blue, Yellow, Orange, Green,
+/// Purple), '.' a hole, '?' a random tile; new tiles come in green and purple (and red where no
+/// red is counted), so they never count for a goal a test checks.
 /// </summary>
 public class BoardTests : FieldTest
 {
-    private const string GreenPurpleRed = "{\"green\":1,\"purple\":1,\"red\":1}";
+    // No line; swapping (2,0) with (3,0) makes a red line at the top, (4,4) with (5,4) no line.
+    internal static readonly string[] Plain =
+    {
+        "RRYROYBYB", "YBBOYYBBY", "YOOYOOYBY", "BBYOOBBOO", "OYBOBYYOB",
+        "YYOYOOBYY", "OBYYOOYOY", "BYOOBYOOB", "BOOYYOOYO",
+    };
 
     // Swapping (2,7) with (2,8) makes four reds in the last row; then (3,7) with (2,7) puts the
     // line piece in a column of three, and every orange on the board is in the last row.
@@ -26,11 +34,6 @@ public class BoardTests : FieldTest
         "BYYBYYBBY", "YYBBYBBOY", "YBBYBBYBB", "BYYBOYBBY", "BYBBYBBYY",
         "YBYYBBYBB", "YYBYBYBYO", "BBYBYYBBY", "YYOYYBYYB",
     };
-
-    private static char Letter(Fish fish)
-    {
-        return "RGBYPO"[fish.Type - ItemType.RedTile];
-    }
 
     [Fact]
     public void TheBoardIsBuiltAsTheLevelSays()

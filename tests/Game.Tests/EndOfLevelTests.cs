@@ -67,7 +67,7 @@ public class EndOfLevelTests : FieldTest
     [Fact]
     public void AWinTurnsTheMovesLeftIntoPointsSavesTheResultAndItsNextGoesThroughTheMapToTheNextLevel()
     {
-        Play(Level(Plain, 20, ThreeRed, NoRed));
+        Play(Level(BoardTests.Plain, 20, ThreeRed, NoRed));
 
         MakeTheRedLine();
         Assert.True(StandIn.RunUntil(() => Object.FindObjectOfType<MoveParticle>() != null, 20f), "the star shower starts");
@@ -95,7 +95,7 @@ public class EndOfLevelTests : FieldTest
     [Fact]
     public void OnAPassedLevelTheWinsNextOpensTheNextLevelsStartWindowOnTheMap()
     {
-        Play(Level(Plain, 20, ThreeRed, NoRed), 3, LevelType.Normal, Progress(6, 5, 250));
+        Play(Level(BoardTests.Plain, 20, ThreeRed, NoRed), 3, LevelType.Normal, Progress(6, 5, 250));
 
         MakeTheRedLine();
         Window<WinWindow>(WindowType.WinLevel).playButton.Click();
@@ -111,7 +111,7 @@ public class EndOfLevelTests : FieldTest
         // The season's last level, played first with one star on each level before it; a friend
         // scored less on it.
         PlayerPrefs.SetString("FriendsBestScore19;0", "{\"season\":0,\"level\":19,\"level_info\":[{\"Uid\":\"7\",\"Score\":100}]}");
-        Play(Level(Plain, 20, ThreeRed, NoRed), 19, LevelType.Normal, Progress(19, 5, 250));
+        Play(Level(BoardTests.Plain, 20, ThreeRed, NoRed), 19, LevelType.Normal, Progress(19, 5, 250));
         int boosters = UserDataHolder.GetBonus(BonusTypes.Single) + UserDataHolder.GetBonus(BonusTypes.Line) + UserDataHolder.GetBonus(BonusTypes.Mixer);
 
         MakeTheRedLine();
@@ -134,7 +134,7 @@ public class EndOfLevelTests : FieldTest
     [Fact]
     public void OutOfMovesFiveMovesBoughtFor70CoinsContinueTheLevel()
     {
-        Play(Level(Plain, 1, TenRed, NoRed));
+        Play(Level(BoardTests.Plain, 1, TenRed, NoRed));
 
         MakeTheRedLine();
         Window<EndMovesWindow>(WindowType.EndMoves).BuyButton.Click();
@@ -154,7 +154,7 @@ public class EndOfLevelTests : FieldTest
     [Fact]
     public void OutOfMovesWithTooFewCoinsTheBankOpensAndDecliningLosesThePaywallLevelForADay()
     {
-        Play(Level(Plain, 1, TenRed, NoRed), 0, LevelType.PayWall, Progress(20, 5, 50));
+        Play(Level(BoardTests.Plain, 1, TenRed, NoRed), 0, LevelType.PayWall, Progress(20, 5, 50));
 
         MakeTheRedLine();
         EndMovesWindow endMoves = Window<EndMovesWindow>(WindowType.EndMoves);
@@ -211,7 +211,7 @@ public class EndOfLevelTests : FieldTest
     [Fact]
     public void LeavingAsksFirstThenShowsTheLossWindowAndGoesToTheMapWithNoEndOfBattle()
     {
-        Play(Level(Plain, 20, TenRed, NoRed));
+        Play(Level(BoardTests.Plain, 20, TenRed, NoRed));
         FieldGUIController gui = Object.FindObjectOfType<FieldGUIController>();
         WaitForInput();
 

@@ -7,27 +7,18 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Base of the tests on a played level: the game is given its own levels the way it loads a stored
-/// remote set, starts as the program does, and reaches the game scene through StartBattle; taps go
-/// to the pieces as a touch would. Rows are written top to bottom, one letter a tile (Red, Blue,
-/// Yellow, Orange, Green, Purple), '.' a hole, '?' a random tile; new tiles come in green and
-/// purple (and red where no red is counted), so they never count for a goal a test checks.
+/// Base of the board tests: a level written as rows of letters (extra letters map to cells the
+/// test gives), played from the menu, and taps on its pieces.
 /// </summary>
 public abstract class FieldTest : GameTest
 {
     protected const string GreenPurple = "{\"green\":1,\"purple\":1}";
-
-    // No line; swapping (2,0) with (3,0) makes a red line at the top, (4,4) with (5,4) no line.
-    protected static readonly string[] Plain =
-    {
-        "RRYROYBYB", "YBBOYYBBY", "YOOYOOYBY", "BBYOOBBOO", "OYBOBYYOB",
-        "YYOYOOBYY", "OBYYOOYOY", "BYOOBYOOB", "BOOYYOOYO",
-    };
+    protected const string GreenPurpleRed = "{\"green\":1,\"purple\":1,\"red\":1}";
 
     protected AppController app;
     protected FieldController field;
 
-    protected static string Level(string[] rows, int moves, string targets, string refill, string more = "")
+    protected static string Level(string[] rows, int moves, string targets, string refill, string more = "", Dictionary<char, string> cells = null)
     {
         Dictionary<char, string> tiles = new Dictionary<char, string>
         {
@@ -35,6 +26,10 @@ public abstract class FieldTest : GameTest
             { 'O', "{\"tile\":\"orange\"}" }, { 'G', "{\"tile\":\"green\"}" }, { 'P', "{\"tile\":\"purple\"}" },
             { '.', "null" }, { '?', "{}" },
         };
+        foreach (KeyValuePair<char, string> cell in cells ?? new Dictionary<char, string>())
+        {
+            tiles[cell.Key] = cell.Value;
+        }
         string items = string.Join(",", rows.Select(row => "[" + string.Join(",", row.Select(c => tiles[c])) + "]"));
         return "{\"cols\":" + rows[0].Length + ",\"rows\":" + rows.Length + ",\"moves\":" + moves
             + ",\"bronze\":500,\"silver\":1000,\"gold\":100000,\"factor\":" + refill + ",\"items\":["
@@ -108,6 +103,11 @@ public abstract class FieldTest : GameTest
     protected int Target(TaskColor color)
     {
         return field.TaskController.GetTaskValues().Single(target => target.Color == color).Quantity;
+    }
+
+    protected static char Letter(Fish fish)
+    {
+        return "RGBYPO"[fish.Type - ItemType.RedTile];
     }
 
     protected static void NoExceptions()
