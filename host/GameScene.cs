@@ -2,11 +2,29 @@
 // fields that the scene file would hold (jobs.md §2.4). Art, audio and UI parts are blank placeholders.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static class GameScene
 {
     private static readonly List<Component> Parts = new List<Component>();
+
+    // The steps of each field tutorial, in FieldTutorialType order, as the level set's tutorial data
+    // has them: the tip, the cells left visible (x,y,w,h; "-" none, "bonus" for a step shown over
+    // the booster bar) and the hint cells.
+    private static readonly string[][] TutorialSteps =
+    {
+        new string[0],
+        new[] { "tutorial1_text1 2,3,3,2 4,3 4,4" },
+        new[] { "tutorial2_text1 1,3,4,2 3,3 3,4", "tutorial2_text2 2,1,2,1" },
+        new[] { "tutorial3_text1 -", "tutorial3_text2 bonus", "tutorial3_text3 -", "tutorial3_text4 -", "tutorial3_text5 bonus", "tutorial3_text6 -" },
+        new[] { "tutorial4_text1 -" },
+        new[] { "tutorial5_text1 2,4,3,2 4,4 4,5" },
+        new[] { "tutorial6_text1 2,2,3,3 4,3 4,4" },
+        new[] { "tutorial7_text1 1,2,3,2 3,3 3,4" },
+        new[] { "tutorial8_text1 1,2,4,4 3,4 3,5" },
+        new[] { "tutorial9_text1 1,3,6,3 4,4 4,5" },
+    };
 
     /// <summary>
     /// Makes the board (field, generator with its piece prefabs, pools, particles, sounds), the goals
@@ -89,6 +107,20 @@ public static class GameScene
         bonuses.Dragon = Part<Dragon>(bonuses.transform, "Dragon");
         bonuses.Dragon.FieldController = field;
         bonuses.Dragon.ProgressParts = Objects(bonuses.Dragon.transform, "Progress", 10, false);
+        // The boosters' effects stay hidden until used; the lightning's clip strikes a piece on
+        // each frame, and the dragon's flames fly onto the board.
+        bonuses.Tail.gameObject.SetActive(false);
+        bonuses.MagicWand.gameObject.SetActive(false);
+        bonuses.MagicWand.SpriteAnimator = Part<tk2dSpriteAnimator>(bonuses.MagicWand.transform, "Lightning");
+        bonuses.MagicWand.SpriteAnimator.EventFrames = Enumerable.Range(0, tk2dSpriteAnimator.ClipFrames).ToArray();
+        bonuses.Hand.gameObject.SetActive(false);
+        field.Tornado = Part<Tornado>(bonuses.transform, "Tornado");
+        field.Tornado.gameObject.SetActive(false);
+        bonuses.Dragon.Particles = Array.ConvertAll(Objects(bonuses.Dragon.transform, "Flame", 5, false), flame => Add<DragonParticle>(flame));
+        foreach (DragonParticle particle in bonuses.Dragon.Particles)
+        {
+            particle.TargetParent = generator.FieldParent;
+        }
         bonuses.TailAvailableText = AvailableText(bonuses.transform, "TailAvailableText");
         bonuses.MagicWandAvailableText = AvailableText(bonuses.transform, "MagicWandAvailableText");
         bonuses.TornadoAvailableText = AvailableText(bonuses.transform, "TornadoAvailableText");
@@ -99,6 +131,12 @@ public static class GameScene
         tutorials.YourselfGroup = Objects(tutorials.transform, "YourselfGroup", 1, false)[0];
         tutorials.Tutorials = Array.ConvertAll(Objects(tutorials.transform, "Tutorial", Enum.GetValues(typeof(FieldTutorialType)).Length, true),
             tutorial => Add<FieldTutorial>(tutorial));
+        tutorials.YourselfText = Part<TextMeshController>(tutorials.YourselfGroup.transform, "YourselfText");
+        for (int type = 0; type < TutorialSteps.Length; type++)
+        {
+            tutorials.Tutorials[type].PostMessage = LangElement.TutorialEnd;
+            tutorials.Tutorials[type].Steps = Array.ConvertAll(TutorialSteps[type], step => Step(tutorials.Tutorials[type].transform, step));
+        }
 
         FieldGUIController gui = Part<FieldGUIController>(root.transform, "FieldGUI");
         gui.WindowHelper = post;
@@ -184,6 +222,34 @@ public static class GameScene
             wreath.Items[part].Animator = Part<tk2dSpriteAnimator>(wreath.transform, "Part" + part);
         }
         generator.WreathPrefab = wreath.gameObject;
+    }
+
+    /// <summary>
+    /// A tutorial step: a hidden root with its text and its mask, whose mesh is baked around the
+    /// visible cells as the editor bakes it.
+    /// </summary>
+    private static TutorialStepObject Step(Transform tutorial, string data)
+    {
+        string[] parts = data.Split(' ');
+        TutorialStepObject step = new TutorialStepObject();
+        step.Root = Objects(tutorial, parts[0], 1, false)[0];
+        step.TextMesh = Part<TextMeshController>(step.Root.transform, "Text");
+        step.Tip = (LangElement)Enum.Parse(typeof(LangElement), parts[0]);
+        step.IsBonusSelect = parts[1] == "bonus";
+        step.HintCoords = new List<ItemCoords>();
+        for (int n = 2; n < parts.Length; n++)
+        {
+            string[] cell = parts[n].Split(',');
+            step.HintCoords.Add(new ItemCoords(int.Parse(cell[0]), int.Parse(cell[1])));
+        }
+
+        TutorialMaskGenerator mask = Part<TutorialMaskGenerator>(step.Root.transform, "Mask");
+        mask.gameObject.AddComponent<MeshFilter>();
+        mask.gameObject.AddComponent<MeshRenderer>();
+        float[] rect = parts[1].Contains(",") ? Array.ConvertAll(parts[1].Split(','), float.Parse) : null;
+        Preloader.Set(mask, "IgnoreRects", rect == null ? new Rect[0] : new[] { new Rect(rect[0], rect[1], rect[2], rect[3]) });
+        mask.GenerateMesh(true);
+        return step;
     }
 
     private static FieldParticlesController Particles(Transform parent)

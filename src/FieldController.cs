@@ -89,6 +89,15 @@ public class FieldController : MonoBehaviour
 	/// </summary>
 	public bool OnItemSelect(SelectableItem item)
 	{
+		if (GetSelectionModeState())
+		{
+			if (IsInSelection(item, _selectionFilter))
+			{
+				SelectInSelectionMode(item);
+			}
+			return false;
+		}
+
 		if (!IsFree(item))
 		{
 			return false;
@@ -659,24 +668,104 @@ public class FieldController : MonoBehaviour
 		MoveItems(OnFallEnded);
 	}
 
+	public Tornado Tornado;
+
+	private Action<SelectableItem> _onSelected;
+	private SelectionFilter _selectionFilter;
+	private Tail _tail;
+	private List<Fish> _hintItems = new List<Fish>();
+
 	/// <summary>
 	/// The next selected item goes to onSelected; a null item means the selection was cancelled.
+	/// A tile selected for a swap is dropped.
 	/// </summary>
 	public void PrepareSelectionMode(Action<SelectableItem> onSelected, SelectionFilter filter)
 	{
+		if (_selectedItem != null)
+		{
+			_selectedItem.EnableSelectionIndicator(false);
+			_selectedItem = null;
+		}
+		_onSelected = onSelected;
+		_selectionFilter = filter;
 	}
 
 	public bool GetSelectionModeState()
 	{
-		return false;
+		return _onSelected != null;
 	}
 
 	public void EndSelectionMode()
 	{
+		SelectInSelectionMode(null);
 	}
 
+	void SelectInSelectionMode(SelectableItem item)
+	{
+		Action<SelectableItem> onSelected = _onSelected;
+		_onSelected = null;
+		onSelected(item);
+	}
+
+	/// <summary>
+	/// Colour tiles, line and cross pieces can always be picked; colour bombs, stones, down items
+	/// and ice only where the filter includes them; pieces that cannot move not where it excludes
+	/// them.
+	/// </summary>
+	bool IsInSelection(SelectableItem item, SelectionFilter filter)
+	{
+		if (filter.ExcludeInstances.Contains(item) || (filter.ExcludeStatic && !IsFree(item)))
+		{
+			return false;
+		}
+		if (item.Type == ItemType.RunFish)
+		{
+			return filter.IncludeSuperLong;
+		}
+		if (item is Stone)
+		{
+			return filter.IncludeBlock;
+		}
+		if (item is DownItem)
+		{
+			return filter.IncludeDown;
+		}
+		if (item is Jar)
+		{
+			return filter.IncludeIce;
+		}
+		return IsFish(item.Type);
+	}
+
+	/// <summary>
+	/// A booster's damage is over: the pieces fall and new tiles drop in, with no move counted.
+	/// </summary>
+	void EndDestroySequence()
+	{
+		_destroyer.EndDamageSequence();
+		_cascade = 0;
+		Fall();
+	}
+
+	/// <summary>
+	/// The tutorial's hint: the tiles at these cells bounce until they move or the next hint comes.
+	/// </summary>
 	public void ForceHintItems(List<ItemCoords> coords)
 	{
+		foreach (Fish fish in _hintItems)
+		{
+			fish.StopJumpAnim();
+		}
+		_hintItems = new List<Fish>();
+		foreach (ItemCoords cell in coords)
+		{
+			Fish fish = _mainField[cell.I, cell.J] as Fish;
+			if (fish != null)
+			{
+				fish.StartJumpAnim();
+				_hintItems.Add(fish);
+			}
+		}
 	}
 
 	/// <summary>
@@ -760,67 +849,139 @@ public class FieldController : MonoBehaviour
 	{
 	}
 
+	/// <summary>
+	/// The hoop flies to the picked item; the board waits until it has struck and settled.
+	/// </summary>
 	public void PrepareHoop(SelectableItem item, Tail tail)
 	{
+		_isStepRunning = true;
+		_tail = tail;
 	}
 
+	/// <summary>
+	/// The hoop strikes: the piece in its cell is destroyed (a colour bomb takes the tiles of a
+	/// random colour with it).
+	/// </summary>
 	public void UseHoop(SelectableItem item)
 	{
+		List<BaseItem> items = new List<BaseItem>();
+		_destroyer.GetSingleAndRun(item.Coords, items);
+		_destroyer.PrepareDestroySequence(items, _tail.OnTileDestroyed);
+		_destroyer.DamageAllItemsInSequence();
 	}
 
 	public void EndHoop()
 	{
+		EndDestroySequence();
 	}
 
 	/// <summary>
-	/// Returns the items the dolphin will hit, in order.
+	/// Returns the items the dolphin will hit, in order: the column from the top (up to a
+	/// diamond), then the tiles of a random colour for a colour bomb in it.
 	/// </summary>
 	public List<BaseItem> UseMagicWand(ItemCoords coords, MagicWand wand)
 	{
-		return new List<BaseItem>();
+		_isStepRunning = true;
+		List<BaseItem> items = new List<BaseItem>();
+		_destroyer.GetVerticalAndRun(coords, items);
+		_destroyer.PrepareDestroySequence(items, wand.OnTilesDestroyed);
+		return items;
 	}
 
 	public void ReportDolphinCollides(BaseItem item)
 	{
+		_destroyer.DamageItemInSequence(item);
 	}
 
 	public void ReportDolphinFinished()
 	{
+		EndDestroySequence();
 	}
 
+	/// <summary>
+	/// The tornado spins while the tiles are mixed, as a board with no move is; onEnd runs when it
+	/// is gone.
+	/// </summary>
 	public void UseTornado(Action onEnd)
 	{
+		_isStepRunning = true;
+		Tornado.Activate(onEnd);
+		Mix();
 	}
 
+	/// <summary>
+	/// The hand has carried the first tile to the second: the two change places whether they make a
+	/// line or not. Only the second slides; the hand puts the first down.
+	/// </summary>
 	public void OnHandSelection(SelectableItem first, SelectableItem second, Hand hand)
 	{
+		_movedItems = new List<BaseItem>();
+		ExchangeCells(first, second);
+		_moveController.Prepare();
+		_moveController.AddItemToMove(new MoveInfo(second as MovingItem, second.Coords));
+		_moveController.StartMove(hand.OnTileDestroyed);
 	}
 
+	/// <summary>
+	/// Input waits while the hand flies.
+	/// </summary>
 	public void ReportHandAnimationStart()
 	{
+		_isStepRunning = true;
 	}
 
 	public void ReportHandAnimationEnd()
 	{
-	}
-
-	public void EndHand()
-	{
+		_isStepRunning = false;
 	}
 
 	/// <summary>
-	/// Returns the items the dragon will damage; onAllDestroyed runs once they are gone.
+	/// Lines the hand made are destroyed as a move's are, but no move is counted.
+	/// </summary>
+	public void EndHand()
+	{
+		ComboInfoContainer combos = FindCombos();
+		if (combos.IsHasCombos())
+		{
+			_cascade = 0;
+			DestroyCombos(combos);
+		}
+		else
+		{
+			OnBoardStill();
+		}
+	}
+
+	/// <summary>
+	/// Returns the items the dragon will damage, one for each of its flames, picked at random among
+	/// the pieces a line can take; onAllDestroyed runs once they are gone.
 	/// </summary>
 	public List<BaseItem> UseDragon(Action onAllDestroyed)
 	{
-		return new List<BaseItem>();
+		_isStepRunning = true;
+		List<BaseItem> items = new List<BaseItem>();
+		foreach (BaseItem item in _mainField)
+		{
+			if (item != null && _destroyer.IsCanTakeInLine(item.Coords))
+			{
+				items.Add(item);
+			}
+		}
+		while (items.Count > BonusesController.Dragon.Particles.Length)
+		{
+			items.RemoveAt(Random.Range(0, items.Count));
+		}
+		_destroyer.PrepareDestroySequence(items, onAllDestroyed);
+		return items;
 	}
 
 	public void ReportDragonItemDamaged(BaseItem item)
 	{
+		_destroyer.DamageItemInSequence(item);
 	}
 
 	public void EndDragonSequence()
 	{
+		EndDestroySequence();
 	}
 }

@@ -2,7 +2,8 @@
 // frame loop so the game's sequences, which wait on its callbacks, go on. Every clip lasts ClipLength
 // seconds (ClipFrames frames at ClipFps); a clip whose name ends with "Idle" loops and never completes.
 // A non-looping clip fires AnimationEventTriggered(this, clip, 0) once at half time and
-// AnimationCompleted(this, clip) once at its end. As in 2D Toolkit, Play keeps the paused state
+// AnimationCompleted(this, clip) once at its end; where the scene sets EventFrames (the clip's frames that
+// carry an event), one event fires as each is reached instead. As in 2D Toolkit, Play keeps the paused state
 // (callers do `Play(x); if (Paused) Resume();`) and Play() replays the current clip, else "Default".
 using System;
 using UnityEngine;
@@ -20,12 +21,14 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
     public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> AnimationCompleted;
     public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip, int> AnimationEventTriggered;
+    public int[] EventFrames;
 
     private tk2dSpriteAnimationClip _clip;
     private float _time;
     private bool _playing;
     private bool _paused;
     private bool _eventFired;
+    private int _nextEvent;
     private int _plays;
 
     public bool Paused { get { return _paused; } }
@@ -41,6 +44,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
         _time = 0f;
         _playing = true;
         _eventFired = false;
+        _nextEvent = 0;
         _plays++;
     }
 
@@ -71,7 +75,16 @@ public class tk2dSpriteAnimator : MonoBehaviour
             return;
         }
         int plays = _plays;
-        if (!_eventFired && _time >= ClipLength / 2f)
+        bool byFrames = EventFrames != null && EventFrames.Length > 0;
+        while (byFrames && _nextEvent < EventFrames.Length && _time >= EventFrames[_nextEvent] / ClipFps)
+        {
+            int frame = EventFrames[_nextEvent++];
+            if (AnimationEventTriggered != null)
+                AnimationEventTriggered(this, clip, frame);
+            if (plays != _plays || !_playing)
+                return;
+        }
+        if (!byFrames && !_eventFired && _time >= ClipLength / 2f)
         {
             _eventFired = true;
             if (AnimationEventTriggered != null)

@@ -13,9 +13,8 @@ using Xunit;
 /// Purple), '.' a hole, '?' a random tile; new tiles come in green and purple (and red where no
 /// red is counted), so they never count for a goal a test checks.
 /// </summary>
-public class BoardTests : GameTest
+public class BoardTests : GameSceneTest
 {
-    private const string GreenPurple = "{\"green\":1,\"purple\":1}";
     private const string GreenPurpleRed = "{\"green\":1,\"purple\":1,\"red\":1}";
 
     // No line; swapping (2,0) with (3,0) makes a red line at the top, (4,4) with (5,4) no line.
@@ -40,90 +39,6 @@ public class BoardTests : GameTest
         "BYYBYYBBY", "YYBBYBBOY", "YBBYBBYBB", "BYYBOYBBY", "BYBBYBBYY",
         "YBYYBBYBB", "YYBYBYBYO", "BBYBYYBBY", "YYOYYBYYB",
     };
-
-    private AppController app;
-    private FieldController field;
-
-    private static string Level(string[] rows, int moves, string targets, string refill, string more = "")
-    {
-        Dictionary<char, string> tiles = new Dictionary<char, string>
-        {
-            { 'R', "{\"tile\":\"red\"}" }, { 'B', "{\"tile\":\"blue\"}" }, { 'Y', "{\"tile\":\"yellow\"}" },
-            { 'O', "{\"tile\":\"orange\"}" }, { 'G', "{\"tile\":\"green\"}" }, { 'P', "{\"tile\":\"purple\"}" },
-            { '.', "null" }, { '?', "{}" },
-        };
-        string items = string.Join(",", rows.Select(row => "[" + string.Join(",", row.Select(c => tiles[c])) + "]"));
-        return "{\"cols\":" + rows[0].Length + ",\"rows\":" + rows.Length + ",\"moves\":" + moves
-            + ",\"bronze\":500,\"silver\":1000,\"gold\":100000,\"factor\":" + refill + ",\"items\":["
-            + items + "],\"targets\":" + targets + more + "}";
-    }
-
-    /// <summary>
-    /// Stores the bundled set with the given level as level 4 of the first season (no tutorial
-    /// there), starts the program, and plays that level from the menu.
-    /// </summary>
-    private void Play(string level)
-    {
-        JsonNode set = JsonNode.Parse(File.ReadAllText(Path.Combine(StandIn.ResourcesPath, "levels.json")));
-        set["data"]["seasons"][0]["levels"][3] = JsonNode.Parse(level);
-        PlayerPrefs.SetString(RemoteLevelLoader.LOCAL_LEVELS_KEY, set.ToJsonString());
-        PlayerPrefs.SetString("CheckTime", DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss"));
-
-        Preloader.Build();
-        Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == AppController.MENU_SCENE_NAME, 10f));
-        app = AppController.GetInstance();
-        app.currentSeason = 0;
-        app.currentLevel = 3;
-        app.currentLevelVersion = LevelType.Normal;
-        app.StartBattle();
-        Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == AppController.GAME_SCENE_NAME, 10f));
-        StandIn.Step();
-        field = UnityEngine.Object.FindObjectOfType<FieldController>();
-        Assert.True(app.WindowsController.HasActiveWindow(WindowType.LevelTasks));
-    }
-
-    private void WaitForInput()
-    {
-        Assert.True(StandIn.RunUntil(() => !field.GetInputLockedState(), 20f), "the board comes to rest");
-    }
-
-    private Fish At(int i, int j)
-    {
-        return field.FieldGenerator.FieldParent.GetComponentsInChildren<Fish>()
-            .Single(fish => fish.Coords.I == i && fish.Coords.J == j);
-    }
-
-    private static void Tap(SelectableItem item)
-    {
-        item.gameObject.SendMessage("OnMouseDown");
-    }
-
-    /// <summary>
-    /// Taps the first piece, then the second, and waits for the board to come to rest.
-    /// </summary>
-    private void Swap(int i1, int j1, int i2, int j2)
-    {
-        WaitForInput();
-        Tap(At(i1, j1));
-        Tap(At(i2, j2));
-        Assert.True(field.GetInputLockedState());
-        WaitForInput();
-    }
-
-    private int Target(TaskColor color)
-    {
-        return field.TaskController.GetTaskValues().Single(target => target.Color == color).Quantity;
-    }
-
-    private static char Letter(Fish fish)
-    {
-        return "RGBYPO"[fish.Type - ItemType.RedTile];
-    }
-
-    private static void NoExceptions()
-    {
-        Assert.True(StandIn.Exceptions.Count == 0, string.Join("\n", StandIn.Exceptions));
-    }
 
     [Fact]
     public void TheBoardIsBuiltAsTheLevelSays()
