@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -13,10 +10,8 @@ using Xunit;
 /// Purple), '.' a hole, '?' a random tile; new tiles come in green and purple (and red where no
 /// red is counted), so they never count for a goal a test checks.
 /// </summary>
-public class BoardTests : GameSceneTest
+public class BoardTests : FieldTest
 {
-    private const string GreenPurpleRed = "{\"green\":1,\"purple\":1,\"red\":1}";
-
     // No line; swapping (2,0) with (3,0) makes a red line at the top, (4,4) with (5,4) no line.
     private static readonly string[] Plain =
     {

@@ -7,7 +7,7 @@ using Xunit;
 /// has one of each. New tiles come in green and purple, which the board has none of, or, where
 /// long cascades would follow, in every colour.
 /// </summary>
-public class BoostersTests : GameSceneTest
+public class BoostersTests : FieldTest
 {
     private const string Reds = "{\"red\":{\"count\":50}}";
     private const string AllColours = "{\"red\":1,\"green\":1,\"blue\":1,\"yellow\":1,\"purple\":1,\"orange\":1}";

@@ -1,16 +1,22 @@
+using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The field tutorials of the first levels, on the bundled level set.
 /// </summary>
-public class FieldTutorialsTests : GameSceneTest
+public class FieldTutorialsTests : FieldTest
 {
     private FieldTutorialsContoller tutorials;
 
+    /// <summary>
+    /// Plays the bundled level of this index and returns the steps of its tutorial.
+    /// </summary>
     private TutorialStepObject[] Steps(int level, FieldTutorialType type)
     {
-        Play(null, level);
+        JsonNode set = JsonNode.Parse(File.ReadAllText(Path.Combine(StandIn.ResourcesPath, "levels.json")));
+        Play(set["data"]["seasons"][0]["levels"][level].ToJsonString(), level);
         tutorials = field.TutorialsController;
         return tutorials.Tutorials[(int)type].Steps;
     }

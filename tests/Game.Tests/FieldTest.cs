@@ -7,22 +7,18 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Base of the tests on the game scene: the game is given its own levels the way it loads a stored
-/// remote set, starts as the program does, and reaches the game scene through StartBattle; taps go
-/// to the pieces as a touch would.
+/// Base of the board tests: a level written as rows of letters (extra letters map to cells the
+/// test gives), played from the menu, and taps on its pieces.
 /// </summary>
-public abstract class GameSceneTest : GameTest
+public abstract class FieldTest : GameTest
 {
     protected const string GreenPurple = "{\"green\":1,\"purple\":1}";
+    protected const string GreenPurpleRed = "{\"green\":1,\"purple\":1,\"red\":1}";
 
     protected AppController app;
     protected FieldController field;
 
-    /// <summary>
-    /// A level whose rows are written top to bottom, one letter a tile (Red, Blue, Yellow, Orange,
-    /// Green, Purple), '.' a hole, '?' a random tile; refill gives the new tiles' colour weights.
-    /// </summary>
-    protected static string Level(string[] rows, int moves, string targets, string refill, string more = "")
+    protected static string Level(string[] rows, int moves, string targets, string refill, string more = "", Dictionary<char, string> cells = null)
     {
         Dictionary<char, string> tiles = new Dictionary<char, string>
         {
@@ -30,6 +26,10 @@ public abstract class GameSceneTest : GameTest
             { 'O', "{\"tile\":\"orange\"}" }, { 'G', "{\"tile\":\"green\"}" }, { 'P', "{\"tile\":\"purple\"}" },
             { '.', "null" }, { '?', "{}" },
         };
+        foreach (KeyValuePair<char, string> cell in cells ?? new Dictionary<char, string>())
+        {
+            tiles[cell.Key] = cell.Value;
+        }
         string items = string.Join(",", rows.Select(row => "[" + string.Join(",", row.Select(c => tiles[c])) + "]"));
         return "{\"cols\":" + rows[0].Length + ",\"rows\":" + rows.Length + ",\"moves\":" + moves
             + ",\"bronze\":500,\"silver\":1000,\"gold\":100000,\"factor\":" + refill + ",\"items\":["
@@ -37,17 +37,14 @@ public abstract class GameSceneTest : GameTest
     }
 
     /// <summary>
-    /// Stores the bundled set with the given level, if any, as the level of the first season at
-    /// that index (4, with no tutorial, by default), starts the program, and plays that level from
+    /// Stores the bundled set with the given level in the first season, as its level of that index
+    /// (the fourth by default: no tutorial there), starts the program, and plays that level from
     /// the menu.
     /// </summary>
     protected void Play(string level, int index = 3)
     {
         JsonNode set = JsonNode.Parse(File.ReadAllText(Path.Combine(StandIn.ResourcesPath, "levels.json")));
-        if (level != null)
-        {
-            set["data"]["seasons"][0]["levels"][index] = JsonNode.Parse(level);
-        }
+        set["data"]["seasons"][0]["levels"][index] = JsonNode.Parse(level);
         PlayerPrefs.SetString(RemoteLevelLoader.LOCAL_LEVELS_KEY, set.ToJsonString());
         PlayerPrefs.SetString("CheckTime", DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss"));
 
