@@ -202,7 +202,10 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        static System.Random rng = new System.Random();
+
+        /// <summary>Stand-in only: StandIn.Reset starts the sequence over, so that a run repeats.</summary>
+        internal static void Restart() { rng = new System.Random(1); }
 
         /// <summary>Integer in [min, max): max excluded; min when max &lt;= min.</summary>
         public static int Range(int min, int max)

@@ -31,8 +31,8 @@ namespace UnityEngine
         static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
 
         /// <summary>Destroys every object (OnDisable, OnDestroy, as the app's end does, so that no handler stays on a
-        /// static event) and starts over at time 0 in "preloader"; the ad, tracker and notification stand-ins forget
-        /// what they were given.</summary>
+        /// static event) and starts over at time 0 in "preloader", with the same random sequence; the ad, tracker and
+        /// notification stand-ins forget what they were given.</summary>
         public static void Reset()
         {
             foreach (GameObject g in Objects.ToArray())
@@ -45,6 +45,7 @@ namespace UnityEngine
             pendingOps.Clear();
             Time.deltaTime = Time.time = Time.realtimeSinceStartup = Time.timeSinceLevelLoad = 0f;
             Time.frameCount = 0;
+            Random.Restart();
             Application.loadedLevelName = "preloader";
             Log.Clear();
             Exceptions.Clear();
