@@ -23,6 +23,7 @@ public class FieldController : MonoBehaviour
 	public BonusesController BonusesController;
 	public FieldGenerator FieldGenerator;
 	public FieldTutorialsContoller TutorialsController;
+	public Tornado Tornado;
 
 	private BaseItem[,] _mainField = new BaseItem[9, 9];
 	private BaseItem[,] _backField = new BaseItem[9, 9];
@@ -46,6 +47,11 @@ public class FieldController : MonoBehaviour
 	private int _piecesMoving;
 	private bool _isOilDamaged;
 	private bool _isBossDamaged;
+
+	private Action<SelectableItem> _onSelected;
+	private SelectionFilter _selectionFilter;
+	private Tail _tail;
+	private List<Fish> _hintItems = new List<Fish>();
 
 	/// <summary>
 	/// Colour tiles are the FishBegin..FishEnd range.
@@ -1019,13 +1025,6 @@ public class FieldController : MonoBehaviour
 		}
 		return PoolController.GetFreeItem();
 	}
-
-	public Tornado Tornado;
-
-	private Action<SelectableItem> _onSelected;
-	private SelectionFilter _selectionFilter;
-	private Tail _tail;
-	private List<Fish> _hintItems = new List<Fish>();
 
 	/// <summary>
 	/// The next selected item goes to onSelected; a null item means the selection was cancelled.
