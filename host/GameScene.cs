@@ -84,8 +84,8 @@ public static class GameScene
         task.Emmiter = Part<EndMovesEmmiter>(task.transform, "EndMovesEmmiter");
         task.Emmiter.TaskController = task;
         task.Emmiter.StarPrefab = Part<MoveParticle>(prefabs, "Star").gameObject;
-        task.Emmiter.EmmisionPoint = At(task.Emmiter.transform, "EmmisionPoint", new Vector3(0f, 400f, 0f));
-        task.Emmiter.TargetPoint = At(task.Emmiter.transform, "TargetPoint", new Vector3(0f, -200f, 0f));
+        task.Emmiter.EmmisionPoint = Preloader.Node(task.Emmiter.transform, "EmmisionPoint", 0f, 400f);
+        task.Emmiter.TargetPoint = Preloader.Node(task.Emmiter.transform, "TargetPoint", 0f, -200f);
         task.ParticlesController = Part<TaskParticlesController>(generator.FieldTaskParticlesParent, "TaskParticles");
         TaskParticlesPoolController taskPool = Part<TaskParticlesPoolController>(task.ParticlesController.transform, "Pool");
         task.ParticlesController.PoolController = taskPool;
@@ -162,12 +162,12 @@ public static class GameScene
         Transform board = generator.transform;
         generator.FieldController = field;
         generator.PoolController = field.PoolController;
-        generator.FieldParent = At(board, "Field", Vector3.zero);
-        generator.FieldTaskParticlesParent = At(board, "FieldTaskParticles", Vector3.zero);
+        generator.FieldParent = Preloader.Node(board, "Field", 0f, 0f);
+        generator.FieldTaskParticlesParent = Preloader.Node(board, "FieldTaskParticles", 0f, 0f);
         // What lies on the board's cells moves with the board when a smaller level is centred.
-        generator.FieldBackgroundParent = At(generator.FieldParent, "FieldBackground", Vector3.zero);
-        Transform background = At(generator.FieldParent, "Background", Vector3.zero);
-        Transform outlines = At(generator.FieldParent, "Outlines", Vector3.zero);
+        generator.FieldBackgroundParent = Preloader.Node(generator.FieldParent, "FieldBackground", 0f, 0f);
+        Transform background = Preloader.Node(generator.FieldParent, "Background", 0f, 0f);
+        Transform outlines = Preloader.Node(generator.FieldParent, "Outlines", 0f, 0f);
         generator.BackgroundLines = new BackgroundCellLine[9];
         generator.Outlines = new OutlineLine[9];
         for (int j = 0; j < 9; j++)
@@ -193,7 +193,7 @@ public static class GameScene
             }
         }
 
-        generator.BagsParent = At(generator.FieldParent, "Bags", Vector3.zero).gameObject;
+        generator.BagsParent = Preloader.Node(generator.FieldParent, "Bags", 0f, 0f).gameObject;
         generator.BagsLine = new BackgroundCellLine();
         generator.BagsLine.Item = Objects(generator.BagsParent.transform, "Bag", 9, false);
         for (int i = 0; i < 9; i++)
@@ -300,7 +300,7 @@ public static class GameScene
 
     private static T Part<T>(Transform parent, string name) where T : Component
     {
-        return Add<T>(At(parent, name, Vector3.zero).gameObject);
+        return Add<T>(Preloader.Node(parent, name, 0f, 0f).gameObject);
     }
 
     private static T Add<T>(GameObject go) where T : Component
@@ -310,20 +310,12 @@ public static class GameScene
         return part;
     }
 
-    private static Transform At(Transform parent, string name, Vector3 localPosition)
-    {
-        Transform t = new GameObject(name).transform;
-        t.parent = parent;
-        t.localPosition = localPosition;
-        return t;
-    }
-
     private static GameObject[] Objects(Transform parent, string name, int count, bool active)
     {
         GameObject[] objects = new GameObject[count];
         for (int i = 0; i < count; i++)
         {
-            objects[i] = At(parent, name + i, Vector3.zero).gameObject;
+            objects[i] = Preloader.Node(parent, name + i, 0f, 0f).gameObject;
             objects[i].SetActive(active);
         }
         return objects;

@@ -33,7 +33,7 @@ public static class MapScene
         scroller.tk2dMainCamera = mainCamera;
 
         // The map is 1920 units tall; level 1 is at the bottom and the paywall gate at the top.
-        Transform content = Node(scroll.transform, "Map", 0f, 0f);
+        Transform content = Preloader.Node(scroll.transform, "Map", 0f, 0f);
         scroller.MainTransform = content;
         map.Background = Child<tk2dSprite>(content, "Background", 0f, 0f);
         scroller.BackgroundTransform = map.Background.transform;
@@ -59,7 +59,7 @@ public static class MapScene
         {
             GiftsBagController bag = Child<GiftsBagController>(content, "GiftsBag" + (i + 1), 250f, 650f + i * 560f);
             bag.GiftsBagIndex = i + 1;
-            bag.ToolTipObject = Node(bag.transform, "ToolTip", 0f, 60f).gameObject;
+            bag.ToolTipObject = Preloader.Node(bag.transform, "ToolTip", 0f, 60f).gameObject;
             bag.ToolTipObject.SetActive(false);
             bag.StarsAmountLabel = Child<TextMeshController>(bag.ToolTipObject.transform, "StarsAmountLabel", 0f, 0f);
             bag.StarsAmountLabel.gameObject.AddComponent<GUILocalizedText>().Element = LangElement.GiftsBagToolTipText;
@@ -68,14 +68,14 @@ public static class MapScene
 
         // The clouds at both ends: pulled past their limit, they close over the map while the season
         // changes under them. The switch animator's clips send the change and the reopening.
-        Transform clouds = Node(content, "Clouds", 0f, 0f);
+        Transform clouds = Preloader.Node(content, "Clouds", 0f, 0f);
         scroller.CloudsGroup = clouds;
         MapChangeSeasonsController seasons = scroller.SeasonsController;
-        seasons.CloudsTopGroup = Node(clouds, "CloudsTop", 0f, 1920f).gameObject;
+        seasons.CloudsTopGroup = Preloader.Node(clouds, "CloudsTop", 0f, 1920f).gameObject;
         seasons.TopSprite = Child<tk2dSprite>(seasons.CloudsTopGroup.transform, "TopClouds", 0f, 0f).gameObject;
         seasons.ArrowTopSprite = Child<tk2dSprite>(seasons.CloudsTopGroup.transform, "ArrowTop", 0f, -100f);
         seasons.ArrowTopAnimator = seasons.ArrowTopSprite.gameObject.AddComponent<Animator>();
-        seasons.CloudsBottomGroup = Node(clouds, "CloudsBottom", 0f, 0f).gameObject;
+        seasons.CloudsBottomGroup = Preloader.Node(clouds, "CloudsBottom", 0f, 0f).gameObject;
         seasons.BottomSprite = Child<tk2dSprite>(seasons.CloudsBottomGroup.transform, "BottomClouds", 0f, 0f).gameObject;
         seasons.ArrowBottomSprite = Child<tk2dSprite>(seasons.CloudsBottomGroup.transform, "ArrowBottom", 0f, 100f);
         seasons.ArrowBottomAnimator = seasons.ArrowBottomSprite.gameObject.AddComponent<Animator>();
@@ -94,7 +94,7 @@ public static class MapScene
         lives.Bubbles = new GameObject[5];
         for (int i = 0; i < lives.Bubbles.Length; i++)
         {
-            lives.Bubbles[i] = Node(lives.transform, "Bubble" + (i + 1), i * 20f, 0f).gameObject;
+            lives.Bubbles[i] = Preloader.Node(lives.transform, "Bubble" + (i + 1), i * 20f, 0f).gameObject;
         }
         CoinsPanelController coins = Child<CoinsPanelController>(gui.transform, "CoinsPanel", 0f, 0f);
         map.MailButton = Child<MapMailButton>(gui.transform, "MailButton", 0f, 0f);
@@ -134,7 +134,7 @@ public static class MapScene
         parallax.control = ParallaxControl.ObjectPosition;
         parallax.targetTransfom = map;
         ParallaxObject layer = new ParallaxObject();
-        layer.gameObject = Node(group, "CloudsLayer", 0f, 0f).gameObject;
+        layer.gameObject = Preloader.Node(group, "CloudsLayer", 0f, 0f).gameObject;
         layer.Mode = TargetUseAxis.Both;
         layer.mass = 10f;
         layer.verticalDirection = ParallaxDirection.Top;
@@ -142,16 +142,8 @@ public static class MapScene
         return parallax;
     }
 
-    private static Transform Node(Transform parent, string name, float x, float y)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent;
-        go.transform.localPosition = new Vector3(x, y, 0f);
-        return go.transform;
-    }
-
     private static T Child<T>(Transform parent, string name, float x, float y) where T : Component
     {
-        return Node(parent, name, x, y).gameObject.AddComponent<T>();
+        return Preloader.Node(parent, name, x, y).gameObject.AddComponent<T>();
     }
 }

@@ -92,6 +92,17 @@ public static class Preloader
         return part;
     }
 
+    /// <summary>
+    /// An empty child object at a local position in the parent.
+    /// </summary>
+    internal static Transform Node(Transform parent, string name, float x, float y)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent;
+        go.transform.localPosition = new Vector3(x, y, 0f);
+        return go.transform;
+    }
+
     internal static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
