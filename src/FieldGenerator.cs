@@ -629,30 +629,29 @@ public class FieldGenerator : MonoBehaviour
 	}
 
 	/// <summary>
-	/// This index order is not the same as GetItemTypeFromIndex, so the chance it checks may belong
-	/// to another colour. Types that are not listed check index 0.
+	/// This index order matches GetItemTypeFromIndex. Types that are not listed check index 0.
 	/// </summary>
 	bool IsCanGenerateItem (ItemType type)
 	{
 		int indx = 0;
 		switch (type) {
 		case ItemType.RedTile:
-			indx = 0;
+			indx = 4;
 			break;
 		case ItemType.GreenTile:
 			indx = 1;
 			break;
 		case ItemType.BlueTile:
-			indx = 2;
+			indx = 0;
 			break;
 		case ItemType.YellowTile:
-			indx = 3;
+			indx = 5;
 			break;
 		case ItemType.PurpleTile:
-			indx = 4;
+			indx = 3;
 			break;
 		case ItemType.OrangeTile:
-			indx = 6;
+			indx = 2;
 			break;
 		}
 

@@ -51,6 +51,17 @@ public class BoardTests : FieldTest
     }
 
     [Fact]
+    public void AReadyMadeLineIsBrokenWithAColourOfTheLevelsDataOrRefill()
+    {
+        Play(Level(new[] { "GRRRG", "BGBGB" }, 20, "{\"red\":{\"count\":10}}", "{\"red\":1,\"green\":1}"));
+
+        Fish[] fishes = field.FieldGenerator.FieldParent.GetComponentsInChildren<Fish>();
+        Assert.NotEqual("RRR", new string(Enumerable.Range(1, 3).Select(i => Letter(At(i, 0))).ToArray()));
+        Assert.All(fishes, fish => Assert.Contains(fish.Type, new[] { ItemType.RedTile, ItemType.GreenTile, ItemType.BlueTile }));
+        NoExceptions();
+    }
+
+    [Fact]
     public void AMatchingSwapDestroysTheLineScoresCountsTheGoalRefillsAndUsesAMove()
     {
         Play(Level(Plain, 20, "{\"red\":{\"count\":10}}", GreenPurple));
