@@ -1,9 +1,12 @@
-// Stand-in for OpenIAB (in-app billing, namespace OnePF): no store. Billing is supported, the inventory
-// query answers every SKU with a price, and a purchase FAILS as unpaid ("unpaid") unless a test's own
-// code has set the stand-in-only switch OpenIAB.StandInPays. A paid purchase stays owned until it is
-// consumed; only owned purchases can be consumed. Callbacks are raised at once, inside the call.
+// Stand-in for OpenIAB (in-app billing, namespace OnePF): no store. Billing is supported; the inventory
+// query answers the details of each SKU that a caller has priced in OpenIAB.StandInPrices (empty unless a
+// test's own call fills it) and leaves every other SKU unknown. A purchase FAILS as unpaid ("unpaid")
+// unless a test's own code has set the stand-in-only switch OpenIAB.StandInPays. A paid purchase stays
+// owned until it is consumed; only owned purchases can be consumed. StandIn.Reset clears the prices, the
+// switch and the owned purchases. Callbacks are raised at once, inside the call.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace OnePF
 {
@@ -65,6 +68,9 @@ namespace OnePF
     {
         /// Stand-in only: when true (set only by a test's own call) a purchase is paid; default false.
         public static bool StandInPays;
+        /// Stand-in only: the store's price of each SKU, in StandInCurrency; given only by a test's own call.
+        public static readonly Dictionary<string, decimal> StandInPrices = new Dictionary<string, decimal>();
+        public static string StandInCurrency = "USD";
 
         private static readonly List<Purchase> _owned = new List<Purchase>();
         private static int _lastOrder;
@@ -78,10 +84,16 @@ namespace OnePF
             var inventory = new Inventory();
             foreach (string sku in skus)
             {
+                decimal price;
+                if (!StandInPrices.TryGetValue(sku, out price))
+                    continue;
+                string value = price.ToString("0.00", CultureInfo.InvariantCulture);
+                string text = value + " " + StandInCurrency;
                 inventory.Details[sku] = new SkuDetails
                 {
-                    Sku = sku, Price = "$0.99", PriceValue = "0.99", CurrencyCode = "USD",
-                    Json = "{\"productId\":\"" + sku + "\",\"price\":\"$0.99\",\"price_amount_micros\":990000,\"price_currency_code\":\"USD\"}"
+                    Sku = sku, Price = text, PriceValue = value, CurrencyCode = StandInCurrency,
+                    Json = "{\"productId\":\"" + sku + "\",\"price\":\"" + text + "\",\"price_amount_micros\":"
+                        + (long)(price * 1000000) + ",\"price_currency_code\":\"" + StandInCurrency + "\"}"
                 };
             }
             foreach (Purchase purchase in _owned)
@@ -111,6 +123,14 @@ namespace OnePF
         }
 
         public static void unbindService() { }
+
+        internal static void StandInReset()
+        {
+            StandInPays = false;
+            StandInPrices.Clear();
+            StandInCurrency = "USD";
+            _owned.Clear();
+        }
     }
 
     public static class OpenIABEventManager

@@ -31,8 +31,8 @@ namespace UnityEngine
         static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
 
         /// <summary>Destroys every object (OnDisable, OnDestroy, as the app's end does, so that no handler stays on a
-        /// static event) and starts over at time 0 in "preloader", with the same random sequence; the ad, tracker and
-        /// notification stand-ins forget what they were given.</summary>
+        /// static event) and starts over at time 0 in "preloader", with the same random sequence; the ad, tracker,
+        /// notification and store stand-ins forget what they were given.</summary>
         public static void Reset()
         {
             foreach (GameObject g in Objects.ToArray())
@@ -57,6 +57,7 @@ namespace UnityEngine
             Advertisements.Advertisement.StandInResult = Advertisements.ShowResult.Skipped;
             ru.brileren.RenviTro.EventTracker.Instance.Sent.Clear();
             LocalNotificationManager.Scheduled.Clear();
+            OnePF.OpenIAB.StandInReset();
         }
 
         /// <summary>One frame: Start, Update, coroutines, LateUpdate, end-of-frame coroutines, destroys, a

@@ -31,7 +31,6 @@ public abstract class GameTest : IDisposable
     {
         Server.Dispose();
         StandIn.Reset();
-        OnePF.OpenIAB.StandInPays = false;
         if (Directory.Exists(DataRoot))
         {
             Directory.Delete(DataRoot, true);

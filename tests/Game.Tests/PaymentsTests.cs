@@ -10,10 +10,22 @@ namespace PaymentsTests
 {
     /// <summary>
     /// Payment tests start as the map tests do and reach the bank, the booster shop, the chest and the
-    /// offers through the map. The billing stand-in is unpaid unless a test sets OpenIAB.StandInPays.
+    /// offers through the map. The billing stand-in is unpaid unless a test sets OpenIAB.StandInPays, and
+    /// knows no price unless a test gives it some.
     /// </summary>
     public abstract class PaymentsTest : MapTests.MapTest
     {
+        /// <summary>Gives the store its own price for each SKU the game sells.</summary>
+        protected static void PriceTheStore()
+        {
+            string[] skus = { "coins1", "coins2", "coins3", "coins4", "action1", "action2", "action3" };
+            decimal[] prices = { 1.49m, 4.49m, 8.49m, 12.49m, 0.79m, 5.49m, 11.99m };
+            for (int i = 0; i < skus.Length; i++)
+            {
+                OpenIAB.StandInPrices[skus[i]] = prices[i];
+            }
+        }
+
         /// <summary>A part the editor wired into a private field, found under its owner by the field's name.</summary>
         protected static T Wired<T>(Component owner, string field) where T : Component
         {
@@ -47,14 +59,17 @@ namespace PaymentsTests
         [Fact]
         public void BankListsItsPackagesWithTheStorePrices()
         {
+            PriceTheStore();
             Start(Progress(0, 3, 1));
-            string[] crossed = { "0.99", "4.95", "9.90", "14.85" };
+            string[] real = { "1.49 USD", "4.49 USD", "8.49 USD", "12.49 USD" };
+            // The crossed-out price is the first package's price times the pack size.
+            string[] crossed = { "1.49", "7.45", "14.90", "22.35" };
             BankWindow bank = OpenBank();
             Assert.Equal(4, bank._buttons.Length);
             for (int i = 0; i < bank._buttons.Length; i++)
             {
                 Assert.Equal((PurchaseType)i, bank._buttons[i].Type);
-                Assert.Equal("$0.99", Wired<TextMeshController>(bank._buttons[i], "realPrice").Text);
+                Assert.Equal(real[i], Wired<TextMeshController>(bank._buttons[i], "realPrice").Text);
                 Assert.Equal(crossed[i], Wired<TextMeshController>(bank._buttons[i], "crossedPrice").Text);
             }
             NoExceptions();
@@ -64,7 +79,10 @@ namespace PaymentsTests
         public void UnpaidPackageShowsPaymentFailedAndAddsNothingAndTheNextTryGoesThrough()
         {
             Start(Progress(0, 3, 1));
-            Buy(OpenBank(), PurchaseType.CoinsPackage2);
+            BankWindow bank = OpenBank();
+            // A store that knows no price: the game's own.
+            Assert.Equal("8.99 $", Wired<TextMeshController>(bank._buttons[1], "realPrice").Text);
+            Buy(bank, PurchaseType.CoinsPackage2);
 
             Assert.False(App.WindowsController.HasActiveWindow(WindowType.Bank));
             ErrorWindow error = Window<ErrorWindow>(WindowType.Error);
@@ -84,6 +102,7 @@ namespace PaymentsTests
         [Fact]
         public void PaidPackageAddsSavesAndShowsTheCoinsAndRecordsThePurchase()
         {
+            PriceTheStore();
             Start(Progress(0, 3, 1));
             PurchaseData paid = null;
             Action<PurchaseData> onPaid = delegate(PurchaseData data) { paid = data; };
@@ -102,11 +121,11 @@ namespace PaymentsTests
             // The store's details of the paid SKU are passed on.
             Assert.Equal(ShopTypes.Coins3, paid.Type);
             Assert.Equal("USD", paid.CurrencyCode);
-            Assert.Equal(990000, paid.PriceInMicros);
+            Assert.Equal(8490000, paid.PriceInMicros);
             Assert.False(string.IsNullOrEmpty(paid.TransactionID));
 
             OffersdataModel offers = PlayerPrefsSaver.ReadActionsData();
-            Assert.Equal(0.99f, offers.TotalPurchased);
+            Assert.Equal(8.49f, offers.TotalPurchased);
             Assert.False(string.IsNullOrEmpty(offers.PrevTransactionTime));
             Assert.False(offers.IsFirstActionPurchased || offers.IsSecondActionPurchased);
             NoExceptions();
@@ -119,11 +138,12 @@ namespace PaymentsTests
         [Fact]
         public void PaymentControllerTellsWhenTheStorePricesHaveArrived()
         {
+            OpenIAB.StandInPrices["coins4"] = 12.49m;
             PaymentController payments = Preloader.Build().GetComponent<AppController>().PaymentController;
             string price = null;
             payments.OnQueryInventorySucceded += delegate { price = payments.GetPriceForPackage(PurchaseType.CoinsPackage4); };
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "menu", 20f));
-            Assert.Equal("$0.99", price);
+            Assert.Equal("12.49 USD", price);
         }
     }
 
@@ -135,6 +155,7 @@ namespace PaymentsTests
         {
             // The first map opening of a new process, with level 8 passed.
             typeof(MapGUIController).GetField("firstLaunch", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            PriceTheStore();
             PlayerPrefsSaver.WriteUserData(Progress(0, 8, 1));
             Preloader.Build();
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "menu", 20f));
@@ -144,7 +165,7 @@ namespace PaymentsTests
             OfferWindow offer = Window<OfferWindow>(WindowType.Offers);
             StandIn.Step();
             Assert.Equal(LangManager.GetText(LangElement.OfferWindowHeader1), Wired<TextMeshController>(offer, "_headerTextMesh").Text);
-            Assert.Equal("$0.99", Wired<TextMeshController>(offer, "_priceTextMesh").Text);
+            Assert.Equal("0.79 USD", Wired<TextMeshController>(offer, "_priceTextMesh").Text);
             OpenIAB.StandInPays = true;
             Wired<tk2dUIItem>(offer, "_buyButton").Click();
             StandIn.Step();
@@ -210,6 +231,7 @@ namespace PaymentsTests
         [Fact]
         public void ChestButtonSellsTheBiggestOfferPackage()
         {
+            PriceTheStore();
             Start(Progress(0, 3, 1));
             OpenIAB.StandInPays = true;
             Map.ChestButton.Click();
@@ -217,7 +239,7 @@ namespace PaymentsTests
 
             ShowsCoins(2250);
             Assert.Equal("2000", Window<RewardWindow>(WindowType.Reward).RewardText.Text);
-            Assert.Equal(0.99f, PlayerPrefsSaver.ReadActionsData().TotalPurchased);
+            Assert.Equal(11.99f, PlayerPrefsSaver.ReadActionsData().TotalPurchased);
             NoExceptions();
         }
     }
