@@ -1,5 +1,5 @@
 // The "cheat" scene, made in code because scenes are not written: the objects and the editor-wired
-// fields that the scene file would hold (jobs.md §2.17). Art, audio and UI parts are blank placeholders.
+// fields that the scene file would hold. Art, audio and UI parts are blank placeholders.
 using System;
 using UnityEngine;
 using UnityEngine.UI;

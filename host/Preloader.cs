@@ -1,5 +1,5 @@
 // The first scene ("preloader"), made in code because scenes are not written: the objects and the
-// editor-wired fields that the scene file would hold (jobs.md §1.3). Art, audio and UI parts are
+// editor-wired fields that the scene file would hold. Art, audio and UI parts are
 // blank placeholders.
 using System.Reflection;
 using UnityEngine;

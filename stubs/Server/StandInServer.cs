@@ -1,5 +1,5 @@
 // Stand-in for the outside servers the game talks to (none of them rebuilt): one small HTTP server on
-// 127.0.0.1, all state in memory, plain rules read from the client's protocol (jobs.md §4.1-4.4).
+// 127.0.0.1, all state in memory, plain rules read from the client's protocol.
 // - POST /              the game server's methods: one session per player (a new sign-in replaces it; a
 //                       session the server does not know answers error_id 2), progress merged (counts keep
 //                       their maximum, flags once set stay set), requests for lives and keys between

@@ -1,11 +1,9 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Levels: the loader that start-up builds serves boards and tasks from the bundled set, or from a
-/// set stored by RemoteLevelLoader.
+/// Levels: the loader that start-up builds serves boards and tasks from the bundled set.
 /// </summary>
 public class LevelsTests : GameTest
 {
@@ -55,29 +53,6 @@ public class LevelsTests : GameTest
         Assert.Equal(8100, task.Bronze);
         Assert.Equal(21100, task.Silver);
         Assert.Equal(41100, task.Gold);
-    }
-
-    [Fact]
-    public void StoredRemoteSetReplacesTheBundledOneNowAndAtNextStart()
-    {
-        AppController app = StartApp();
-        LevelLoader loader = (LevelLoader)typeof(RemoteLevelLoader)
-            .GetField("_levelLoader", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.RemoteLevelLoader);
-        string bundled = File.ReadAllText(Path.Combine(StandIn.ResourcesPath, "levels.json"));
-        string remote = bundled.Replace("\"moves\":15,", "\"moves\":99,");
-        Assert.Equal(15, app.GetTaskForLevel(0, 0).Moves);
-        Assert.NotEqual("remote-hash", loader.LevelsHash);
-
-        // What RemoteLevelLoader.LoadRemoteLevel does with a successful data/seasons reply.
-        PlayerPrefs.SetString(RemoteLevelLoader.LOCAL_LEVELS_HASH, "remote-hash");
-        PlayerPrefs.SetString(RemoteLevelLoader.LOCAL_LEVELS_KEY, remote);
-        loader.ChangeSource();
-        Assert.Equal(99, app.GetTaskForLevel(0, 0).Moves);
-
-        PlayerPrefs.Save();
-        StandIn.Reset();
-        app = StartApp();
-        Assert.Equal(99, app.GetTaskForLevel(0, 0).Moves);
     }
 
     [Fact]

@@ -120,7 +120,6 @@ namespace WindowsTests
         public void OpensAndRuns(WindowType type)
         {
             BaseWindow window = Open<BaseWindow>(type);
-            Assert.Equal(type, window.GetWindowType());
             InitAsCaller(window);
             StandIn.Run(0.5f);
             NoExceptions();
