@@ -68,9 +68,9 @@ namespace OnePF
     {
         /// Stand-in only: when true (set only by a test's own call) a purchase is paid; default false.
         public static bool StandInPays;
-        /// Stand-in only: the store's price of each SKU, in StandInCurrency; given only by a test's own call.
+        /// Stand-in only: the store's price of each SKU, in US dollars; given only by a test's own call.
         public static readonly Dictionary<string, decimal> StandInPrices = new Dictionary<string, decimal>();
-        public static string StandInCurrency = "USD";
+        private const string Currency = "USD";
 
         private static readonly List<Purchase> _owned = new List<Purchase>();
         private static int _lastOrder;
@@ -88,12 +88,12 @@ namespace OnePF
                 if (!StandInPrices.TryGetValue(sku, out price))
                     continue;
                 string value = price.ToString("0.00", CultureInfo.InvariantCulture);
-                string text = value + " " + StandInCurrency;
+                string text = value + " " + Currency;
                 inventory.Details[sku] = new SkuDetails
                 {
-                    Sku = sku, Price = text, PriceValue = value, CurrencyCode = StandInCurrency,
+                    Sku = sku, Price = text, PriceValue = value, CurrencyCode = Currency,
                     Json = "{\"productId\":\"" + sku + "\",\"price\":\"" + text + "\",\"price_amount_micros\":"
-                        + (long)(price * 1000000) + ",\"price_currency_code\":\"" + StandInCurrency + "\"}"
+                        + (long)(price * 1000000) + ",\"price_currency_code\":\"" + Currency + "\"}"
                 };
             }
             foreach (Purchase purchase in _owned)
@@ -128,7 +128,6 @@ namespace OnePF
         {
             StandInPays = false;
             StandInPrices.Clear();
-            StandInCurrency = "USD";
             _owned.Clear();
         }
     }
