@@ -60,8 +60,8 @@ public class RemoteLevelLoader : MonoBehaviour
     {
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
-            // _isReady stops overlapping refreshes; it is set back to true at the end of
-            // LoadRemoteLevel.
+            // _isReady stops overlapping refreshes; it is set back to true when the refresh ends:
+            // with no new hash, or at the end of LoadRemoteLevel.
             if (_isReady)
             {
                 _isReady = false;
@@ -117,8 +117,13 @@ public class RemoteLevelLoader : MonoBehaviour
             }
             else
             {
+                _isReady = true;
                 WriteLog("RemoteLevelLoader: end refresh - no changes");
             }
+        }
+        else
+        {
+            _isReady = true;
         }
     }
 

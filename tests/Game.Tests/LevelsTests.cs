@@ -56,6 +56,23 @@ public class LevelsTests : GameTest
     }
 
     [Fact]
+    public void AfterTheLevelHashFailedToComeTheNextResumeFetchesTheServersSet()
+    {
+        StandInServer down = new StandInServer();
+        down.Dispose();
+        Program.UseServer(down.Url);
+        AppController app = StartApp();
+        StandIn.Run(0.5f);
+        Program.UseServer(Server.Url);
+        Server.Levels = Server.Levels.Replace("\"moves\":15,", "\"moves\":33,");
+
+        StandIn.SendMessageToAll("OnApplicationPause", false);
+
+        Assert.True(StandIn.RunUntil(() => PlayerPrefs.HasKey(RemoteLevelLoader.LOCAL_LEVELS_KEY), 5f));
+        Assert.Equal(33, app.GetTaskForLevel(0, 0).Moves);
+    }
+
+    [Fact]
     public void WithNoStoredSetEveryBundledLevelIsServed()
     {
         AppController app = StartApp();
