@@ -228,7 +228,8 @@ public static class PlayerPrefsSaver
 
     /// <summary>
     /// Applying this twice with the same key returns the input; 'a' (97) XOR 18 gives 115, which is
-    /// 's'. It works one UTF-16 unit at a time, and a surrogate unit makes ConvertFromUtf32 throw.
+    /// 's'. It works one UTF-16 unit at a time; a surrogate unit stays a surrogate of the same kind,
+    /// so a pair stays a pair.
     /// </summary>
     private static string EncryptOrDecrypt(string text, int key)
     {
@@ -238,7 +239,7 @@ public static class PlayerPrefsSaver
         {
             int symbol = Convert.ToInt32(text[c]);
             symbol ^= key;
-            result.Append(char.ConvertFromUtf32(symbol));
+            result.Append((char)symbol);
         }
 
         return result.ToString();
