@@ -9,14 +9,14 @@ public class CustomAnalyticsWorker : IAnalyticsWorker
     public CustomAnalyticsWorker(CustomWorkerAnalyticsInitData data)
     {
         MobileEventTracker.Configuration config = new MobileEventTracker.Configuration("YOUR_TRACKER_APP_ID", 
-                "1.0", 0, 10, true, 
-                "http://tracker.example/packet", 
-                "http://tracker.example/in", false);
+                "1.0", data.SessionDuration, data.MaxPackageSize, true, 
+                data.PackageUrl, 
+                data.SingleUrl, false);
         // These assignments repeat values already passed to the constructor.
-        config.PacketUrl = "http://tracker.example/packet";
-        config.SingleUrl = "http://tracker.example/in";
-        config.SessionDuration = 10;
-        config.MaxPackageSize = 10;
+        config.PacketUrl = data.PackageUrl;
+        config.SingleUrl = data.SingleUrl;
+        config.SessionDuration = data.SessionDuration;
+        config.MaxPackageSize = data.MaxPackageSize;
         config.UseSyncWebRequests = false;
         config.IsDebug = false;
         EventTracker.Instance.Configuration = config;

@@ -1,11 +1,12 @@
 /// <summary>
-/// Settings bag handed to the analytics worker constructor.
+/// Settings bag handed to the analytics worker constructor; each setting starts at the tracker's
+/// default.
 /// </summary>
 public class CustomWorkerAnalyticsInitData
 {
-    public string SingleUrl;
-    public string PackageUrl;
-    public int MaxPackageSize;
+    public string SingleUrl = "http://tracker.example/in";
+    public string PackageUrl = "http://tracker.example/packet";
+    public int MaxPackageSize = 10;
 
-    public int SessionDuration;
+    public int SessionDuration = 10;
 }
