@@ -146,7 +146,7 @@ public class AnalyticsEvent : IAnalycicsObject
 
 		foreach (KeyValuePair<string,object> pair in sourceDic)
 		{
-			result.Add(pair.Key, pair.Value.ToString());
+			result.Add(pair.Key, System.Convert.ToString(pair.Value));
 		}
 
 		return result;
