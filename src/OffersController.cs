@@ -1,6 +1,7 @@
 using LanteDor;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -152,7 +153,7 @@ public class OffersController : MonoBehaviour
         if (!String.IsNullOrEmpty(_data.PrevTransactionTime))
         {
             DateTime dt = DateTime.Now;
-            if (DateTime.TryParse(_data.PrevTransactionTime, out dt))
+            if (DateTime.TryParseExact(_data.PrevTransactionTime, "yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out dt))
             {
                 if ((DateTime.Now - dt).TotalHours > ACTION_HOURS)
                 {
@@ -208,8 +209,9 @@ public class OffersController : MonoBehaviour
     public void ReportPurchase(PurchaseType type, float price)
     {
         _data.TotalPurchased += price;
-        // Stored as text and read back with DateTime.TryParse in CheckTransactionTimeReady.
-        _data.PrevTransactionTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+        // Stored as text in the invariant culture and read back with the same pattern in
+        // CheckTransactionTimeReady.
+        _data.PrevTransactionTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture);
         if (type == PurchaseType.Action1)
         {
             _data.IsFirstActionPurchased = true;
