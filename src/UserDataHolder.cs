@@ -1135,8 +1135,7 @@ public class UserDataHolder {
     }
 
     /// <summary>
-    /// For lives, Count is the gift minus the old lives, not the lives actually added after the cap
-    /// of 5.
+    /// For lives, Count is the lives actually added after the cap of 5.
     /// </summary>
     public static PackagePurchased ConsumeEveryDayGift(EverydayGiftData gift) {
         var package = new PackagePurchased();
@@ -1165,7 +1164,7 @@ public class UserDataHolder {
                 _userData.Lives = 5;
             }
 
-            package.Count += gift.Count - oldLives;
+            package.Count += _userData.Lives - oldLives;
             break;
 
         case RewardTypes.BonusTornado:
