@@ -136,6 +136,8 @@ public class CrossPromo : MonoBehaviour
 			yield return StartCoroutine(TryLoadBanner());
 			if (cachedSprite == null)
 			{
+				// A failed load cleans the cache, which also clears isPreloading; this preload goes on.
+				isPreloading = true;
 				banners.Remove(cachedBanner);
 			}
 		}
@@ -185,13 +187,12 @@ public class CrossPromo : MonoBehaviour
 				yield break;
 			}
 
-			byte[] bytes = www.texture.EncodeToJPG(85);
+			tmptex = www.texture;
+			byte[] bytes = tmptex.EncodeToJPG(85);
 			using (var file = new System.IO.FileStream(bannerFullPath, System.IO.FileMode.Create))
 			{
 				file.Write(bytes, 0, bytes.Length);
 			}
-
-			tmptex = www.texture;
 		}
 
 		DebugLog("[CrossPromo]: Preloading complete");
@@ -358,7 +359,8 @@ public class CrossPromo : MonoBehaviour
 	{
 		_crosspromoLastDay = PlayerPrefs.GetString("CrossPromoLastDay", DateTime.Today.ToString("d"));
 
-		if (DateTime.Parse(_crosspromoLastDay).Equals(DateTime.Today))
+		DateTime lastDay;
+		if (DateTime.TryParse(_crosspromoLastDay, out lastDay) && lastDay.Equals(DateTime.Today))
 		{
 			string savedBannersStr = PlayerPrefs.GetString("ShowedBannersToday", "{\"list\": []}");
 
