@@ -264,11 +264,17 @@ public class SelectFriendsWindow : BaseWindow
 		}
 		else 
 		{
-			// SendLives has no send action here, but the indicator still starts for it.
+			// The indicator starts before the send, so a result reported at once still ends it.
+			// SendLives has no send action here, so it ends at once as failed.
+			Indication.ReportOperationStart();
+
 			switch (_selectFriendsType)
 			{
 				case SelectFriendsWindowType.SendInvite:
 					SendInvite();
+					break;
+				case SelectFriendsWindowType.SendLives:
+					Indication.ReportOperationEnd(false);
 					break;
 				case SelectFriendsWindowType.RequestFood:
 					SendPostMessage (PostMessageType.Paywall);
@@ -277,8 +283,6 @@ public class SelectFriendsWindow : BaseWindow
 					SendPostMessage (PostMessageType.Lives);
 					break;
 			}
-			
-			Indication.ReportOperationStart();
 		}
 	}
 	

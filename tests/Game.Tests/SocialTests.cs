@@ -249,6 +249,27 @@ public class SocialTests : MapTests.MapTest
     }
 
     [Fact]
+    public void SendingFromASendLivesPickerEndsItsIndicatorAsFailed()
+    {
+        OpenOn(Boris, Boris, Progress(0, 3, 3));
+        LogInFromTheMenu();
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
+        LogInFromTheMenu();
+        Play();
+        SelectFriendsWindow picker = App.WindowsController.ShowWindow(WindowType.InviteFriends) as SelectFriendsWindow;
+        picker.Init(SelectFriendsWindowType.SendLives, false);
+        StandIn.Step();
+        bool? done = null;
+        picker.Indication.OnAnimationFinished += ok => done = ok;
+
+        picker.SendButton.Click();
+
+        Assert.True(StandIn.RunUntil(() => done != null, 5f));
+        Assert.False(done.Value);
+        NoExceptions();
+    }
+
+    [Fact]
     public void APaidPostcardTakesItsCoinsOnlyAfterTheWallPostAndOfflineTheNoInternetWindowShows()
     {
         OpenOn(Anna, Anna, Progress(0, 3, 3));
