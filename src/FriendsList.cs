@@ -221,9 +221,9 @@ public class FriendsList : MonoBehaviour
                         }
                     }
                     offset.x = x;
-                    // Later rows are placed at y = 0; only the first row may carry the half-step
-                    // shift.
-                    offset.y = 0;
+                    // Each later row goes one ElementOffset below the row before; only the first
+                    // row may carry the half-step shift.
+                    offset.y -= ElementOffset;
                     current = 0;
                 }
 
