@@ -296,9 +296,8 @@ public class FriendsList : MonoBehaviour
 
             int cnt = filteredList.Count;
             for (int i = 0; i < cnt; i++) {
-                // The int Range excludes its upper bound, so the last remaining item is never
-                // picked until it is the only one left.
-                int index = UnityEngine.Random.Range(0, filteredList.Count - 1);
+                // The int Range excludes its upper bound, so any remaining item may be picked.
+                int index = UnityEngine.Random.Range(0, filteredList.Count);
                 if (filteredList[index].Name.Length > 0 || filteredList[index].FirstName.Length > 0) {
                     _friendsList.Add(filteredList[index]);
                 }
@@ -392,10 +391,11 @@ public class FriendsList : MonoBehaviour
         _selected[index] = !_selected[index];
         element.SetChecked(_selected[index]);
 
-        // Select-all is true only when every entry is selected, filtered ones included.
+        // Select-all is true only when every entry is selected, filtered ones left out as in
+        // SetSelectAll.
         _selectedAll = true;
         for (int i = 0; i < _selected.Length; i++) {
-            if (!_selected[i]) {
+            if (!_selected[i] && !_filter.Contains(_friends[i].Uid)) {
                 _selectedAll = false;
             }
         }
