@@ -21,6 +21,7 @@ public class FriendNode : MonoBehaviour
 		Data = null;
 		StopAllCoroutines ();
 		ImageRenderer.enabled = false;
+		DefaultAvatar.SetActive(true);
 		CoinIcon.SetActive (false);
 	}
 
