@@ -74,27 +74,31 @@ public class AvatarLoader : MonoBehaviour
 		
 		if(timer >= 15)
 		{
+			www.Dispose();
 			FireOnAvatarLoadedEvent(null, id);
 			yield break;
 		}
 
-		if(string.IsNullOrEmpty(www.error) && www.texture != null)
+		// Each read of www.texture makes a new texture, so it is read once.
+		Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+		if(texture != null)
 		{				
 			if(write)
 			{
-				byte[] bbb = www.texture.EncodeToPNG();	
+				byte[] bbb = texture.EncodeToPNG();	
 				using (FileStream file = new FileStream(path, FileMode.Create))
 				{
 					file.Write(bbb, 0, bbb.Length);
 				}			
 								
 			}
-			FireOnAvatarLoadedEvent(www.texture, id);
+			FireOnAvatarLoadedEvent(texture, id);
 		}
 		else
 		{
 			FireOnAvatarLoadedEvent(null, id);
 		}
+		www.Dispose();
 	}
 
 	public void LoadAvatar(string avatarUrl, string id, bool write)

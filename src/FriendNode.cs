@@ -130,34 +130,39 @@ public class FriendNode : MonoBehaviour
 		}
 		if(timer >= 15f)
 		{
+			www.Dispose();
 			yield break;
 		}
 		
-		if (string.IsNullOrEmpty (www.error) && www.texture != null) 
+		// Each read of www.texture makes a new texture, so it is read once.
+		Texture2D texture = string.IsNullOrEmpty (www.error) ? www.texture : null;
+		if (texture != null) 
 		{
 			// Re-encoded as PNG so the cache matches the .png path whatever format the server
 			// sent.
-			byte[] bbb = www.texture.EncodeToPNG ();
+			byte[] bbb = texture.EncodeToPNG ();
 			using (var file = new System.IO.FileStream(path, System.IO.FileMode.Create))
 			{
 				file.Write(bbb, 0, bbb.Length);
 			}
 			
-			ImageRenderer.material.mainTexture = www.texture;
+			ImageRenderer.material.mainTexture = texture;
 			ImageRenderer.enabled = true;
 			DefaultAvatar.SetActive(false);
 		}
-		
+		www.Dispose();
 	}
 
 	private IEnumerator LoadPicture(SocialProfile profile)
 	{
 		WWW www;
 		yield return www = new WWW(profile.PictureUrl);
-		if (www.texture != null)
+		Texture2D texture = www.texture;
+		if (texture != null)
 		{
-			renderer.material.mainTexture = www.texture;
+			renderer.material.mainTexture = texture;
 		}
+		www.Dispose();
 	}
 }
 
