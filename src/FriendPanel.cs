@@ -42,7 +42,6 @@ public class FriendPanel : MonoBehaviour
 			}
 		}
 		
-		StartCoroutine(ChangeRandomAvatar());
 		LoadNodes();
 	}
 
@@ -96,6 +95,8 @@ public class FriendPanel : MonoBehaviour
 		AppController.GetInstance().OnApplicationUnpause += RefreshNodeCoins;
 		AppController.GetInstance().AvatarLoader.OnAvatarLoaded += OnAvatarLoaded;
 		RandomFriendButton.OnClickUIItem += OnRandomFriendButtonPressed;
+		// Stopped in OnDisable (deactivation stops it too), so it starts again on every enable.
+		StartCoroutine(ChangeRandomAvatar());
 	}
 
 	private void OnDisable()
@@ -110,6 +111,7 @@ public class FriendPanel : MonoBehaviour
 		AppController.GetInstance().OnApplicationUnpause -= RefreshNodeCoins;
 		AppController.GetInstance().AvatarLoader.OnAvatarLoaded -= OnAvatarLoaded;
 		RandomFriendButton.OnClickUIItem -= OnRandomFriendButtonPressed;
+		StopAllCoroutines();
 	}
 	
 
