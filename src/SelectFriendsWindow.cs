@@ -107,7 +107,7 @@ public class SelectFriendsWindow : BaseWindow
         _sendResult = false;
 	    Refresh();
 
-		SendOpenInviteWindowAnalytics ();
+		SendOpenWindowAnalytics ();
 	}
 
 	private void Refresh()
