@@ -110,6 +110,12 @@ public class FriendElement : MonoBehaviour
         UserAvatar.gameObject.SetActive(false);
         DummyAvatar.SetActive(true);
         
+        // A loader that was missing at enable is found here, and the handler OnEnable could not
+        // add is added now.
+        if (_loader == null && enabled && gameObject.activeInHierarchy)
+        {
+            OnEnable();
+        }
         FindAvatarLoader();
         if (_loader && !string.IsNullOrEmpty(profile.PictureUrl))
         {
