@@ -164,15 +164,15 @@ public class MapGUIController : MonoBehaviour
         RefreshButtonsGraphics();
 
         // LastPlayedSeason is used once and then set back to -1, so the next map load falls back
-        // to the opened season and its scroll position.
+        // to the saved or opened season and its scroll position. A saved season wins over it.
         if (UserDataHolder.LastPlayedSeason >= 0)
         {
-            SetCurrentSeason(UserDataHolder.LastPlayedSeason);
+            SetCurrentSeason(UserDataHolder.PreviousSeason < 0 ? UserDataHolder.LastPlayedSeason : _seasonIndex);
             UserDataHolder.LastPlayedSeason = -1;
         }
         else
         {
-            SetCurrentSeason(_openSeason);
+            SetCurrentSeason(_seasonIndex);
             RecalculateMapPosition(_openLevel);
         }
 

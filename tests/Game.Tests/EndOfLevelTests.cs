@@ -106,6 +106,26 @@ public class EndOfLevelTests : FieldTest
     }
 
     [Fact]
+    public void OnAnEarlierSeasonsLastLevelTheWinsNextOpensTheNextSeasonsFirstLevelOnTheMap()
+    {
+        // The first two seasons passed, the second season's first level too; the first bag taken.
+        UserData saved = Progress(20, 5, 250);
+        saved.Seasons[0].OpenedBags[0] = true;
+        saved.Seasons[0].PaywallLevel.Win = true;
+        saved.Seasons[1].PaywallLevel.Win = true;
+        saved.Seasons[1].Levels[0].Score = 1000;
+        Play(Level(BoardTests.Plain, 20, ThreeRed, NoRed), 19, LevelType.Normal, saved);
+
+        MakeTheRedLine();
+        Window<WinWindow>(WindowType.WinLevel).playButton.Click();
+        OnTheMap();
+        Window<LevelStartWindow>(WindowType.LevelStart);
+        Assert.Equal(1, app.currentSeason);
+        Assert.Equal(0, app.currentLevel);
+        NoExceptions();
+    }
+
+    [Fact]
     public void AfterAWinComeTheChampionTheWinTheRateAndTheOpenedBagWindowsInTurn()
     {
         // The season's last level, played first with one star on each level before it; a friend

@@ -153,6 +153,20 @@ namespace MapTests
         }
 
         [Fact]
+        public void TheMapComesBackToTheSeasonThatWasShown()
+        {
+            Start(Progress(1, 12, 2));
+
+            Map.SeasonDecreaseButton.Click();
+            Input.PressKey(KeyCode.Escape);
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "menu", 5f));
+            ToMap();
+            Assert.Equal(0, Map.GetCurrentSeason());
+            Assert.Equal("1", Level(0).LevelNumberTextMesh.Text);
+            NoExceptions();
+        }
+
+        [Fact]
         public void SeasonButtonsShowTheOtherSeasons()
         {
             Start(Progress(1, 12, 2));
