@@ -195,8 +195,8 @@ public class SettingsWindow : BaseWindow
 			Indicator.SetActive(false);
 		}
 		Refresh();
-		// Unlike login, finishing logout turns the shadow on rather than off.
-		_windowsController.EnableShadow(true);
+		// The shadow stays only while windows are open; this one may have closed before logout finished.
+		_windowsController.EnableShadow(_windowsController.WindowsCount() > 0);
 	}
 	
 	private void MusicButton_OnClickUIItem(tk2dUIItem obj)

@@ -543,5 +543,23 @@ namespace MapTests
             Map.SeafriendsButton.Click();
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "seafriends", 5f));
         }
+
+        [Fact]
+        public void ALogoutInTheSettingsWindowClosedBeforeItEndsLeavesNoShadow()
+        {
+            Start(Progress(0, 3, 1));
+            Map.SettingsPanel.OpenSettingsButton.Click();
+            SettingsWindow settings = Window<SettingsWindow>(WindowType.Settings);
+            StandIn.Step();
+            settings.LoginButton.Click();
+            Assert.True(StandIn.RunUntil(() => settings.LogoutButton.gameObject.activeSelf, 5f));
+
+            settings.LogoutButton.Click();
+            settings.CloseButton.Click();
+            StandIn.Run(2f);
+            Assert.False(App.SocialWorker.IsLogined());
+            Assert.False(App.WindowsController.Shadow.activeSelf);
+            NoExceptions();
+        }
     }
 }
