@@ -105,11 +105,12 @@ public class WinWindow : LevelMiniTopWindow
 		}
 
 		// Any successful post reaching this handler, not only this window's, sends the analytics
-		// and closes the window; a failed post leaves it open.
+		// and moves on as Next does; a failed post leaves it open.
 		if (success)
 		{
 			SendAmountWinSharedAnalytics();
 						
+			MapGUIController.PrepareMapController(_battleResult.IsFristWin, _battleResult.LastLevelInSeason, true);
 			CloseWindow(VictoryWindowResult.Next);
 		}
 

@@ -295,7 +295,7 @@ public class SocialTests : MapTests.MapTest
     }
 
     [Fact]
-    public void AWinIsPostedToTheWallFromTheWinWindow()
+    public void AWinIsPostedToTheWallFromTheWinWindowAndTheMapGoesOnToTheNextLevel()
     {
         // The server's set makes level 4 a quick one: swapping the top row's third and fourth pieces
         // makes the three reds it asks for.
@@ -327,6 +327,10 @@ public class SocialTests : MapTests.MapTest
 
         Assert.False(App.WindowsController.HasActiveWindow(WindowType.WinLevel));
         Assert.Equal(shared + 1, ViralController.GetViralActionId());
+        // As with Next unshared, the map goes on to the next level.
+        Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "map", 10f));
+        Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == AppController.GAME_SCENE_NAME, 10f));
+        Assert.Equal(4, App.currentLevel);
         NoExceptions();
     }
 
