@@ -140,15 +140,20 @@ public class ParallaxController : MonoBehaviour
 
 		value.z = 0;
 
+		if(obj.horizontalDirection == ParallaxDirection.None)
+		{
+			value.x = 0;
+		}
+
 		if(obj.verticalDirection == ParallaxDirection.None)
 		{
 			value.y = 0;
 		}
 
-		if(catchTarget == true)
+		if(catchTarget == true && targetTransfom != null)
 		{
 			// With catchTarget the layer follows the target's position plus its initial distance
-			// from this object.
+			// from this object; with no target it moves from its start as without catchTarget.
 			value = (obj.startOffset + targetTransfom.localPosition) + obj.catchOffset + value;
 		}
 		else

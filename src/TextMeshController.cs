@@ -90,9 +90,11 @@ public class TextMeshController : MonoBehaviour
 			// writes the final string.
 			if (WordWrapPixelWidth <= WidthText(testLine))
 			{
-				// When the first word alone is too wide, line is still empty here, and the result
-				// gets an empty first line.
-				result = result + line.Trim() + "\n";
+				// When the first word alone is too wide, line is still empty here and no line is ended.
+				if (line.Length > 0)
+				{
+					result = result + line.Trim() + "\n";
+				}
 				line = words[i] + " ";
 				line = words[i] + " ";
 			}
@@ -289,7 +291,8 @@ public class TextMeshController : MonoBehaviour
 
 	/// <summary>
 	/// Cuts the text to maxChars first, then drops two characters at a time until the text plus
-	/// "..." fits within maxTextLength. The ellipsis is added only when something was cut.
+	/// "..." fits within maxTextLength or fewer than two characters are left. The ellipsis is added
+	/// only when something was cut.
 	/// </summary>
 	public string GetClampedText(string displayedName, int maxChars, float maxTextLength)
 	{
@@ -305,9 +308,8 @@ public class TextMeshController : MonoBehaviour
 			
 			// Every measurement goes through WidthText, so the mesh ends holding the last tested
 			// string.
-			while (WidthText(displayedName + "...") > maxTextLength)
+			while (displayedName.Length >= 2 && WidthText(displayedName + "...") > maxTextLength)
 			{
-				// Substring throws if the text drops below two characters while still too wide.
 				displayedName = displayedName.Substring(0, displayedName.Length - 2);
 				isChanged = true;
 			}
