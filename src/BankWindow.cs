@@ -154,8 +154,8 @@ public class BankWindow : BaseWindow
         ev.event_category = "transaction";
         ev.screen = "coin store";
         ev.event_id = "6.4";
-        // Default price in cents; 0.99 gives 99, and the cast truncates any remainder.
-        ev.event_value = (int)(controller.PaymentController.GetDefaultPrice(type)*100); 
+        // Default price in cents, rounded; 0.99 gives 99.
+        ev.event_value = Mathf.RoundToInt(controller.PaymentController.GetDefaultPrice(type)*100); 
         ev.value6 = AnalyticsSender.GetPriceOpenItem(AnalyticsSender.Item);
 
         switch (AnalyticsSender.Reason)

@@ -44,8 +44,9 @@ public class BaseAsyncIndication : MonoBehaviour
 	{
 		ProgressGroup.SetActive(false);
 
-		// The counter is reset for every result, but _addAlpha is not, so a new run may start with
-		// fading in.
+		// The counter and the fade direction are reset for every result, so each run starts by
+		// fading out.
+		_addAlpha = false;
 		if(result)
 		{
 			Success.gameObject.SetActive(true);

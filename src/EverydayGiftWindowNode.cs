@@ -64,8 +64,8 @@ public class EverydayGiftWindowNode : MonoBehaviour
 			}
 			else
 			{
-				// Without a localizer the day is shown 0-based.
-				node.DayLabel.Text = _day.ToString();
+				// Without a localizer the day is shown 1-based too.
+				node.DayLabel.Text = (_day+1).ToString();
 			}
 			
 			node.DayLabel.Commit();

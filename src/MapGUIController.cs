@@ -559,7 +559,11 @@ public class MapGUIController : MonoBehaviour
     {
         TutorialController.OnCheckpointSelected();
 
-        SendBuyLivesOnPlayButtonAnalytics();
+        // Sent only when the lives store opens in place of the level.
+        if (UserDataHolder.GetLives() <= 0)
+        {
+            SendBuyLivesOnPlayButtonAnalytics();
+        }
 
         OpenLevelStartWindow(obj);
     }
@@ -1004,6 +1008,8 @@ public class MapGUIController : MonoBehaviour
         }
 
         e.screen = "app cross promo";
+
+        appController.AnalyticsSender.SendEvent(e);
     }
 
     private void ShowOpenSeasonWindow()
@@ -1193,7 +1199,7 @@ public class MapGUIController : MonoBehaviour
 
             if (profile != null && string.IsNullOrEmpty(profile.PictureUrl) == false)
             {
-                _avatarLoaded = false;
+                _avatarLoaded = true;
 
                 _loader.LoadAvatar(profile.PictureUrl, profile.Uid, true);
             }

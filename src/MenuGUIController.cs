@@ -338,8 +338,8 @@ public class MenuGUIController : PreloaderController
 				PlayButton.gameObject.SetActive(false);
 				PlayAsGuestButton.gameObject.SetActive(true);
 			}
-			// Unlike other uses of FirstAuthIcon, this one is not null-checked.
-			FirstAuthIcon.gameObject.SetActive(_socialWorker.NeverLoginedBefore());
+			if (FirstAuthIcon != null)
+				FirstAuthIcon.gameObject.SetActive(_socialWorker.NeverLoginedBefore());
 		};
 	}
 
@@ -521,7 +521,8 @@ public class MenuGUIController : PreloaderController
 			PlayButton.gameObject.SetActive(false);
 			PlayAsGuestButton.gameObject.SetActive(true);
 		}
-		FirstAuthIcon.gameObject.SetActive(_socialWorker.NeverLoginedBefore());
+		if (FirstAuthIcon != null)
+			FirstAuthIcon.gameObject.SetActive(_socialWorker.NeverLoginedBefore());
 	}
 
 	private void HelpButton_OnClickUIItem(tk2dUIItem obj)

@@ -49,7 +49,11 @@ public class WindowStarAnimationController : MonoBehaviour
 
     public void EmmitPartcles(int i)
     {
-        ParicleSystems[i].Emit(100);
+        // Particles burst only at earned stars, as ActivateStar lights only those.
+        if(i < _totalStars)
+        {
+            ParicleSystems[i].Emit(100);
+        }
         ActivateStar(i);
     }
 
