@@ -164,15 +164,15 @@ public class MapGUIController : MonoBehaviour
         RefreshButtonsGraphics();
 
         // LastPlayedSeason is used once and then set back to -1, so the next map load falls back
-        // to the opened season and its scroll position.
+        // to the saved or opened season and its scroll position. A saved season wins over it.
         if (UserDataHolder.LastPlayedSeason >= 0)
         {
-            SetCurrentSeason(UserDataHolder.LastPlayedSeason);
+            SetCurrentSeason(UserDataHolder.PreviousSeason < 0 ? UserDataHolder.LastPlayedSeason : _seasonIndex);
             UserDataHolder.LastPlayedSeason = -1;
         }
         else
         {
-            SetCurrentSeason(_openSeason);
+            SetCurrentSeason(_seasonIndex);
             RecalculateMapPosition(_openLevel);
         }
 
@@ -559,7 +559,11 @@ public class MapGUIController : MonoBehaviour
     {
         TutorialController.OnCheckpointSelected();
 
-        SendBuyLivesOnPlayButtonAnalytics();
+        // Sent only when the lives store opens in place of the level.
+        if (UserDataHolder.GetLives() <= 0)
+        {
+            SendBuyLivesOnPlayButtonAnalytics();
+        }
 
         OpenLevelStartWindow(obj);
     }
@@ -1004,6 +1008,8 @@ public class MapGUIController : MonoBehaviour
         }
 
         e.screen = "app cross promo";
+
+        appController.AnalyticsSender.SendEvent(e);
     }
 
     private void ShowOpenSeasonWindow()
@@ -1193,7 +1199,7 @@ public class MapGUIController : MonoBehaviour
 
             if (profile != null && string.IsNullOrEmpty(profile.PictureUrl) == false)
             {
-                _avatarLoaded = false;
+                _avatarLoaded = true;
 
                 _loader.LoadAvatar(profile.PictureUrl, profile.Uid, true);
             }

@@ -153,6 +153,20 @@ namespace MapTests
         }
 
         [Fact]
+        public void TheMapComesBackToTheSeasonThatWasShown()
+        {
+            Start(Progress(1, 12, 2));
+
+            Map.SeasonDecreaseButton.Click();
+            Input.PressKey(KeyCode.Escape);
+            Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "menu", 5f));
+            ToMap();
+            Assert.Equal(0, Map.GetCurrentSeason());
+            Assert.Equal("1", Level(0).LevelNumberTextMesh.Text);
+            NoExceptions();
+        }
+
+        [Fact]
         public void SeasonButtonsShowTheOtherSeasons()
         {
             Start(Progress(1, 12, 2));
@@ -528,6 +542,24 @@ namespace MapTests
             NoExceptions();
             Map.SeafriendsButton.Click();
             Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == "seafriends", 5f));
+        }
+
+        [Fact]
+        public void ALogoutInTheSettingsWindowClosedBeforeItEndsLeavesNoShadow()
+        {
+            Start(Progress(0, 3, 1));
+            Map.SettingsPanel.OpenSettingsButton.Click();
+            SettingsWindow settings = Window<SettingsWindow>(WindowType.Settings);
+            StandIn.Step();
+            settings.LoginButton.Click();
+            Assert.True(StandIn.RunUntil(() => settings.LogoutButton.gameObject.activeSelf, 5f));
+
+            settings.LogoutButton.Click();
+            settings.CloseButton.Click();
+            StandIn.Run(2f);
+            Assert.False(App.SocialWorker.IsLogined());
+            Assert.False(App.WindowsController.Shadow.activeSelf);
+            NoExceptions();
         }
     }
 }
