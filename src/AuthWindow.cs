@@ -46,6 +46,9 @@ public class AuthWindow : BaseWindow
     {
         // Must resolve the worker before subscribing, because OnEnable can run before Init.
         FindSocialWorker();
+        // Shown again after a window above it closed: a login that reported while it was hidden
+        // never reached it, so closing is allowed again.
+        _canExit = true;
         base.OnEnable();
         FacebookButton.OnClickUIItem += OnFacebookButtonPressed;
         // Either social event closes the window, whatever its outcome.
@@ -95,7 +98,8 @@ public class AuthWindow : BaseWindow
 
   
     /// <summary>
-    /// Locks closing until the social worker reports back, and shows the wait indicator.
+    /// Locks closing until the social worker reports back or the window is shown again, and shows
+    /// the wait indicator.
     /// </summary>
     void OnFacebookButtonPressed(tk2dUIItem obj)
     {
