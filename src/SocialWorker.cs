@@ -154,7 +154,7 @@ public class SocialWorker : MonoBehaviour
         AppController.GetInstance().AnalyticsSender.SendEvent(loginFailedEvent);
     }
 
-    private void SendFirstLoginEvent()
+    private void SendFirstLoginEvent(SocialNetworkType type)
     {
         var appController = AppController.GetInstance();
         AnalyticsEvent startLoginEvent = new AnalyticsEvent();
@@ -163,7 +163,7 @@ public class SocialWorker : MonoBehaviour
         startLoginEvent.event_category = "app gift";
         startLoginEvent.event_label = "ssc via ";
 
-        switch (_socialData.Type)
+        switch (type)
         {
             case SocialNetworkType.Facebook:
                 startLoginEvent.event_label += "fb";
@@ -201,11 +201,11 @@ public class SocialWorker : MonoBehaviour
     private void OnNetworkLoginFinished(LoginResponse loginResponse, Action<LoginResponse> callback, bool sync = false)
     {
         // This checks the stored UserId before OnRefreshDataFinihed overwrites it, so the
-        // first-login analytics event fires on the first network login attempt, even if the later
-        // friends fetch or server sync fails.
+        // first-login analytics event fires on the first network login that names its network,
+        // even if the later friends fetch or server sync fails.
         if (NeverLoginedBefore())
         {
-            SendFirstLoginEvent();
+            SendFirstLoginEvent(loginResponse.Type);
         }
         // The rest of the login runs in a coroutine so that unused assets are unloaded and one
         // frame passes before the friends requests start.
@@ -288,9 +288,8 @@ public class SocialWorker : MonoBehaviour
                 SendAllFriendReadyEvent();
                 for (int i = 0; i < _appFriends.Count; i++)
                 {
-                    // The inner loop removes from the list it is indexing without stepping j back,
-                    // so after a removal the next element shifts into slot j and is skipped; a
-                    // duplicate uid that lands there survives the filter. Each app friend is
+                    // The inner loop removes from the list it is indexing and steps j back, so the
+                    // next element, shifted into slot j, is checked too. Each app friend is
                     // compared against every invitable friend, so the cost grows with the product
                     // of both list sizes.
                     for (int j = 0; j < invFriends.FriendsList.Count; j++)
@@ -302,6 +301,7 @@ public class SocialWorker : MonoBehaviour
                             // equal element rather than necessarily the one at j if the list holds
                             // equal entries.
                             invFriends.FriendsList.Remove(invFriends.FriendsList[j]);
+                            j--;
                         }
                     }
                 }
@@ -600,6 +600,11 @@ public class SocialWorker : MonoBehaviour
         Debug.Log("Start sync");
         Login(_socialData.Type, (LoginResponse result) =>
         {
+            // A call turned away because a sync is running leaves that sync's flag and result alone.
+            if (result.Code == CODE_ALREADY_SYNC)
+            {
+                return;
+            }
             _isSyncStarted = false;
             if (OnServerSyncFinished != null)
             {
@@ -1196,9 +1201,9 @@ public class SocialWorker : MonoBehaviour
             if (WasLoginedBefore())
             {
                 PostRequestData requestData = new PostRequestData();
-                // This reads _userProfile, which is set only after a full login and cleared by
-                // Logout; a stored network type alone does not fill it.
-                requestData.Id = _userProfile.Uid;
+                // The saved user id, as for accepts and best scores: _userProfile is filled only
+                // by a full login this session.
+                requestData.Id = _socialData.UserId;
                 requestData.type = _socialData.Type;
                 requestData.requestType = type;
                 requestData.Friends = data;
@@ -1437,8 +1442,8 @@ public class SocialWorker : MonoBehaviour
 
     /// <summary>
     /// Returns a random run of 50 consecutive friends, not 50 random ones. Random.Range with ints
-    /// excludes the upper bound, so the last start index is never picked: for 60 friends the start
-    /// is 0 to 9, never 10. Up to 50 friends returns the stored list itself.
+    /// excludes the upper bound, hence the + 1: for 60 friends the start is 0 to 10. Up to 50
+    /// friends returns the stored list itself.
     /// </summary>
     public List<SocialProfile> Get50InvitableFriends()
     {
@@ -1450,7 +1455,7 @@ public class SocialWorker : MonoBehaviour
         List<SocialProfile> result = new List<SocialProfile>();
 
         int difference = _invitableFriends.Count - 50;
-        int randomFrom = UnityEngine.Random.Range(0, difference);
+        int randomFrom = UnityEngine.Random.Range(0, difference + 1);
 
         result = _invitableFriends.GetRange(randomFrom, 50);
 

@@ -133,6 +133,39 @@ public class SocialTests : MapTests.MapTest
     }
 
     [Fact]
+    public void TheSignInWindowShownAgainUnderTheFirstLoginRewardClosesWithItsCloseButton()
+    {
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
+        LogInFromTheMenu();
+        Window<RewardWindow>(WindowType.Reward).OkButton.Click();
+        StandIn.Step();
+
+        Window<AuthWindow>(WindowType.Auth).CloseButton.Click();
+        StandIn.Step();
+
+        Assert.False(App.WindowsController.HasActiveWindow(WindowType.Auth));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void ASyncAskedForWhileOneRunsLeavesThatOneRunningAndOnlyItsResultIsReported()
+    {
+        OpenOn(Anna, Anna, Progress(0, 3, 3));
+        LogInFromTheMenu();
+        Play();
+        System.Collections.Generic.List<bool> results = new System.Collections.Generic.List<bool>();
+        App.SocialWorker.OnServerSyncFinished += results.Add;
+
+        App.SocialWorker.StartSync();
+        App.SocialWorker.StartSync();
+
+        Assert.True(App.SocialWorker.IsSyncStarted());
+        Assert.True(StandIn.RunUntil(() => !App.SocialWorker.IsSyncStarted(), 5f));
+        Assert.Equal(new[] { true }, results);
+        NoExceptions();
+    }
+
+    [Fact]
     public void ProgressPlayedOfflineMergesOnTheNextSyncAndSurvivesAnotherDevice()
     {
         OpenOn(Anna, Anna, Progress(0, 0, 0));
