@@ -13,7 +13,7 @@ public class WebViewObject : MonoBehaviour
 	public static string ExitButtonLabel = "Close";
 	string _tokenString = "Enter Token";
 
-	int _fontSize = (int)(Screen.height * 0.04f);
+	int _fontSize;
 
 	/// <summary>
 	/// In the Windows editor no native object is created, so every call that needs webView returns
@@ -30,11 +30,13 @@ public class WebViewObject : MonoBehaviour
 
 	/// <summary>
 	/// _buttonSize is a ninth of the screen width. For example, 1080 px gives 120 px, and this
-	/// sizes both the exit bar and the editor entry controls.
+	/// sizes both the exit bar and the editor entry controls. The exit bar's font is 4% of the
+	/// screen height.
 	/// </summary>
 	public void Init(System.Action<string> callback)
 	{
 		_buttonSize = Screen.width/9;
+		_fontSize = (int)(Screen.height * 0.04f);
 		_callback = callback;
 		Init ();
 		ButtonExit = Resources.Load (BUTTON_IMAGE_PATH) as Texture2D; 
@@ -83,6 +85,8 @@ public class WebViewObject : MonoBehaviour
 		{
 			return;
 		}
+		webView.Call("SetVisibility", false);
+		webView.Dispose();
 	}
 
 	public void SetMargins(int left, int top, int right, int bottom)
@@ -185,6 +189,8 @@ public class WebViewObject : MonoBehaviour
 		skin.onHover = styles;
 		skin.onActive = styles;
 		skin.normal = styles;
+		skin.hover = styles;
+		skin.active = styles;
 			
 		// The full-width bar at the bottom edge cancels the flow with a null result.
 		if (visibility && GUI.Button (new Rect (0, Screen.height - _buttonSize, Screen.width, _buttonSize), ExitButtonLabel, skin)) 

@@ -15,6 +15,8 @@ namespace UnityEngine
     {
         public GUIStyleState normal { get; set; }
         public GUIStyleState onNormal { get; set; }
+        public GUIStyleState hover { get; set; }
+        public GUIStyleState active { get; set; }
         public GUIStyleState onHover { get; set; }
         public GUIStyleState onActive { get; set; }
         public GUIStyleState onFocused { get; set; }
