@@ -43,6 +43,7 @@ public class AuthenticationMessageParams
         result.fields.Add(PPID_KEY, ppid);
         result.fields.Add(SEX_KEY, sex);
         result.fields.Add(TYPE_KEY, type);
+        result.fields.Add(ENV_KEY, env);
         result.fields.Add(MOBILE_KEY, mobile);
 
         return result;

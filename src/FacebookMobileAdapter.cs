@@ -410,9 +410,8 @@ public class FacebookMobileAdapter : BaseSocialAdapter
 
     private void OnWallPostFinished(HttpUtils.HttpResponse response, Action<BaseResponse> callback)
     {
-        // On timeout, response.www is null, so this log line throws before the Timeout case is
-        // reached.
-        Debug.Log(response.www.text);
+        // On timeout, response.www is null, so the log names the timeout instead of the body.
+        Debug.Log(response.www != null ? response.www.text : "Timeout");
         BaseResponse result = new BaseResponse();
         result.Code = BaseResponse.UNKNOWN_ERROR;
         switch (response.Type)

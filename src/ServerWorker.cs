@@ -22,7 +22,6 @@ public class ServerWorker : MonoBehaviour {
 
     private long _session;
     private Action<AuthResponse> _authCallback;
-    private Action<BestScoreResponse> _bestScoreCallback;
 
     public bool DebugMode;
 
@@ -289,9 +288,6 @@ public class ServerWorker : MonoBehaviour {
     }
 
     private void GetBestFriendsImpl(BestScoreRequestData data, Action<BestScoreResponse> callback) {
-        // Only one callback is kept, so starting a second request before the first answers sends
-        // both replies to the newer callback.
-        _bestScoreCallback = callback;
         BestScoreMessage message = new BestScoreMessage();
         PrepareBaseMessage(message, data);
         message.session = _session;
@@ -299,18 +295,18 @@ public class ServerWorker : MonoBehaviour {
 
         var jsonString = message.ToJsonString();
         WriteLog("bestfriends_message", jsonString);
-        _connector.Send(jsonString, OnBestFreindsFinished);
+        _connector.Send(jsonString, response => OnBestFreindsFinished(response, callback));
     }
 
-    private void OnBestFreindsFinished(string response) {
+    private void OnBestFreindsFinished(string response, Action<BestScoreResponse> callback) {
         WriteLog("bestfriends_response", response);
         // No session check here: a session error is handed on as a parsed response, not retried.
         if(CheckResponse(response)) {
             BestScoreResponse parsedResponse = new BestScoreResponse();
             parsedResponse.ReadFromJson(new JsonObject.JSON(response));
-            _bestScoreCallback(parsedResponse);
+            callback(parsedResponse);
         } else {
-            _bestScoreCallback(null);
+            callback(null);
         }
     }
     /// <summary>

@@ -36,9 +36,12 @@ public class SocialProfile {
 			// at 0.
 			if(DateTime.TryParseExact(res.bdate,VKSocialProfile.TIME_FORMAT,CultureInfo.InvariantCulture,DateTimeStyles.None,out dt))
 			{
-				// Age is days divided by 365 and truncated, so leap days are ignored. A date
-				// exactly 10 years back gives about 3652/365 = 10.006, which truncates to 10.
-				p.Age = (int)((DateTime.Now - dt).TotalDays/365);
+				// Age is the whole years since the birth date: one less before this year's birthday.
+				p.Age = DateTime.Now.Year - dt.Year;
+				if(DateTime.Now < dt.AddYears(p.Age))
+				{
+					p.Age--;
+				}
 			}
 		}
 
@@ -83,7 +86,11 @@ public class SocialProfile {
 			// Birthday must be the full month/day/year form; any other form leaves Age at 0.
 			if(DateTime.TryParseExact(res.birthday,"MM/dd/yyyy",CultureInfo.InvariantCulture,DateTimeStyles.None,out dt))
 			{
-				p.Age = (int)((DateTime.Now - dt).TotalDays/365);
+				p.Age = DateTime.Now.Year - dt.Year;
+				if(DateTime.Now < dt.AddYears(p.Age))
+				{
+					p.Age--;
+				}
 			}
 		}
 

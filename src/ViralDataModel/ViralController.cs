@@ -36,10 +36,9 @@ public class ViralController
     private const int MAX_COINS_PER_DAY = 3;
 
     /// <summary>
-    /// Starts false and is never set true in this class, so IsCanSendCoinsRequest stays false
-    /// unless set elsewhere.
+    /// Starts true; ReportCountFriendWithoutCoin clears it.
     /// </summary>
-    private static bool _isCanSendCoinsRequests;
+    private static bool _isCanSendCoinsRequests = true;
 
 
     public static void Report3FriendsInGame()
