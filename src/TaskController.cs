@@ -681,18 +681,20 @@ public class TaskController : MonoBehaviour
     }
 
     /// <summary>
-    /// With explode set, the loss is final: there is no moves offer and _isLoose is never set.
+    /// With explode set, the loss is final: there is no moves offer and _isLoose is set at once.
     /// </summary>
     private void TryLoose(bool explode)
     {
         if (explode)
         {
+            _isLoose = true;
             FireOnLevelLooseEvent();
             PostLevelHelper.ShowPostLoseWindowPermanent();
             return;
         }
 
         // The callback decides: on success 5 moves are added, on failure the loss becomes final.
+        // A later explosion's final loss calls it again, and a loss already final is not ended twice.
         PostLevelHelper.ShowPostLooseWindows(OnPurchaseSteps);
         firstLoose = false;
     }
@@ -705,7 +707,7 @@ public class TaskController : MonoBehaviour
             _steps += 5;
             RefreshStepsText();
         }
-        else
+        else if (!_isLoose)
         {           
             _isLoose = true;
             FireOnLevelLooseEvent();

@@ -152,6 +152,26 @@ public class EndOfLevelTests : FieldTest
     }
 
     [Fact]
+    public void AnEchinusLossAfterBoughtMovesIsFinalAndEndsTheBattleOnce()
+    {
+        Play(Level(BoardTests.Plain, 1, TenRed, NoRed));
+        WaitForInput();
+        At(8, 8).SetEchinusState(2);
+
+        MakeTheRedLine();
+        Window<EndMovesWindow>(WindowType.EndMoves).BuyButton.Click();
+        Window<RewardWindow>(WindowType.Reward).CloseButton.Click();
+        WaitForInput();
+        Tap(At(6, 6));
+        Tap(At(7, 6));
+
+        Window<LooseWindow>(WindowType.LooseLevel);
+        Assert.True(field.TaskController.GetIsLooseState());
+        Assert.Single(StandIn.Log, line => line == "end battle!");
+        NoExceptions();
+    }
+
+    [Fact]
     public void OutOfMovesWithTooFewCoinsTheBankOpensAndDecliningLosesThePaywallLevelForADay()
     {
         Play(Level(BoardTests.Plain, 1, TenRed, NoRed), 0, LevelType.PayWall, Progress(20, 5, 50));
