@@ -584,7 +584,8 @@ public class FieldController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A still board with no possible move is mixed; else the move ends and is reported.
+	/// A still board with no possible move is mixed; else a spinning tornado is told the mix is done,
+	/// and the move ends and is reported.
 	/// </summary>
 	void OnBoardStill()
 	{
@@ -601,6 +602,10 @@ public class FieldController : MonoBehaviour
 			return;
 		}
 		_isStepRunning = false;
+		if (Tornado.gameObject.activeSelf)
+		{
+			Tornado.ReportFieldMixed();
+		}
 		if (_isMoveCounted)
 		{
 			_isMoveCounted = false;

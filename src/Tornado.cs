@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Spinning effect shown while the board is mixed; it hides itself and calls back once a cycle has
-/// passed.
+/// Spinning effect shown while the board is mixed; it hides itself and calls back at the end of the
+/// first cycle that ends after the board has reported the mix done.
 /// </summary>
 public class Tornado : MonoBehaviour
 {
@@ -15,7 +15,7 @@ public class Tornado : MonoBehaviour
 	public void Activate(System.Action callback)
 	{
 		gameObject.SetActive (true);
-		_isFieldMixed = true;
+		_isFieldMixed = false;
 		_callback = callback;
 		_isRotationDone = false;
 	}

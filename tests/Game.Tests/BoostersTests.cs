@@ -125,6 +125,19 @@ public class BoostersTests : FieldTest
     }
 
     [Fact]
+    public void TheTornadoSpinsUntilTheMixedBoardIsStill()
+    {
+        PlayCascade(AllColours);
+
+        bonuses.TornadoButton.Click();
+        Tap(At(4, 4));
+        Assert.True(StandIn.RunUntil(() => !field.Tornado.gameObject.activeSelf, 10f));
+        Assert.False(field.GetInputLockedState());
+        Assert.True(bonuses.ButtonsGroup.activeSelf);
+        NoExceptions();
+    }
+
+    [Fact]
     public void TheHandSwapsTheTwoPickedTilesWithNoLine()
     {
         PlayCascade();
