@@ -68,9 +68,10 @@ public class Tail : MonoBehaviour
 		Vector3 itemPos = GetPostitionByItemCoords (item.Coords);
 		_target = new Vector3 (itemPos.x, itemPos.y, _transform.localPosition.z);
 		_itemToDestroy = item;
-		// Reset on every use so a destroy flag left over from an earlier use cannot end this one
-		// early.
+		// Reset on every use so a destroy or use-point flag left over from an earlier use cannot end
+		// this one early.
 		_isTileDestroyed = false;
+		_isUsePointPassed = false;
 		_transform.localPosition = _target;
 		SoundManager.PlaySound (SoundType.game_booster_snowball);
 		StartAnimation ();
