@@ -72,8 +72,7 @@ public class FieldGUIController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only the button handlers are removed here; the window event handlers added in OnEnable stay
-	/// attached.
+	/// The button and window event handlers added in OnEnable are removed here.
 	/// </summary>
 	void OnDisable ()
 	{
@@ -88,6 +87,9 @@ public class FieldGUIController : MonoBehaviour
 		if (BoomButton != null) {
 			BoomButton.OnClickUIItem -= OnBoomButtonPressed;
 		}
+
+		AppController.GetInstance ().WindowsController.OnShowWindow -= WindowsController_OnShowWindow;
+		AppController.GetInstance ().WindowsController.OnCloseWindow -= WindowsController_OnCloseWindow;
 	}
 
 	void OnBoomButtonPressed (tk2dUIItem obj)

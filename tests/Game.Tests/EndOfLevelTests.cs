@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -250,6 +251,9 @@ public class EndOfLevelTests : FieldTest
         loss.CloseButton.Click();
         OnTheMap();
         Assert.Equal(0, UserDataHolder.GetScoreForLevel(0, 3));
+        // The board's GUI, gone with its scene, no longer listens to the windows.
+        Delegate shown = (Delegate)typeof(WindowsController).GetField("OnShowWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.WindowsController);
+        Assert.DoesNotContain(shown == null ? new Delegate[0] : shown.GetInvocationList(), handler => handler.Target is FieldGUIController);
         NoExceptions();
     }
 }
