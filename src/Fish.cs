@@ -105,8 +105,8 @@ public class Fish : MovingItem
         {
             if (!immediatly)
             {
-                // When the animator is missing or the type is unchanged, neither the refresh nor
-                // onSuperSpawnAnimationFinished runs on this path.
+                // When the animator is missing or the type is unchanged, no clip plays: the look is
+                // refreshed and onSuperSpawnAnimationFinished runs at once.
                 if (AdditionalTileAnimator != null && oldTypespawnPipe != type)
                 {
                     // Graphics are refreshed only when the 0.208 s change clip ends, so the old
@@ -124,6 +124,16 @@ public class Fish : MovingItem
                             onSuperSpawnAnimationFinished = null;
                         }
                     });
+                }
+                else
+                {
+                    RefreshGraphics();
+
+                    if (onSuperSpawnAnimationFinished != null)
+                    {
+                        onSuperSpawnAnimationFinished(this);
+                        onSuperSpawnAnimationFinished = null;
+                    }
                 }
             }
             else
@@ -842,13 +852,13 @@ public class Fish : MovingItem
         if (_isInConch)
         {
             ConchGraphics.SetActive(true);
-            // Hiding the conch turns the main sprite back on whatever the tile's type is.
             MainSprite.renderer.enabled = false;
         }
         else
         {
             ConchGraphics.SetActive(false);
-            MainSprite.renderer.enabled = true;
+            // Hiding the conch redraws the tile as its type and super type show it.
+            RefreshGraphics();
         }
     }
 
