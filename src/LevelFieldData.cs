@@ -214,6 +214,7 @@ public class LevelFieldData
             LevelBirdToyData toy = new LevelBirdToyData();
             toy.Coords.I = j;
             toy.Coords.J = i;
+            toy.TileType = MainField[j, i];
             BirdToys.Add(toy);
         }
     }

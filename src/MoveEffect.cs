@@ -8,8 +8,8 @@ public class MoveEffect : BaseEffect
 	public Transform TargetTransform;
 
 	/// <summary>
-	/// A MoveTo value set on the prefab takes priority over the config's value. Direction scales it
-	/// in place, so the scaling builds up across pooled replays.
+	/// A MoveTo value set on the prefab takes priority over the config's value. Direction scales a
+	/// copy of it on each play, so pooled replays move the same way.
 	/// </summary>
 	public Vector3 MoveTo;
 
@@ -38,6 +38,7 @@ public class MoveEffect : BaseEffect
 			TargetTransform = transform;
 		}
 
+		Vector3 moveTo = MoveTo;
 		_config = conf as MoveEffectConfig;
 		if (_config != null)
 		{
@@ -46,14 +47,14 @@ public class MoveEffect : BaseEffect
 				TargetTransform = _config.TargetTransform;
 			}
 
-			if (MoveTo == Vector3.zero)
+			if (moveTo == Vector3.zero)
 			{
-				MoveTo = _config.MoveTo;
+				moveTo = _config.MoveTo;
 			}
 
-			MoveTo.x *= _config.Direction.x;
-			MoveTo.y *= _config.Direction.y;
-			MoveTo.z *= _config.Direction.z;
+			moveTo.x *= _config.Direction.x;
+			moveTo.y *= _config.Direction.y;
+			moveTo.z *= _config.Direction.z;
 			
 			if (_config.MoveSpeed > 0)
 			{
@@ -63,7 +64,7 @@ public class MoveEffect : BaseEffect
 
 		// The target is fixed at start in world space. Later changes to TargetTransform's parent
 		// do not move it.
-		_targetPosition = TargetTransform.position + MoveTo;
+		_targetPosition = TargetTransform.position + moveTo;
 		_moveState = 1;
 	}
 

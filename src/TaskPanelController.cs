@@ -30,6 +30,7 @@ public class TaskPanelController : MonoBehaviour {
         for (int j = 0; j < currentTask.Targets.Count; ++j) {
 			if(j < nodes.Length) {
 				nodes [j].Init (currentTask.Targets [j]);
+				_indexes [currentTask.Targets [j].Type] = j;
 			}else {
 				Debug.LogError("cannot display target(index): " + currentTask.Targets[j]);
 			}
@@ -77,8 +78,8 @@ public class TaskPanelController : MonoBehaviour {
     public Vector3 GetTargetPos(TaskType type)
     {
         Vector3 result = Vector3.zero;
-        // _indexes is recreated empty in Init and filled nowhere here, so an unknown type returns
-        // Vector3.zero.
+        // Init maps each shown target's type to its node (the last node of a type wins); a type
+        // with no node returns Vector3.zero.
         if (_indexes.ContainsKey(type))
         {
             return nodes[_indexes[type]].GetPos();

@@ -142,8 +142,8 @@ public class Yeti : MovingItem
     }
     
     /// <summary>
-    /// When the piece is boxed or under a wreath it does not jump, and the previously stored
-    /// callback is run instead of the one passed in.
+    /// When the piece is boxed or under a wreath it does not jump, and the callback passed in runs
+    /// at once.
     /// </summary>
     public void JumpToTarget(ItemCoords coords, Action callback = null)
     {
@@ -158,9 +158,9 @@ public class Yeti : MovingItem
         }
         else
         {
-            if (_callback != null)
+            if (callback != null)
             {
-                _callback();
+                callback();
             }
         }
     }
