@@ -51,9 +51,11 @@ public class Hand : MonoBehaviour
 				{
 					_onHandMoved();
 				}
+				// The grab is told once a use, on the first flight only.
 				if(_onItemGrab != null)
 				{
 					_onItemGrab();
+					_onItemGrab = null;
 				}
 			}
 		}

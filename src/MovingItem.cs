@@ -87,7 +87,7 @@ public class MovingItem : SelectableItem
         if (_isSwapAnimation)
         {
             // The first item grows to 1.1 and back to 1; the other item shrinks to 0.9 and back,
-            // pushed to z 1 so it draws behind.
+            // pushed to z 1 so it draws behind, and returns to z 0 at the end.
             if (_isFirstItem)
             {
                 if (_isFirstStage)
@@ -139,7 +139,7 @@ public class MovingItem : SelectableItem
                     {
                         MainSprite.scale = new Vector3(1, 1, 0);
                         _isSwapAnimation = false;
-                        transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, 1);
+                        transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, 0);
                     }
                 }
             }

@@ -151,10 +151,8 @@ public class TaskController : MonoBehaviour
                 points +=GetPointWithSimple(200, simplePoints, ref type);
                 break;
             case FigureType.SuperLong:
-                // Unlike the other super figures, the type is set after the call, so SuperLong
-                // always shows as SuperType even when simplePoints asked for Base.
-                points += GetPointWithSimple(500, simplePoints, ref type);
                 type = TaskPointsType.SuperType;
+                points += GetPointWithSimple(500, simplePoints, ref type);
                 break;
             case FigureType.DoubleCross:
                 type = TaskPointsType.SuperType;
@@ -261,12 +259,9 @@ public class TaskController : MonoBehaviour
                     target.Quantity--;
                     ParticlesController.EmmitParticle(item.Coords, target, DicreaseDisplayedTarget);
                 }
-
-                // The points popup is emitted once for each down target, not once per item, so it
-                // is not shown at all when the level has no down target.
-                ParticlesController.EmmitPoints(item.Coords, points, TaskPointsType.Stone);
             }
         }
+        ParticlesController.EmmitPoints(item.Coords, points, TaskPointsType.Stone);
 
         FieldController.ReportDownItemDestroyed();                  
                        
@@ -594,13 +589,12 @@ public class TaskController : MonoBehaviour
             }
         }
 
-        // The upper stars use a strict > for bronze and silver but >= for gold, while EndLevel
-        // uses >= for all three.
-        if (_points > _currentTask.Bronze)
+        // The upper stars use >= for all three, as EndLevel does.
+        if (_points >= _currentTask.Bronze)
         {
             StarsUpper[0].SetActive(true);
         }
-        if (_points > _currentTask.Silver)
+        if (_points >= _currentTask.Silver)
         {
             StarsUpper[1].SetActive(true);
         }
@@ -812,8 +806,8 @@ public class TaskController : MonoBehaviour
 
 
     /// <summary>
-    /// Any leftover moves are played out by the emitter before EndLevel runs. 1 / _steps is integer
-    /// division, so it is 1 for a single move and 0 for more.
+    /// Any leftover moves are played out by the emitter before EndLevel runs, 1 / _steps seconds
+    /// apart (the emitter waits at least 0.2 s between them).
     /// </summary>
     private void FinalLevel()
     { 
@@ -822,7 +816,7 @@ public class TaskController : MonoBehaviour
             // _fakeSteps is a display-only countdown of the remaining moves during the emission;
             // _steps itself is left as it is.
             _fakeSteps = _steps;
-            Emmiter.StartEmmision(_steps, 1 / _steps, EndLevel);
+            Emmiter.StartEmmision(_steps, 1f / _steps, EndLevel);
         }
         else
         {
