@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -172,6 +173,26 @@ public class EndOfLevelTests : FieldTest
     }
 
     [Fact]
+    public void AnEchinusLossAfterBoughtMovesIsFinalAndEndsTheBattleOnce()
+    {
+        Play(Level(BoardTests.Plain, 1, TenRed, NoRed));
+        WaitForInput();
+        At(8, 8).SetEchinusState(2);
+
+        MakeTheRedLine();
+        Window<EndMovesWindow>(WindowType.EndMoves).BuyButton.Click();
+        Window<RewardWindow>(WindowType.Reward).CloseButton.Click();
+        WaitForInput();
+        Tap(At(6, 6));
+        Tap(At(7, 6));
+
+        Window<LooseWindow>(WindowType.LooseLevel);
+        Assert.True(field.TaskController.GetIsLooseState());
+        Assert.Single(StandIn.Log, line => line == "end battle!");
+        NoExceptions();
+    }
+
+    [Fact]
     public void OutOfMovesWithTooFewCoinsTheBankOpensAndDecliningLosesThePaywallLevelForADay()
     {
         Play(Level(BoardTests.Plain, 1, TenRed, NoRed), 0, LevelType.PayWall, Progress(20, 5, 50));
@@ -250,6 +271,9 @@ public class EndOfLevelTests : FieldTest
         loss.CloseButton.Click();
         OnTheMap();
         Assert.Equal(0, UserDataHolder.GetScoreForLevel(0, 3));
+        // The board's GUI, gone with its scene, no longer listens to the windows.
+        Delegate shown = (Delegate)typeof(WindowsController).GetField("OnShowWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.WindowsController);
+        Assert.DoesNotContain(shown == null ? new Delegate[0] : shown.GetInvocationList(), handler => handler.Target is FieldGUIController);
         NoExceptions();
     }
 }
