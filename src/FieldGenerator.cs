@@ -153,8 +153,6 @@ public class FieldGenerator : MonoBehaviour
 		BreakDefaultCombinations (loadedField);
 
 
-		bool one_superitem = false;
-
 		for (int i = 0; i < 9; i++) {
 			for (int j = 0; j < 9; j++) {
 
@@ -170,24 +168,24 @@ public class FieldGenerator : MonoBehaviour
 					mainField [i, j] = PoolController.GetFreeItem ();
 					mainField [i, j].Init (new ItemCoords (i, j), FieldParent, loadedField.MainField [i, j], FieldController);
 
-					Fish tempFish = mainField [i, j] as Fish;
+					Fish fish = mainField [i, j] as Fish;
 
 					if (loadedField.Package [i, j]) {
-						tempFish.SetPackageState (true);
+						fish.SetPackageState (true);
 					}
 
 					// Overlay states are applied on top of the plain tile, so each one relies on
 					// the item being a Fish.
 					if (loadedField.UpperStaticField [i, j] > 0) {
-						tempFish.SetAquariumState (loadedField.UpperStaticField [i, j]);
+						fish.SetAquariumState (loadedField.UpperStaticField [i, j]);
 					}
 
 					if (loadedField.Oil [i, j]) {
-						tempFish.SetOilState (true);
+						fish.SetOilState (true);
 					}
 
 					if (loadedField.Echinus [i, j] > 0) {
-						tempFish.SetEchinusState (loadedField.Echinus [i, j]);
+						fish.SetEchinusState (loadedField.Echinus [i, j]);
 					}
 
 					break;
@@ -203,15 +201,15 @@ public class FieldGenerator : MonoBehaviour
 
 				case ItemType.DownItem:
 
-					DownItem tempDownItem = GenerateDownItem ();
-					mainField [i, j] = tempDownItem;
+					DownItem downItem = GenerateDownItem ();
+					mainField [i, j] = downItem;
 					// If several entries share these coordinates, the last one wins.
-					foreach (DownItemData older in loadedField.DownItemData) {
-						if (older.Coords.I == i && older.Coords.J == j) {
-							tempDownItem.DisplayTypeSelf = older.DisplayType;
+					foreach (DownItemData downItemData in loadedField.DownItemData) {
+						if (downItemData.Coords.I == i && downItemData.Coords.J == j) {
+							downItem.DisplayTypeSelf = downItemData.DisplayType;
 						}
 					}
-					tempDownItem.Init (new ItemCoords (i, j), FieldParent, ItemType.DownItem, FieldController);
+					downItem.Init (new ItemCoords (i, j), FieldParent, ItemType.DownItem, FieldController);
 				
 					break;
 
@@ -223,34 +221,34 @@ public class FieldGenerator : MonoBehaviour
 				case ItemType.StonePurple:
 				case ItemType.StoneWhite:
 
-					Stone tempStone = GenerateStone ();
-					mainField [i, j] = tempStone;
+					Stone stone = GenerateStone ();
+					mainField [i, j] = stone;
 					// The level is set before Init, so Init already sees it.
-					tempStone.ChangeLevel (loadedField.BlockLevels [i, j]);
+					stone.ChangeLevel (loadedField.BlockLevels [i, j]);
 					mainField [i, j].Init (new ItemCoords (i, j), FieldParent, loadedField.MainField [i, j], FieldController);
 				
 					break;
 
 				case ItemType.Boss:
 					
-					Boss tempBoss = GenerateBoss ();
-					mainField [i, j] = tempBoss;
+					Boss boss = GenerateBoss ();
+					mainField [i, j] = boss;
 					mainField [i, j].Init (new ItemCoords (i, j), FieldParent, ItemType.Boss, FieldController);
 
 				
 					break;
 
 				case ItemType.YetiHome:
-					YetiHome tempYetiHome = GenerateYetiHome ();
-					mainField [i, j] = tempYetiHome;
+					YetiHome yetiHome = GenerateYetiHome ();
+					mainField [i, j] = yetiHome;
 					mainField [i, j].Init (new ItemCoords (i, j), FieldParent, ItemType.YetiHome, FieldController);
 				
 					break;
 
 				case ItemType.Elf:
 
-					Elf tempElf = GenerateElf ();
-					mainField [i, j] = tempElf;
+					Elf elf = GenerateElf ();
+					mainField [i, j] = elf;
 					mainField [i, j].Init (new ItemCoords (i, j), FieldParent, ItemType.Elf, FieldController);
 					break;
 
@@ -262,8 +260,8 @@ public class FieldGenerator : MonoBehaviour
 				case ItemType.SpiritColored:
 				case ItemType.SpiritOrange:
 				
-					Spirit tempSpirit = GenerateSpirit ();
-					mainField [i, j] = tempSpirit;
+					Spirit spirit = GenerateSpirit ();
+					mainField [i, j] = spirit;
 					mainField [i, j].Init (new ItemCoords (i, j), FieldParent, loadedField.MainField [i, j], FieldController);
 				
 					break;
@@ -316,18 +314,18 @@ public class FieldGenerator : MonoBehaviour
 				// Stored figures only apply to Fish cells; other items in that cell ignore them.
 				if (loadedField.FiguresField [i, j] != FigureType.None && mainField [i, j] as Fish != null) {
 				
-					Fish temp = mainField [i, j] as Fish;
+					Fish fish = mainField [i, j] as Fish;
 				 
-					temp.ChangeSuperType (loadedField.FiguresField [i, j], false, null);
+					fish.ChangeSuperType (loadedField.FiguresField [i, j], false, null);
 
-					temp.DamageCrossBomb ();
+					fish.DamageCrossBomb ();
 				}
 
 				if (loadedField.Boxes [i, j] > 0) {
-					Box tempBox = GenerateBox ();
-					tempBox.Init (new ItemCoords (i, j), FieldParent, ItemType.Box, FieldController);  
-					tempBox.AddItem (mainField [i, j]);
-					tempBox.SetLevel (loadedField.Boxes [i, j]);
+					Box box = GenerateBox ();
+					box.Init (new ItemCoords (i, j), FieldParent, ItemType.Box, FieldController);  
+					box.AddItem (mainField [i, j]);
+					box.SetLevel (loadedField.Boxes [i, j]);
 				}
 
 				// Outlines are only drawn around non-empty cells, and only where an outline row
@@ -360,9 +358,9 @@ public class FieldGenerator : MonoBehaviour
 					continue;
 
 				ItemCoords coords = loadedField.BirdToys [i].Coords;
-				Fish temp = mainField [coords.I, coords.J] as Fish;
-				if (temp != null) {
-					temp.ChangeSuperType (FigureType.BirdToy, true, null);
+				Fish fish = mainField [coords.I, coords.J] as Fish;
+				if (fish != null) {
+					fish.ChangeSuperType (FigureType.BirdToy, true, null);
 
 				}
 			}
@@ -394,9 +392,9 @@ public class FieldGenerator : MonoBehaviour
 				
 				newWreath.transform.localPosition = BaseItem.GetLocalPosition (coords);
 				
-				Wreath comp = newWreath.GetComponent<Wreath> ();
+				Wreath wreath = newWreath.GetComponent<Wreath> ();
 				
-				SetWreathItems (comp, mainField, coords.I, coords.J);
+				SetWreathItems (wreath, mainField, coords.I, coords.J);
 			}
 
 		}
@@ -558,9 +556,9 @@ public class FieldGenerator : MonoBehaviour
 	{
 		// Random.Range with floats can return _maxRange itself, which no half-open range holds. In
 		// that case, or when all chances are zero, the result falls back to BlueTile.
-		float tempResult = Random.Range (0f, _maxRange);
+		float randomValue = Random.Range (0f, _maxRange);
 		for (int i = 0; i < _chances.Length; i++) {
-			if (_rangesMax [i] >= 0f && _rangesMin [i] >= 0f && tempResult >= _rangesMin [i] && tempResult < _rangesMax [i]) {      
+			if (_rangesMax [i] >= 0f && _rangesMin [i] >= 0f && randomValue >= _rangesMin [i] && randomValue < _rangesMax [i]) {      
 				return GetItemTypeFromIndex (i);
 			}
 		}
@@ -569,9 +567,9 @@ public class FieldGenerator : MonoBehaviour
 
 	public DownItem.DisplayType GetRandomizedDownItemDisplayType ()
 	{
-		float tempResult = Random.Range (0f, _maxDownRange);
+		float randomValue = Random.Range (0f, _maxDownRange);
 		for (int i = 0; i < _downChances.Length; i++) {
-			if (_downRangesMax [i] >= 0f && _downRangesMin [i] >= 0f && tempResult >= _downRangesMin [i] && tempResult < _downRangesMax [i]) {      
+			if (_downRangesMax [i] >= 0f && _downRangesMin [i] >= 0f && randomValue >= _downRangesMin [i] && randomValue < _downRangesMax [i]) {      
 				// Only indices 0 to 2 map to a display type; any other index that is hit returns
 				// nothing here and ends in the Sock fallback.
 				switch (i) {
@@ -590,14 +588,14 @@ public class FieldGenerator : MonoBehaviour
 
 	public List<ItemType> GetAvailableFishColors ()
 	{
-		List<ItemType> temp = new List<ItemType> ();
+		List<ItemType> colors = new List<ItemType> ();
 
 		for (int i = 0; i < _chances.Length; i++) {
 			if (_chances [i] > 0f)
-				temp.Add (GetItemTypeFromIndex (i));
+				colors.Add (GetItemTypeFromIndex (i));
 		}
 
-		return temp;
+		return colors;
 	}
 
 	/// <summary>
@@ -707,8 +705,7 @@ public class FieldGenerator : MonoBehaviour
 	public DownItem GenerateDownItem ()
 	{
 		GameObject temp = (GameObject)Object.Instantiate (BootPrefab);
-		DownItem comp = temp.GetComponent<DownItem> ();
-		return comp;
+		return temp.GetComponent<DownItem> ();
 	}
 
 	public Stone GenerateStone ()
@@ -763,7 +760,7 @@ public class FieldGenerator : MonoBehaviour
 	/// Only runs that end at (i, j) and come from lower indices are checked, since later cells have
 	/// not been fixed yet. The cell's own match counts toward the three.
 	/// </summary>
-	private bool CheckFieldGeneration (int i, int j, ItemType type, ItemType[,] arr)
+	private bool CheckFieldGeneration (int i, int j, ItemType type, ItemType[,] field)
 	{
 		if (type == ItemType.None)
 			return false;
@@ -771,17 +768,17 @@ public class FieldGenerator : MonoBehaviour
 		if (!FieldController.IsFish (type))
 			return false;
 
-		List<Vector2> list1 = new List<Vector2> ();
-		List<Vector2> list2 = new List<Vector2> ();
+		List<Vector2> verticalRun = new List<Vector2> ();
+		List<Vector2> horizontalRun = new List<Vector2> ();
 
 		for (int k = 0; k < 3; k++) {
-			if (i - k >= 0 && arr [i - k, j] == type)
-				list2.Add (new Vector2 (j, i - k));
+			if (i - k >= 0 && field [i - k, j] == type)
+				horizontalRun.Add (new Vector2 (j, i - k));
 
-			if (j - k >= 0 && arr [i, j - k] == type)
-				list1.Add (new Vector2 (j - k, i));
+			if (j - k >= 0 && field [i, j - k] == type)
+				verticalRun.Add (new Vector2 (j - k, i));
 
-			if (list1.Count == 3 || list2.Count == 3) {
+			if (verticalRun.Count == 3 || horizontalRun.Count == 3) {
 				return true;
 			}
 		}
@@ -793,26 +790,26 @@ public class FieldGenerator : MonoBehaviour
 	/// Tries enum values 1 to 5 in order and takes the first that no fish neighbour has and whose
 	/// chance is allowed. If none fits, the random pick is kept, and it may still match.
 	/// </summary>
-	ItemType GetTypeOtherThanNeighbours (int i, int j, ItemType type, ItemType[,] arr)
+	ItemType GetTypeOtherThanNeighbours (int i, int j, ItemType type, ItemType[,] field)
 	{
-		List<ItemType> temp = new List<ItemType> ();
+		List<ItemType> neighbourTypes = new List<ItemType> ();
 
-		if (i - 1 >= 0 && FieldController.IsFish (arr [i - 1, j]))
-			temp.Add (arr [i - 1, j]);
+		if (i - 1 >= 0 && FieldController.IsFish (field [i - 1, j]))
+			neighbourTypes.Add (field [i - 1, j]);
 
-		if (i + 1 <= 8 && FieldController.IsFish (arr [i + 1, j]))
-			temp.Add (arr [i + 1, j]);
+		if (i + 1 <= 8 && FieldController.IsFish (field [i + 1, j]))
+			neighbourTypes.Add (field [i + 1, j]);
 
-		if (j - 1 >= 0 && FieldController.IsFish (arr [i, j - 1]))
-			temp.Add (arr [i, j - 1]);
+		if (j - 1 >= 0 && FieldController.IsFish (field [i, j - 1]))
+			neighbourTypes.Add (field [i, j - 1]);
 
-		if (j + 1 <= 8 && FieldController.IsFish (arr [i, j + 1]))
-			temp.Add (arr [i, j + 1]);
+		if (j + 1 <= 8 && FieldController.IsFish (field [i, j + 1]))
+			neighbourTypes.Add (field [i, j + 1]);
 
 		ItemType result = GetRandomizedItem ();
 
 		for (int k = 1; k < 6; k++) {
-			if (!temp.Contains ((ItemType)k) && IsCanGenerateItem ((ItemType)k)) {
+			if (!neighbourTypes.Contains ((ItemType)k) && IsCanGenerateItem ((ItemType)k)) {
 				result = (ItemType)k;
 
 				break;
