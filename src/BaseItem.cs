@@ -93,7 +93,7 @@ public class BaseItem : MonoBehaviour
     /// </summary>
     public static Vector3 GetLocalPosition(ItemCoords coords)
     {
-        return new Vector3(coords.I * 70, coords.J * -70);
+        return new Vector3(coords.I * Constants.CELL_SIZE, coords.J * -Constants.CELL_SIZE);
     }
 
     public void RefreshPosition()

@@ -17,15 +17,15 @@ public class BirdToyGenerator
     private const string INFINITY_KEY = "infinityMaxCount";
 
     public ItemCoords SpawnPos;
-    public float[] Chances = new float[6];
+    public float[] Chances = new float[Constants.COLORS_COUNT];
     public int Step;
     public int MaxCount;
     public bool IsInfinityCount;
     public int MaxOnField;
 
     private int _itemsLeft;
-    private float[] _rangesMax = new float[6];
-    private float[] _rangesMin = new float[6];
+    private float[] _rangesMax = new float[Constants.COLORS_COUNT];
+    private float[] _rangesMin = new float[Constants.COLORS_COUNT];
     private float _maxRange = 0;
     private int _startAmountDestroyed;
 
@@ -107,7 +107,7 @@ public class BirdToyGenerator
             fish.ChangeType(GetRandomizedType());
             fish.ChangeSuperType(FigureType.BirdToy, true);
             // Moves the sprite 70 units down so the jump animation starts below the spawn cell.
-            fish.transform.localPosition -= new Vector3(0, 70, 0);
+            fish.transform.localPosition -= new Vector3(0, Constants.CELL_SIZE, 0);
             fish.BirdPlayJumpAnimation(null, null);
         }
 

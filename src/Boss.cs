@@ -78,14 +78,14 @@ public class Boss : BaseItem
                 {
                     _dir = Vector3.MoveTowards(_dir, dir.normalized, Time.deltaTime*5.0f);
 
-                    _transform.localPosition += _dir*Time.deltaTime*750.0f*(1.0f + _timer);
+                    _transform.localPosition += _dir*Time.deltaTime*Constants.ITEM_SPEED*(1.0f + _timer);
                     _timer += Time.deltaTime;
                 }
                 else
                 {
                     _transform.localPosition = Vector3.MoveTowards(_transform.localPosition,
                     _target,
-                    Time.deltaTime*750.0f*(1.0f + _timer));
+                    Time.deltaTime*Constants.ITEM_SPEED*(1.0f + _timer));
                 }
             }
             else

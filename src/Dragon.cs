@@ -117,7 +117,7 @@ public class Dragon : MonoBehaviour
 				ProgressParts[i].SetActive(false);
 			}
 		}
-		if(_counter >= 10)
+		if(_counter >= Constants.DRAGON_COMBOS)
 		{
 			ButtonGraphics.SetSprite("btnBoom");
 			
@@ -158,7 +158,7 @@ public class Dragon : MonoBehaviour
 	/// </summary>
 	public void Cheat()
 	{
-		_counter = 10;
+		_counter = Constants.DRAGON_COMBOS;
 		RefreshProgessParts();
 	}
 	

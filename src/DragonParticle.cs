@@ -46,7 +46,7 @@ public class DragonParticle : MonoBehaviour {
 			var dx = this._target - this._transform.localPosition;
 			// Arrival is counted within 10 units. The speed is 1125 units per second.
 			if (dx.magnitude > 10f) {
-				this._transform.localPosition = Vector3.MoveTowards(this._transform.localPosition, this._target, Time.deltaTime * 750 * 1.5f);
+				this._transform.localPosition = Vector3.MoveTowards(this._transform.localPosition, this._target, Time.deltaTime * Constants.ITEM_SPEED * 1.5f);
 				// Vector3.Angle is unsigned, from 0 to 180, so heading up or heading down gives
 				// the same rotation.
 				var angle = Vector3.Angle(Vector3.right, dx);
@@ -64,8 +64,8 @@ public class DragonParticle : MonoBehaviour {
 	private Vector3 GetPostitionByItemCoords(ItemCoords coords) {
 		// The cell is 70 times scale, corrected by the sprite's own offset scaled by (1 minus
 		// scale). With scale 1, this reduces to I*70 and -J*70.
-		float x = coords.I * (70 * this._scale) - this._transform.localPosition.x * (1 - this._scale);
-		float y = -coords.J * (70 * this._scale) - this._transform.localPosition.y * (1 - this._scale);
+		float x = coords.I * (Constants.CELL_SIZE * this._scale) - this._transform.localPosition.x * (1 - this._scale);
+		float y = -coords.J * (Constants.CELL_SIZE * this._scale) - this._transform.localPosition.y * (1 - this._scale);
 		return new Vector3(x, y, 0);
 	}
 	

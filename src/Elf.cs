@@ -104,7 +104,7 @@ public class Elf : MovingItem
         _isSpawn = true;
         
         // Starts one cell (70 units) below so the climb clip lifts it into place.
-        transform.localPosition -=new Vector3(0.0F, 70.0F, 0.0F);
+        transform.localPosition -=new Vector3(0.0F, Constants.CELL_SIZE, 0.0F);
         if (Animator != null)
         {
             _moveUp = true;

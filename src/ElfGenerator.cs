@@ -15,7 +15,7 @@ public class ElfGenerator
     private const string INFINITY_KEY = "infinityMaxCount";
 
     public ItemCoords SpawnPos;
-    public float[] Chances = new float[6];
+    public float[] Chances = new float[Constants.COLORS_COUNT];
     public int Step;
     public int MaxCount;
     public bool IsInfinityCount;

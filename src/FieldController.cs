@@ -453,7 +453,7 @@ public class FieldController : MonoBehaviour
 
 		CombinationInfo info = new CombinationInfo();
 		List<CombinationInfo> kind = combos.Simple;
-		if (longest.Count >= 5)
+		if (longest.Count >= Constants.SUPER_LONG_COUNT)
 		{
 			kind = combos.SuperLong;
 		}
@@ -462,7 +462,7 @@ public class FieldController : MonoBehaviour
 			kind = combos.Crosses;
 			longest = crossing;
 		}
-		else if (longest.Count == 4)
+		else if (longest.Count == Constants.LONG_COUNT)
 		{
 			kind = longest[0].Coords.J == longest[1].Coords.J ? combos.LongHorizontal : combos.LongVertical;
 		}

@@ -122,8 +122,8 @@ public class FieldGenerator : MonoBehaviour
 		LevelFieldData loadedField = AppController.GetInstance ().LoadCurrentLevel ();
 
 		// Centres a smaller board using 70 units per cell: 7 columns give (9-7)*70/2 = 70.
-		loadedField.dX = (int)((9 - loadedField.Columns) * 70 / 2);
-		loadedField.dY = (int)((9 - loadedField.Rows) * 70 / 2);
+		loadedField.dX = (9 - loadedField.Columns) * Constants.CELL_SIZE / 2;
+		loadedField.dY = (9 - loadedField.Rows) * Constants.CELL_SIZE / 2;
 		// This adds to the current position, so running generation twice on the same parent shifts
 		// the board twice.
 		FieldParent.transform.localPosition += new Vector3 (loadedField.dX, -loadedField.dY, 0f);
@@ -133,8 +133,8 @@ public class FieldGenerator : MonoBehaviour
 		// the ranges are [0,2), none and [2,5), and _maxRange is 5. Zero or negative chances get
 		// -1 bounds and are never picked. Only six slots exist, so more than six chances would
 		// overflow.
-		_rangesMax = new float[6];
-		_rangesMin = new float[6];
+		_rangesMax = new float[Constants.COLORS_COUNT];
+		_rangesMin = new float[Constants.COLORS_COUNT];
 		_maxRange = 0f;
 		_chances = loadedField.Chances;
 		for (int i = 0; i < loadedField.Chances.Length; i++) {
@@ -445,7 +445,7 @@ public class FieldGenerator : MonoBehaviour
 					BagsLine.Item [i].SetActive (true);
 					for (int j = 8; j > 0; j--) {
 						if (IsEmpty (loadedField.MainField [i, j]))
-							BagsLine.Item [i].transform.localPosition += new Vector3 (0f, 70f, 0f);
+							BagsLine.Item [i].transform.localPosition += new Vector3 (0f, Constants.CELL_SIZE, 0f);
 						else
 							break;
 					}

@@ -125,8 +125,8 @@ public class FieldParticlesController : MonoBehaviour {
 	}
 
 	private Vector3 GetPostitionByItemCoords(ItemCoords coords) {
-		float x = coords.I * 70;
-		float y = -coords.J * 70;
+		float x = coords.I * Constants.CELL_SIZE;
+		float y = -coords.J * Constants.CELL_SIZE;
 		Vector3 pos = new Vector3(x, y, 0);
 		return pos;
 	}

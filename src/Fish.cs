@@ -245,7 +245,7 @@ public class Fish : MovingItem
                 {
                     // Going down moves at 750/20 = 37.5 units per second, so the fall is slower
                     // than the rise.
-                    MainGraphicsTransform.localPosition = Vector3.MoveTowards(MainGraphicsTransform.localPosition, _defaultJumpPosition, Time.deltaTime * 750.0f / 20.0f);
+                    MainGraphicsTransform.localPosition = Vector3.MoveTowards(MainGraphicsTransform.localPosition, _defaultJumpPosition, Time.deltaTime * Constants.ITEM_SPEED / 20.0f);
                 }
                 else
                 {
@@ -259,7 +259,7 @@ public class Fish : MovingItem
                     // Going up moves at 750/MAX_JUMP = 75 units per second, so the 10-unit rise
                     // takes about 0.13 s. The 1-unit tolerance keeps the bounce from stalling
                     // short of its end points.
-                    MainGraphicsTransform.localPosition = Vector3.MoveTowards(MainGraphicsTransform.localPosition, _maxJumpPos, Time.deltaTime * 750f / MAX_JUMP);
+                    MainGraphicsTransform.localPosition = Vector3.MoveTowards(MainGraphicsTransform.localPosition, _maxJumpPos, Time.deltaTime * Constants.ITEM_SPEED / MAX_JUMP);
                 }
                 else
                 {
@@ -365,7 +365,7 @@ public class Fish : MovingItem
         Vector3 deltaPos = _transform.localPosition - _localPosTarget;
         // Only a straight fall of more than 70 units gets stretched: the offset is positive in y,
         // meaning the tile is above its target, and x hardly changes.
-        if (deltaPos.magnitude > 70f && deltaPos.y > 0f && Mathf.Abs(deltaPos.x) < 0.1f)
+        if (deltaPos.magnitude > Constants.CELL_SIZE && deltaPos.y > 0f && Mathf.Abs(deltaPos.x) < 0.1f)
         {
             _requaresScaleAnimation = true;
             _isPreMoveAnimationPlayed = true;

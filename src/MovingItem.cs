@@ -61,7 +61,7 @@ public class MovingItem : SelectableItem
             {
                 // Speed starts at 375 units per second and rises to about 1125 as _additionalSpeed
                 // climbs toward 1 over about a third of a second, then resets to 0 on arrival.
-                _transform.localPosition = Vector3.MoveTowards(_transform.localPosition, _localPosTarget, Time.deltaTime * 750 * (0.5f + _additionalSpeed));
+                _transform.localPosition = Vector3.MoveTowards(_transform.localPosition, _localPosTarget, Time.deltaTime * Constants.ITEM_SPEED * (0.5f + _additionalSpeed));
                 if (_additionalSpeed < 1)
                 {
                     _additionalSpeed += Time.deltaTime * 3;

@@ -15,7 +15,7 @@ public class YetiGenerator
     private const string FACTOR_KEY = "factor";
 
     public ItemCoords SpawnPos;
-    public float[] Chances = new float[6];
+    public float[] Chances = new float[Constants.COLORS_COUNT];
     public int Step;
     public int MaxCount;
     public bool IsInfinityCount;
