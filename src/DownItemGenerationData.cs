@@ -14,7 +14,7 @@ public class DownItemGenerationData
     {
         Chances = new float[3];
         // Nine target inputs, one per column of the 9x9 board.
-        TargetInputs = new bool[9];
+        TargetInputs = new bool[Constants.FIELD_SIZE];
     }
 
     /// <summary>

@@ -25,8 +25,8 @@ public class FieldController : MonoBehaviour
 	public FieldTutorialsContoller TutorialsController;
 	public Tornado Tornado;
 
-	private BaseItem[,] _mainField = new BaseItem[9, 9];
-	private BaseItem[,] _backField = new BaseItem[9, 9];
+	private BaseItem[,] _mainField = new BaseItem[Constants.FIELD_SIZE, Constants.FIELD_SIZE];
+	private BaseItem[,] _backField = new BaseItem[Constants.FIELD_SIZE, Constants.FIELD_SIZE];
 	private LevelFieldData _levelData;
 	private TilesDestroyer _destroyer;
 	private ItemsMoveController _moveController = new ItemsMoveController();
@@ -35,7 +35,7 @@ public class FieldController : MonoBehaviour
 	private bool _isStepRunning;
 	private bool _isMoveCounted;
 	private List<BaseItem> _movedItems = new List<BaseItem>();
-	private int[] _newItemsInColumn = new int[9];
+	private int[] _newItemsInColumn = new int[Constants.FIELD_SIZE];
 	private int _cascade;
 	private int _mixesInRow;
 
@@ -359,7 +359,7 @@ public class FieldController : MonoBehaviour
 	ComboInfoContainer FindCombos()
 	{
 		List<List<BaseItem>> lines = new List<List<BaseItem>>();
-		for (int n = 0; n < 9; n++)
+		for (int n = 0; n < Constants.FIELD_SIZE; n++)
 		{
 			AddLines(lines, n, true);
 			AddLines(lines, n, false);
@@ -393,7 +393,7 @@ public class FieldController : MonoBehaviour
 	/// </summary>
 	void AddBoots(ComboInfoContainer combos)
 	{
-		for (int i = 0; i < 9; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
 			int j = 8;
 			while (j > 0 && !IsBoardCell(i, j))
@@ -413,9 +413,9 @@ public class FieldController : MonoBehaviour
 	void AddLines(List<List<BaseItem>> lines, int n, bool horizontal)
 	{
 		List<BaseItem> line = new List<BaseItem>();
-		for (int k = 0; k <= 9; k++)
+		for (int k = 0; k <= Constants.FIELD_SIZE; k++)
 		{
-			BaseItem item = k == 9 ? null : horizontal ? _mainField[k, n] : _mainField[n, k];
+			BaseItem item = k == Constants.FIELD_SIZE ? null : horizontal ? _mainField[k, n] : _mainField[n, k];
 			ItemType color = GetMatchColor(item);
 			if (line.Count > 0 && color != GetMatchColor(line[0]))
 			{
@@ -500,7 +500,7 @@ public class FieldController : MonoBehaviour
 	void Fall()
 	{
 		_movedItems = new List<BaseItem>();
-		_newItemsInColumn = new int[9];
+		_newItemsInColumn = new int[Constants.FIELD_SIZE];
 		foreach (BaseItem item in _mainField)
 		{
 			Elf elf = item as Elf;
@@ -515,7 +515,7 @@ public class FieldController : MonoBehaviour
 			isFilled = false;
 			for (int j = 8; j >= 0; j--)
 			{
-				for (int i = 0; i < 9; i++)
+				for (int i = 0; i < Constants.FIELD_SIZE; i++)
 				{
 					if (_mainField[i, j] == null && IsBoardCell(i, j) && FillCell(i, j))
 					{
@@ -557,7 +557,7 @@ public class FieldController : MonoBehaviour
 	{
 		for (int n = i - 1; n <= i + 1; n += 2)
 		{
-			if (n >= 0 && n < 9 && _mainField[n, j] != null && IsFree(_mainField[n, j - 1]))
+			if (n >= 0 && n < Constants.FIELD_SIZE && _mainField[n, j] != null && IsFree(_mainField[n, j - 1]))
 			{
 				PutItem(_mainField[n, j - 1], i, j);
 				return true;
@@ -620,18 +620,18 @@ public class FieldController : MonoBehaviour
 	/// </summary>
 	bool HasPossibleMove()
 	{
-		ItemType[,] colors = new ItemType[9, 9];
-		for (int i = 0; i < 9; i++)
+		ItemType[,] colors = new ItemType[Constants.FIELD_SIZE, Constants.FIELD_SIZE];
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 9; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				colors[i, j] = GetMatchColor(_mainField[i, j]);
 			}
 		}
 
-		for (int i = 0; i < 9; i++)
+		for (int i = 0; i < Constants.FIELD_SIZE; i++)
 		{
-			for (int j = 0; j < 9; j++)
+			for (int j = 0; j < Constants.FIELD_SIZE; j++)
 			{
 				for (int d = 0; d < 2; d++)
 				{
@@ -675,7 +675,7 @@ public class FieldController : MonoBehaviour
 	int CountSame(ItemType[,] colors, int i, int j, int di, int dj)
 	{
 		int count = 0;
-		for (int k = 1; i + k * di >= 0 && i + k * di < 9 && j + k * dj >= 0 && j + k * dj < 9; k++)
+		for (int k = 1; i + k * di >= 0 && i + k * di < Constants.FIELD_SIZE && j + k * dj >= 0 && j + k * dj < Constants.FIELD_SIZE; k++)
 		{
 			if (colors[i + k * di, j + k * dj] != colors[i, j])
 			{
@@ -736,9 +736,9 @@ public class FieldController : MonoBehaviour
 		_movedItems = new List<BaseItem>();
 		_piecesMoving = 1;
 		List<BaseItem> pieces = new List<BaseItem>();
-		for (int j = 0; j < 9; j++)
+		for (int j = 0; j < Constants.FIELD_SIZE; j++)
 		{
-			for (int i = 0; i < 9; i++)
+			for (int i = 0; i < Constants.FIELD_SIZE; i++)
 			{
 				if (_mainField[i, j] != null)
 				{
@@ -795,7 +795,7 @@ public class FieldController : MonoBehaviour
 			{
 				int i = yeti.Coords.I + move.I;
 				int j = yeti.Coords.J + move.J;
-				if (i >= 0 && i < 9 && j >= 0 && j < 9 && yeti.CanStepOn(_mainField[i, j]))
+				if (i >= 0 && i < Constants.FIELD_SIZE && j >= 0 && j < Constants.FIELD_SIZE && yeti.CanStepOn(_mainField[i, j]))
 				{
 					tiles.Add(_mainField[i, j] as Fish);
 				}
@@ -884,7 +884,7 @@ public class FieldController : MonoBehaviour
 		{
 			int i = coords.I + (d == 0 ? 1 : d == 1 ? -1 : 0);
 			int j = coords.J + (d == 2 ? 1 : d == 3 ? -1 : 0);
-			if (i >= 0 && i < 9 && j >= 0 && j < 9 && IsPlainTile(_mainField[i, j]))
+			if (i >= 0 && i < Constants.FIELD_SIZE && j >= 0 && j < Constants.FIELD_SIZE && IsPlainTile(_mainField[i, j]))
 			{
 				tiles.Add(_mainField[i, j] as Fish);
 			}

@@ -89,7 +89,7 @@ public class FieldGenerator : MonoBehaviour
 		if (i == 8)
 			return true;
 		
-		if (i + 1 < 9 && IsEmpty (mainField [i + 1, j]))
+		if (i + 1 < Constants.FIELD_SIZE && IsEmpty (mainField [i + 1, j]))
 			return true;
 		
 		return false;
@@ -111,7 +111,7 @@ public class FieldGenerator : MonoBehaviour
 		if (j == 8)
 			return true;
 		
-		if (j + 1 < 9 && IsEmpty (mainField [i, j + 1]))
+		if (j + 1 < Constants.FIELD_SIZE && IsEmpty (mainField [i, j + 1]))
 			return true;
 		
 		return false;
@@ -122,8 +122,8 @@ public class FieldGenerator : MonoBehaviour
 		LevelFieldData loadedField = AppController.GetInstance ().LoadCurrentLevel ();
 
 		// Centres a smaller board using 70 units per cell: 7 columns give (9-7)*70/2 = 70.
-		loadedField.dX = (9 - loadedField.Columns) * Constants.CELL_SIZE / 2;
-		loadedField.dY = (9 - loadedField.Rows) * Constants.CELL_SIZE / 2;
+		loadedField.dX = (Constants.FIELD_SIZE - loadedField.Columns) * Constants.CELL_SIZE / 2;
+		loadedField.dY = (Constants.FIELD_SIZE - loadedField.Rows) * Constants.CELL_SIZE / 2;
 		// This adds to the current position, so running generation twice on the same parent shifts
 		// the board twice.
 		FieldParent.transform.localPosition += new Vector3 (loadedField.dX, -loadedField.dY, 0f);
@@ -153,8 +153,8 @@ public class FieldGenerator : MonoBehaviour
 		BreakDefaultCombinations (loadedField);
 
 
-		for (int i = 0; i < 9; i++) {
-			for (int j = 0; j < 9; j++) {
+		for (int i = 0; i < Constants.FIELD_SIZE; i++) {
+			for (int j = 0; j < Constants.FIELD_SIZE; j++) {
 
 				switch (loadedField.MainField [i, j]) {
 				case ItemType.RedTile:
@@ -510,8 +510,8 @@ public class FieldGenerator : MonoBehaviour
 		loadedField.Task.Moves = 1000;
 		loadedField.Task.Bronze = 100000;
 
-		for (int i = 0; i < 9; i++) {
-			for (int j = 0; j < 9; j++) {
+		for (int i = 0; i < Constants.FIELD_SIZE; i++) {
+			for (int j = 0; j < Constants.FIELD_SIZE; j++) {
 				if (i == 5 && j == 5) {
 					mainField [i, j] = PoolController.GetFreeItem ();
 					mainField [i, j].Init (new ItemCoords (i, j), FieldParent, ItemType.OrangeTile, FieldController);
@@ -661,8 +661,8 @@ public class FieldGenerator : MonoBehaviour
 
 	void RandomizeField (LevelFieldData loadedField)
 	{
-		for (int i = 0; i < 9; i++) {
-			for (int j = 0; j < 9; j++) {
+		for (int i = 0; i < Constants.FIELD_SIZE; i++) {
+			for (int j = 0; j < Constants.FIELD_SIZE; j++) {
 				if (loadedField.MainField [i, j] == ItemType.RandomFish) {
 					loadedField.MainField [i, j] = GetRandomizedItem ();
 				}
@@ -670,8 +670,8 @@ public class FieldGenerator : MonoBehaviour
 		}
 		
 		// This loop has no effect.
-		for (int i = 0; i < 9; i++) {
-			for (int j = 0; j < 9; j++) {
+		for (int i = 0; i < Constants.FIELD_SIZE; i++) {
+			for (int j = 0; j < Constants.FIELD_SIZE; j++) {
 				if (loadedField.Oil [i, j])
 					continue;
 			}
@@ -687,8 +687,8 @@ public class FieldGenerator : MonoBehaviour
 	/// </summary>
 	void BreakDefaultCombinations (LevelFieldData loadedField)
 	{
-		for (int i = 0; i < 9; i++) {
-			for (int j = 0; j < 9; j++) {
+		for (int i = 0; i < Constants.FIELD_SIZE; i++) {
+			for (int j = 0; j < Constants.FIELD_SIZE; j++) {
 				if (!loadedField.Oil [i, j] && CheckFieldGeneration (i, j, loadedField.MainField [i, j], loadedField.MainField)) {
 					loadedField.MainField [i, j] = GetTypeOtherThanNeighbours (i, j, loadedField.MainField [i, j], loadedField.MainField);
 				}

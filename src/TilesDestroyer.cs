@@ -329,7 +329,7 @@ public class TilesDestroyer
         int superStonePos = -1;
         if (detectStopItems)
         {
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < Constants.FIELD_SIZE; i++)
             {
                 if (_mainField[centerCoords.I, i] != null && IsSuperLongStopItem(_mainField[centerCoords.I, i]))
                 {
@@ -345,7 +345,7 @@ public class TilesDestroyer
         // so all 9 cells are taken.
         if (superStonePos < 0 || superStonePos > centerCoords.J)
         {
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < Constants.FIELD_SIZE; i++)
             {
                 ItemCoords coords = new ItemCoords(centerCoords.I, i);
                 count += CheckAndAddLine(coords, listToAdd);
@@ -380,7 +380,7 @@ public class TilesDestroyer
         int superStonePos = -1;
         if (detectStopItems)
         {
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < Constants.FIELD_SIZE; i++)
             {
                 if (_mainField[i, centerCoords.J] != null && IsSuperLongStopItem(_mainField[i, centerCoords.J]))
                 {
@@ -393,7 +393,7 @@ public class TilesDestroyer
         int count = 0;
         if (superStonePos < 0 || superStonePos > centerCoords.I)
         {
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < Constants.FIELD_SIZE; i++)
             {
                 ItemCoords coords = new ItemCoords(i, centerCoords.J);
                 count += CheckAndAddLine(coords, listToAdd);
@@ -486,7 +486,7 @@ public class TilesDestroyer
         count += GetVerticalAndRun(centerCoords, listToAdd, true);
 
         ItemCoords coords = new ItemCoords(centerCoords.I + 1, centerCoords.J);
-        if (coords.I < 9)
+        if (coords.I < Constants.FIELD_SIZE)
         {
             count += GetVerticalAndRun(coords, listToAdd, true);
         }
@@ -502,7 +502,7 @@ public class TilesDestroyer
             count += GetHorizontalAndRun(coords, listToAdd, true);
         }
         coords = new ItemCoords(centerCoords.I, centerCoords.J + 1);
-        if (coords.J < 9)
+        if (coords.J < Constants.FIELD_SIZE)
         {
             count += GetHorizontalAndRun(coords, listToAdd, true);
         }
@@ -608,7 +608,7 @@ public class TilesDestroyer
 
         int count = 0;
 
-        if (i >= 0 && i < 9 && j >= 0 && j < 9)
+        if (i >= 0 && i < Constants.FIELD_SIZE && j >= 0 && j < Constants.FIELD_SIZE)
         {
             if (_mainField[i, j] != null && CanNear(center.I, center.J))
             {
@@ -653,7 +653,7 @@ public class TilesDestroyer
         int i = center.I + iDelta;
         int j = center.J + jDelta;
 
-        if (i >= 0 && i < 9 && j >= 0 && j < 9 && _mainField[i, j] != null && _mainField[i, j] is Fish)
+        if (i >= 0 && i < Constants.FIELD_SIZE && j >= 0 && j < Constants.FIELD_SIZE && _mainField[i, j] != null && _mainField[i, j] is Fish)
         {
             listToAdd.Add(_mainField[i, j] as Fish);
         }
