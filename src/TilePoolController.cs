@@ -15,10 +15,10 @@ public class TilePoolController : MonoBehaviour
         for (int i = 0; i < size; i++)
         {
             GameObject go = Instantiate(TilePrefab) as GameObject;
-            // The prefab must carry a Fish component, or script is null and Deactivate throws.
-            Fish script = go.GetComponent<Fish>();
-            script.Deactivate(PoolParent);
-            _pool.Add(script);
+            // The prefab must carry a Fish component, or fish is null and Deactivate throws.
+            Fish fish = go.GetComponent<Fish>();
+            fish.Deactivate(PoolParent);
+            _pool.Add(fish);
         }
     }
 
@@ -27,10 +27,10 @@ public class TilePoolController : MonoBehaviour
         int i = _pool.Count - 1;
         // Gives no null check: an empty pool throws ArgumentOutOfRangeException, so size must
         // cover peak demand.
-        MovingItem taskParticle = _pool[i];
-        taskParticle.Activate();
-        _pool.Remove(taskParticle);
-        return taskParticle;
+        MovingItem item = _pool[i];
+        item.Activate();
+        _pool.Remove(item);
+        return item;
     }
 
     public void ReleaseItem(MovingItem itemToRealease)

@@ -55,7 +55,7 @@ public class TilesDestroyer
 
         List<BaseItem> center = new List<BaseItem>();
         List<BaseItem> damage = new List<BaseItem>();
-        List<BaseItem> farList = new List<BaseItem>();
+        List<BaseItem> nearItems = new List<BaseItem>();
 
         foreach (BaseItem item in itemsList)
         {
@@ -64,11 +64,11 @@ public class TilesDestroyer
             // items.
             int damageCount = damage.Count;
             int centerCount = center.Count;
-            int farCount = farList.Count;
+            int nearCount = nearItems.Count;
 
             // Passes getNear as false, so no neighbours are gathered here and NearList stays empty
             // for these sequences.
-            AddToDamageList(item, damage, center, farList, destroyData, false, false);
+            AddToDamageList(item, damage, center, nearItems, destroyData, false, false);
 
             ItemSequenceData sequenceData = new ItemSequenceData();
 
@@ -91,12 +91,12 @@ public class TilesDestroyer
 
                 sequenceData.CenterList.Add(center[i]);
             }
-            for (int i = farCount; i < farList.Count; i++)
+            for (int i = nearCount; i < nearItems.Count; i++)
             {
-                destroyData.SubItems.Add(farList[i]);
-                farList[i].SetItemDestroyData(destroyData);
+                destroyData.SubItems.Add(nearItems[i]);
+                nearItems[i].SetItemDestroyData(destroyData);
 
-                sequenceData.NearList.Add(farList[i]);
+                sequenceData.NearList.Add(nearItems[i]);
             }
 
             _sequenceDataList.Add(sequenceData);
@@ -109,7 +109,7 @@ public class TilesDestroyer
         {
             if (itemInSequence == _sequenceDataList[i].MainItem)
             {
-                DamageInSequesnce(_sequenceDataList[i]);
+                DamageInSequence(_sequenceDataList[i]);
             }
         }
     }
@@ -118,14 +118,14 @@ public class TilesDestroyer
     {
         for (int i = 0; i < _sequenceDataList.Count; i++)
         {
-            DamageInSequesnce(_sequenceDataList[i]);
+            DamageInSequence(_sequenceDataList[i]);
         }
     }
 
     /// <summary>
     /// Runs the plain-damage pieces first, then the centres, then the neighbours.
     /// </summary>
-    private void DamageInSequesnce(ItemSequenceData sequenceData)
+    private void DamageInSequence(ItemSequenceData sequenceData)
     {
         foreach (BaseItem item in sequenceData.DamageList)
         {
@@ -326,14 +326,14 @@ public class TilesDestroyer
     /// </summary>
     public int GetVerticalAndRun(ItemCoords centerCoords, List<BaseItem> listToAdd, bool detectStopItems = true)
     {
-        int superStonePos = -1;
+        int stopItemPos = -1;
         if (detectStopItems)
         {
             for (int i = 0; i < Constants.FIELD_SIZE; i++)
             {
                 if (_mainField[centerCoords.I, i] != null && IsSuperLongStopItem(_mainField[centerCoords.I, i]))
                 {
-                    superStonePos = i;
+                    stopItemPos = i;
                     break;
                 }
             }
@@ -341,15 +341,15 @@ public class TilesDestroyer
 
         int count = 0;
 
-        // With no stop item, superStonePos stays -1, the first branch runs and i never equals it,
+        // With no stop item, stopItemPos stays -1, the first branch runs and i never equals it,
         // so all 9 cells are taken.
-        if (superStonePos < 0 || superStonePos > centerCoords.J)
+        if (stopItemPos < 0 || stopItemPos > centerCoords.J)
         {
             for (int i = 0; i < Constants.FIELD_SIZE; i++)
             {
                 ItemCoords coords = new ItemCoords(centerCoords.I, i);
                 count += CheckAndAddLine(coords, listToAdd);
-                if (i == superStonePos)
+                if (i == stopItemPos)
                 {
                     break;
                 }
@@ -361,7 +361,7 @@ public class TilesDestroyer
             {
                 ItemCoords coords = new ItemCoords(centerCoords.I, i);
                 count += CheckAndAddLine(coords, listToAdd);
-                if (i == superStonePos)
+                if (i == stopItemPos)
                 {
                     break;
                 }
@@ -377,27 +377,27 @@ public class TilesDestroyer
     /// </summary>
     public int GetHorizontalAndRun(ItemCoords centerCoords, List<BaseItem> listToAdd, bool detectStopItems = true)
     {
-        int superStonePos = -1;
+        int stopItemPos = -1;
         if (detectStopItems)
         {
             for (int i = 0; i < Constants.FIELD_SIZE; i++)
             {
                 if (_mainField[i, centerCoords.J] != null && IsSuperLongStopItem(_mainField[i, centerCoords.J]))
                 {
-                    superStonePos = i;
+                    stopItemPos = i;
                     break;
                 }
             }
         }
 
         int count = 0;
-        if (superStonePos < 0 || superStonePos > centerCoords.I)
+        if (stopItemPos < 0 || stopItemPos > centerCoords.I)
         {
             for (int i = 0; i < Constants.FIELD_SIZE; i++)
             {
                 ItemCoords coords = new ItemCoords(i, centerCoords.J);
                 count += CheckAndAddLine(coords, listToAdd);
-                if (i == superStonePos)
+                if (i == stopItemPos)
                 {
                     break;
                 }
@@ -409,7 +409,7 @@ public class TilesDestroyer
             {
                 ItemCoords coords = new ItemCoords(i, centerCoords.J);
                 count += CheckAndAddLine(coords, listToAdd);
-                if (i == superStonePos)
+                if (i == stopItemPos)
                 {
                     break;
                 }
