@@ -68,14 +68,14 @@ public class Dragon : MonoBehaviour
 		_damagableItems = FieldController.UseDragon(OnDestroyAnimationEnds);
 		_onUseEnds = onUseEnds;
 		_counter = 0;
-		RefreshProgessParts();
+		RefreshProgressParts();
 		
 		Debug.Log(_damagableItems.Count);
 		for(int i = 0; i < _damagableItems.Count; i++)
 		{
 			// Copied into a local so each lambda captures its own item, not the loop variable.
-			BaseItem _itemToDamage = _damagableItems[i];
-			Particles[i].StartMove(_damagableItems[i].Coords, ()=>{PlayEffect(_itemToDamage);});
+			BaseItem itemToDamage = _damagableItems[i];
+			Particles[i].StartMove(_damagableItems[i].Coords, ()=>{PlayEffect(itemToDamage);});
 		}
 	}
 	
@@ -93,7 +93,7 @@ public class Dragon : MonoBehaviour
 	public void OnAutoCombination(int count)
 	{
 		_counter += count;
-		RefreshProgessParts();
+		RefreshProgressParts();
 	}
 
 	public int GetCounter()
@@ -104,7 +104,7 @@ public class Dragon : MonoBehaviour
 	/// <summary>
 	/// Progress part i is lit while i is below the counter, e.g. counter 3 lights parts 0 to 2.
 	/// </summary>
-	private void RefreshProgessParts()
+	private void RefreshProgressParts()
 	{
 		for(int i = 0; i < ProgressParts.Length; i++)
 		{
@@ -159,7 +159,7 @@ public class Dragon : MonoBehaviour
 	public void Cheat()
 	{
 		_counter = Constants.DRAGON_COMBOS;
-		RefreshProgessParts();
+		RefreshProgressParts();
 	}
 	
 	public void Show(bool enabled)

@@ -29,7 +29,7 @@ public class FieldOutlineController : MonoBehaviour
 		this.RefreshGraphics();
 		// Corners read activeInHierarchy, so the edges must be switched on first. If the whole
 		// object is inactive, every check fails and neither corners nor sizes are updated.
-		this.RefreshCornenrs();
+		this.RefreshCorners();
 	}
 
 	private void RefreshGraphics()
@@ -48,7 +48,7 @@ public class FieldOutlineController : MonoBehaviour
 		}
 	}
 
-	private void RefreshCornenrs()
+	private void RefreshCorners()
 	{
 		// Right and left are resized after top and bottom. Every pass only reads which edges are
 		// active, so this order does not change the sizes.

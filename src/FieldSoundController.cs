@@ -23,7 +23,7 @@ public class FieldSoundController : MonoBehaviour {
 	public void PlaySound(SoundType type) {
 		AudioSource source = this.GetAudioSource(type);
 		if (source != null) {
-			this.PlatIfNotPlayed(source);
+			this.PlayIfNotPlayed(source);
 		}
 		
 	}
@@ -32,7 +32,7 @@ public class FieldSoundController : MonoBehaviour {
 	/// Nothing plays while sound is switched off. A source that is already playing is not
 	/// restarted, so repeated requests for the same sound do not stack.
 	/// </summary>
-	private void PlatIfNotPlayed(AudioSource source) {
+	private void PlayIfNotPlayed(AudioSource source) {
 		if (UserDataHolder.Options.Sound && !source.isPlaying) {
 			source.Play();
 		}

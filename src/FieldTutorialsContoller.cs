@@ -65,14 +65,14 @@ public class FieldTutorialsContoller : MonoBehaviour
 			var step = this.Tutorials [(int)this._currentTutorial].ShowNextStep ();
 			// Screens narrower than 3:2 pass a reduced scale. For example, 4:3 gives 1.333 / 1.5,
 			// about 0.89.
-			var ar = (float)Screen.width / (float)Screen.height;
-			if (ar < 1.5f) {
-				this.Tutorials [(int)this._currentTutorial].SetScale (ar / 1.5f);
+			var aspectRatio = (float)Screen.width / (float)Screen.height;
+			if (aspectRatio < 1.5f) {
+				this.Tutorials [(int)this._currentTutorial].SetScale (aspectRatio / 1.5f);
 			}
 			// If the tutorial has no steps, result.Exist stays false and bonus tutorial mode never
 			// starts.
 			if (!step.TutorialEnds) {
-				if (this.IsBonusTutoral (this._currentTutorial)) {
+				if (this.IsBonusTutorial (this._currentTutorial)) {
 					this.BonusesController.StartTutorialMode ();
 				}
 
@@ -125,7 +125,7 @@ public class FieldTutorialsContoller : MonoBehaviour
 	}
 
 	public void OnBonusSelected() {
-		if (!this._isTutorialComplete && IsBonusTutoral(this._currentTutorial)) {
+		if (!this._isTutorialComplete && IsBonusTutorial(this._currentTutorial)) {
 			Debug.Log ("OnBonusSelected");
 			var step = this.Tutorials [(int)this._currentTutorial].ShowNextStep ();
 			if (step.TutorialEnds) {
@@ -151,7 +151,7 @@ public class FieldTutorialsContoller : MonoBehaviour
 		}
 	}
 
-	bool IsBonusTutoral (FieldTutorialType type)
+	bool IsBonusTutorial (FieldTutorialType type)
 	{
 		return type == FieldTutorialType.Bonuses;
 	}

@@ -35,7 +35,7 @@ public class Fish : MovingItem
     private bool _isPostMoveAnimationPlayed;
     private bool _isPostIncrease;
     private bool _isPostDecrease;
-    private bool _requaresScaleAnimation;
+    private bool _requiresScaleAnimation;
     private int _superPoints;
     private bool _simplePoints;
     private int _crossBombState;
@@ -80,7 +80,7 @@ public class Fish : MovingItem
 
     public void ChangeSuperType(FigureType type, bool immediatly = false, System.Action<Fish> onSuperSpawnAnimationFinished = null)
     {
-        FigureType oldTypespawnPipe = _superType;
+        FigureType oldType = _superType;
         _superType = type;
 
         // SuperLong also turns the item type into RunFish, so the colour switch in RefreshGraphics
@@ -107,7 +107,7 @@ public class Fish : MovingItem
             {
                 // When the animator is missing or the type is unchanged, no clip plays: the look is
                 // refreshed and onSuperSpawnAnimationFinished runs at once.
-                if (AdditionalTileAnimator != null && oldTypespawnPipe != type)
+                if (AdditionalTileAnimator != null && oldType != type)
                 {
                     // Graphics are refreshed only when the 0.208 s change clip ends, so the old
                     // look stays on screen while the clip plays over it.
@@ -367,7 +367,7 @@ public class Fish : MovingItem
         // meaning the tile is above its target, and x hardly changes.
         if (deltaPos.magnitude > Constants.CELL_SIZE && deltaPos.y > 0f && Mathf.Abs(deltaPos.x) < 0.1f)
         {
-            _requaresScaleAnimation = true;
+            _requiresScaleAnimation = true;
             _isPreMoveAnimationPlayed = true;
         }
         // The scale is reset on every move, so a squash left over from an earlier move does not
@@ -378,11 +378,11 @@ public class Fish : MovingItem
     protected override void OnMoveFinished(MoveInfo moveInfo)
     {
         base.OnMoveFinished(moveInfo);
-        if (_requaresScaleAnimation)
+        if (_requiresScaleAnimation)
         {
             _isPostMoveAnimationPlayed = true;
             _isPostIncrease = true;
-            _requaresScaleAnimation = false;
+            _requiresScaleAnimation = false;
         }
         else
         {
@@ -620,7 +620,7 @@ public class Fish : MovingItem
         }
         else if (IsBirdToy())
         {
-            DamegeBird();
+            DamageBird();
             activeSuperEffect = false;
             destroy = true;
         }
@@ -1037,7 +1037,7 @@ public class Fish : MovingItem
         _birdEscaped = isEscaped; 
     }
 
-    void DamegeBird()
+    void DamageBird()
     {
         if (!IsBox() && !IsWreathItem())
         {

@@ -7,11 +7,11 @@ using System;
 public class SeafriendType {
     public static string GetSeafriendId(int season, int level)
     {
-        int num = GetNumberByLevel(level);
-        if (num >= 0)
+        int number = GetNumberByLevel(level);
+        if (number >= 0)
         {
             string letter = GetLetterBySeason(season);
-            return letter + num;
+            return letter + number;
         }
         // GetNumberByLevel never returns a negative number for level -1 or higher, so this branch
         // runs only for lower levels.
