@@ -484,8 +484,7 @@ public class Yeti : MovingItem
     /// </summary>
     public List<ItemCoords> GetAllPossibleMoves()
     {
-        List<ItemCoords> list = new List<ItemCoords>();
-        list = new List<ItemCoords>
+        List<ItemCoords> list = new List<ItemCoords>
         {
             new ItemCoords(1, 0),
             new ItemCoords(-1, 0),
@@ -501,8 +500,6 @@ public class Yeti : MovingItem
     
     public bool CanStepOn(BaseItem item)
     {
-        bool result = false;
-
         //можно ли наступить на предмет
         if (item is Fish)
         {
@@ -513,7 +510,7 @@ public class Yeti : MovingItem
                                  && !fish.IsBox() && !fish.IsInAquarium() && !fish.IsBirdToy());
         }
 
-        return result;
+        return false;
     }
 
     /// <summary>
