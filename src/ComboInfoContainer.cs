@@ -34,135 +34,135 @@ public class ComboInfoContainer
 	/// </summary>
 	public override string ToString ()
 	{
-		string headerStr = string.Empty;
+		string summary = string.Empty;
 
 		if (Simple.Count > 0)
 		{
-			headerStr += "simple: \n";
+			summary += "simple: \n";
 			foreach (CombinationInfo info in Simple)
 			{
 				if (info.Center != null)
 				{
-					headerStr += "center: " + info.Center.Coords + "\n";
+					summary += "center: " + info.Center.Coords + "\n";
 				}
 				if (info.Items.Count > 0)
 				{
-					headerStr += "items: ";
+					summary += "items: ";
 					foreach (BaseItem item in info.Items)
 					{
 						// Coordinates are joined with no separator between them.
-						headerStr += item.Coords;
+						summary += item.Coords;
 					}
-					headerStr += "\n";
+					summary += "\n";
 				}
 			}
 		}
 
 		if (Crosses.Count > 0)
 		{
-			headerStr += "crosses: \n";
+			summary += "crosses: \n";
 			foreach (CombinationInfo info in Crosses)
 			{
 				if (info.Center != null)
 				{
-					headerStr += "center: " + info.Center.Coords + "\n";
+					summary += "center: " + info.Center.Coords + "\n";
 				}
 				if (info.Items.Count > 0)
 				{
-					headerStr += "items: ";
+					summary += "items: ";
 					foreach (BaseItem item in info.Items)
 					{
-						headerStr += item.Coords;
+						summary += item.Coords;
 					}
-					headerStr += "\n";
+					summary += "\n";
 				}
 			}
 		}
 		
 		if (LongHorizontal.Count > 0)
 		{
-			headerStr += "LongH: \n";
+			summary += "LongH: \n";
 			foreach (CombinationInfo info in LongHorizontal)
 			{
 				if (info.Center != null)
 				{
-					headerStr += "center: " + info.Center.Coords + "\n";
+					summary += "center: " + info.Center.Coords + "\n";
 				}
 				if (info.Items.Count > 0)
 				{
-					headerStr += "items: ";
+					summary += "items: ";
 					foreach (BaseItem item in info.Items)
 					{
-						headerStr += item.Coords;
+						summary += item.Coords;
 					}
-					headerStr += "\n";
+					summary += "\n";
 				}
 			}
 		}
 
 		if (LongVertical.Count > 0)
 		{
-			headerStr += "LongV: \n";
+			summary += "LongV: \n";
 			foreach (CombinationInfo info in LongVertical)
 			{
 				if (info.Center != null)
 				{
-					headerStr += "center: " + info.Center.Coords + "\n";
+					summary += "center: " + info.Center.Coords + "\n";
 				}
 				if (info.Items.Count > 0)
 				{
-					headerStr += "items: ";
+					summary += "items: ";
 					foreach (BaseItem item in info.Items)
 					{
-						headerStr += item.Coords;
+						summary += item.Coords;
 					}
-					headerStr += "\n";
+					summary += "\n";
 				}
 			}
 		}
 
 		if (SuperLong.Count > 0)
 		{
-			headerStr += "SuperLong: \n";
+			summary += "SuperLong: \n";
 			foreach (CombinationInfo info in SuperLong)
 			{
 				if (info.Center != null)
 				{
-					headerStr += "center: " + info.Center.Coords + "\n";
+					summary += "center: " + info.Center.Coords + "\n";
 				}
 				if (info.Items.Count > 0)
 				{
-					headerStr += "items: ";
+					summary += "items: ";
 					foreach (BaseItem item in info.Items)
 					{
-						headerStr += item.Coords;
+						summary += item.Coords;
 					}
-					headerStr += "\n";
+					summary += "\n";
 				}
 			}
 		}
 
 		if (SameColor.Count > 0)
 		{
-			headerStr += "SameColor: \n";
+			summary += "SameColor: \n";
 			foreach (CombinationInfo info in SameColor)
 			{
 				if (info.Center != null)
 				{
-					headerStr += "center: " + info.Center.Coords + "\n";
+					summary += "center: " + info.Center.Coords + "\n";
 				}
 				if (info.Items.Count > 0)
 				{
-					headerStr += "items: ";
+					summary += "items: ";
 					foreach (BaseItem item in info.Items)
 					{
-						headerStr += item.Coords;
+						summary += item.Coords;
 					}
-					headerStr += "\n";
+					summary += "\n";
 				}
 			}
 		}
-		return headerStr;
+		return summary;
 	}
 
 	/// <summary>
