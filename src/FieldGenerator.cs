@@ -631,29 +631,29 @@ public class FieldGenerator : MonoBehaviour
 	/// </summary>
 	bool IsCanGenerateItem (ItemType type)
 	{
-		int indx = 0;
+		int index = 0;
 		switch (type) {
 		case ItemType.RedTile:
-			indx = 4;
+			index = 4;
 			break;
 		case ItemType.GreenTile:
-			indx = 1;
+			index = 1;
 			break;
 		case ItemType.BlueTile:
-			indx = 0;
+			index = 0;
 			break;
 		case ItemType.YellowTile:
-			indx = 5;
+			index = 5;
 			break;
 		case ItemType.PurpleTile:
-			indx = 3;
+			index = 3;
 			break;
 		case ItemType.OrangeTile:
-			indx = 2;
+			index = 2;
 			break;
 		}
 
-		if (_chances [indx] > 0f)
+		if (_chances [index] > 0f)
 			return true;
 
 		return false;
@@ -698,62 +698,62 @@ public class FieldGenerator : MonoBehaviour
 
 	public Hole GenerateHole ()
 	{
-		GameObject temp = (GameObject)Object.Instantiate (HolePrefab);
-		return temp.GetComponent<Hole> ();
+		GameObject instance = (GameObject)Object.Instantiate (HolePrefab);
+		return instance.GetComponent<Hole> ();
 	}
 
 	public DownItem GenerateDownItem ()
 	{
-		GameObject temp = (GameObject)Object.Instantiate (BootPrefab);
-		return temp.GetComponent<DownItem> ();
+		GameObject instance = (GameObject)Object.Instantiate (BootPrefab);
+		return instance.GetComponent<DownItem> ();
 	}
 
 	public Stone GenerateStone ()
 	{
-		GameObject temp = (GameObject)Object.Instantiate (StonePrefab);
-		return temp.GetComponent<Stone> ();
+		GameObject instance = (GameObject)Object.Instantiate (StonePrefab);
+		return instance.GetComponent<Stone> ();
 	}
 
 	public Boss GenerateBoss ()
 	{
-		GameObject temp = (GameObject)Object.Instantiate (BossPrefab);
-		return temp.GetComponent<Boss> ();
+		GameObject instance = (GameObject)Object.Instantiate (BossPrefab);
+		return instance.GetComponent<Boss> ();
 	}
 
 	public Jar GenerateJar ()
 	{
-		GameObject temp = (GameObject)Object.Instantiate (JarPrefab);
-		return temp.GetComponent<Jar> ();
+		GameObject instance = (GameObject)Object.Instantiate (JarPrefab);
+		return instance.GetComponent<Jar> ();
 	}
 
 	public Yeti GenerateYeti ()
 	{
-		GameObject temp = (GameObject)Object.Instantiate (YetiPrefab);
-		return temp.GetComponent<Yeti> ();
+		GameObject instance = (GameObject)Object.Instantiate (YetiPrefab);
+		return instance.GetComponent<Yeti> ();
 	}
 
 	public YetiHome GenerateYetiHome ()
 	{
-		GameObject temp = (GameObject)Object.Instantiate (YetiHomePrefab);
-		return temp.GetComponent<YetiHome> ();
+		GameObject instance = (GameObject)Object.Instantiate (YetiHomePrefab);
+		return instance.GetComponent<YetiHome> ();
 	}
 
 	public Elf GenerateElf ()
 	{
-		GameObject temp = (GameObject)Object.Instantiate (ElfPrefab);
-		return temp.GetComponent<Elf> ();
+		GameObject instance = (GameObject)Object.Instantiate (ElfPrefab);
+		return instance.GetComponent<Elf> ();
 	}
 	
 	public Spirit GenerateSpirit ()
 	{
-		GameObject temp = (GameObject)Object.Instantiate (SpiritPrefab);
-		return temp.GetComponent<Spirit> ();
+		GameObject instance = (GameObject)Object.Instantiate (SpiritPrefab);
+		return instance.GetComponent<Spirit> ();
 	}
 
 	public Box GenerateBox ()
 	{
-		GameObject temp = (GameObject)Object.Instantiate (BoxPrefab);
-		return temp.GetComponent<Box> ();
+		GameObject instance = (GameObject)Object.Instantiate (BoxPrefab);
+		return instance.GetComponent<Box> ();
 	}
 
 	/// <summary>
