@@ -81,10 +81,6 @@ public class BonusesController : MonoBehaviour
 		_isCanUseTornado = true;
 		_isCanUseHand = true;
 		_isCanUseDragon = true;
-		
-		AppController controller = AppController.GetInstance();
-		int season = controller.currentSeason;
-		int level = controller.currentLevel;
 
 		_isCanUseTail = TutorialController.IsCanUseBonus(BonusTypes.Single);
 		_isCanUseMagicWand = TutorialController.IsCanUseBonus(BonusTypes.Line);
@@ -274,7 +270,7 @@ public class BonusesController : MonoBehaviour
 			return;
 		}
 		
-		if(Dragon.GetCounter() >= 10)
+		if(Dragon.GetCounter() >= Constants.DRAGON_COMBOS)
 		{
 			Dragon.Use(OnDragonUseStart, OnDragonTilesDestroyed);
 		}
@@ -302,7 +298,7 @@ public class BonusesController : MonoBehaviour
 				BuyBonusWindow window = AppController.GetInstance().WindowsController.ShowWindow(WindowType.BuyBonus) as BuyBonusWindow;
 				window.Init((int)type, OnBonusPurchaseFinished);
 				
-				SendBuyBonusAnalyctis();
+				SendOpenBonusStoreAnalytics();
 			}
 		}
 		else
@@ -313,7 +309,7 @@ public class BonusesController : MonoBehaviour
 		}
 	}
 	
-	private void SendBuyBonusAnalyctis()
+	private void SendOpenBonusStoreAnalytics()
 	{
 		AppController controller = AppController.GetInstance();
 		AnalyticsEvent analitycsEvent = new AnalyticsEvent();
@@ -454,8 +450,6 @@ public class BonusesController : MonoBehaviour
 		{
 			return;
 		}
-		
-		int bonus = UserDataHolder.GetBonusPrice((BonusTypes)type);
 		
 		AnalyticsEvent analitycsEvent      = new AnalyticsEvent();   
 		analitycsEvent.event_id            = "4.1";
