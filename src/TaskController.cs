@@ -85,9 +85,7 @@ public class TaskController : MonoBehaviour
         RefreshTaskTextNow();
         RefreshStarPositions();
 
-        int poolValue = 64;
-
-        ParticlesController.Init(poolValue, scale, dX, dY);
+        ParticlesController.Init(64, scale, dX, dY);
 
         if (FieldController.BonusesController.Dragon != null)
         {
@@ -139,20 +137,20 @@ public class TaskController : MonoBehaviour
         {
            
             case FigureType.Simple:
-                points += 10;
+                points += Constants.TILE_POINTS;
                 break;
             case FigureType.LongHorizontal:
             case FigureType.LongVertical:
                 type = TaskPointsType.SuperType;
-                points += GetPointWithSimple(100,simplePoints, ref type);
+                points += GetPointWithSimple(Constants.LONG_POINTS,simplePoints, ref type);
                 break;
             case FigureType.Cross:
                 type = TaskPointsType.SuperType;
-                points +=GetPointWithSimple(200, simplePoints, ref type);
+                points +=GetPointWithSimple(Constants.CROSS_POINTS, simplePoints, ref type);
                 break;
             case FigureType.SuperLong:
                 type = TaskPointsType.SuperType;
-                points += GetPointWithSimple(500, simplePoints, ref type);
+                points += GetPointWithSimple(Constants.SUPER_LONG_POINTS, simplePoints, ref type);
                 break;
             case FigureType.DoubleCross:
                 type = TaskPointsType.SuperType;
@@ -174,7 +172,7 @@ public class TaskController : MonoBehaviour
         // target and a matching coloured one.
         if (AddTileToTask(item.Type, item.Coords))
         {
-            points = 300;
+            points = Constants.TILE_TARGET_POINTS;
         }
 
         AddPoints(points);
@@ -231,7 +229,7 @@ public class TaskController : MonoBehaviour
         if (simplePoints)
         {
             type = TaskPointsType.Base;
-            return 10;
+            return Constants.TILE_POINTS;
         }
         return add;
     }
@@ -247,7 +245,7 @@ public class TaskController : MonoBehaviour
     public void ReportDownItemDestroyed(DownItem item)
     {
 
-        int points = 5000;
+        int points = Constants.DOWN_POINTS;
         AddPoints(points);
 
         foreach (var target in _taskValues)
@@ -698,7 +696,7 @@ public class TaskController : MonoBehaviour
         if (success)
         {
             SendBuyMovesAnalyctis();
-            _steps += 5;
+            _steps += Constants.MOVES_RESTORED;
             RefreshStepsText();
         }
         else if (!_isLoose)
@@ -740,10 +738,10 @@ public class TaskController : MonoBehaviour
         data.event_label = "moves end " ;
         data.screen = "move store";
         data.event_id = "3.2";
-        data.event_value = 5;
+        data.event_value = Constants.MOVES_RESTORED;
         ViralController.IncreaseViralActionId();
         data.event_count = ViralController.GetViralActionId();
-        data.coin_operations = 70;
+        data.coin_operations = Constants.MOVES_PRICE;
         data.value2 = this._amountMoves;
 
         TaskData currentTask = controller.GetTaskForLevel(controller.currentSeason, controller.currentLevel, LevelType.Normal);
@@ -777,8 +775,7 @@ public class TaskController : MonoBehaviour
             analyticData.value4 = currentTask.Moves;
             analyticData.value5 = currentTask.Gold;
         }
-        int value = 0;
-        analyticData.value6 = value;
+        analyticData.value6 = 0;
 
         controller.AnalyticsSender.SendEvent(analyticData);
     }
@@ -836,15 +833,15 @@ public class TaskController : MonoBehaviour
         };
 
         // One star for each threshold reached, counted with >=.
-        int _tempStars = 0;
+        int stars = 0;
         if (_points >= _currentTask.Bronze)
-            _tempStars++;
+            stars++;
         if (_points >= _currentTask.Silver)
-            _tempStars++;
+            stars++;
         if (_points >= _currentTask.Gold)
-            _tempStars++;
+            stars++;
 
-        data.Stars = _tempStars;
+        data.Stars = stars;
         data.Points = _points;
 
         EndBattleResult result = UserDataHolder.EndBattle(data);
@@ -877,8 +874,7 @@ public class TaskController : MonoBehaviour
             analyticData.value4 = currentTask.Moves;
             analyticData.value5 =   currentTask.Gold;
         }
-        int value = 0;
-        analyticData.value6 = value;
+        analyticData.value6 = 0;
 
         controller.AnalyticsSender.SendEvent(analyticData);
     }
