@@ -158,8 +158,8 @@ public class Hand : MonoBehaviour
 	/// </summary>
 	private Vector3 GetPostitionByItemCoords(ItemCoords coords)
 	{
-		float x = coords.I * 70;
-		float y = -coords.J * 70;
+		float x = coords.I * Constants.CELL_SIZE;
+		float y = -coords.J * Constants.CELL_SIZE;
 		return new Vector3(x, y, 0.0f);
 	}
 	

@@ -121,8 +121,8 @@ public class MagicWand : MonoBehaviour
 	
 	private Vector3 GetPostitionByItemCoords(ItemCoords coords)
 	{
-		float x = coords.I * 70;
-		float y = coords.J * -70;
+		float x = coords.I * Constants.CELL_SIZE;
+		float y = coords.J * -Constants.CELL_SIZE;
 		// Only x is used by Run; the fixed y of 400 is replaced with 0 there.
 		return new Vector3(x, 400.0f, 0.0f);
 	}

@@ -28,7 +28,7 @@ public class SavedFishesController : MonoBehaviour {
 
     private void EnableIcons()
     {
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < Constants.MAX_SEASON_COUNT; ++i)
         {
             // Seasons 0 to 4 each hold four sea friends, icons a1 to e4: "levels" 9, 19, 29 and 39
             // give the ids, and the friends are saved at half of them, levels 4, 9, 14 and 19.

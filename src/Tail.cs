@@ -126,8 +126,8 @@ public class Tail : MonoBehaviour
 	/// </summary>
 	private Vector3 GetPostitionByItemCoords(ItemCoords coords)
 	{
-		float xOffset = coords.I * 70;
-		float yOffset = -coords.J * 70;
+		float xOffset = coords.I * Constants.CELL_SIZE;
+		float yOffset = -coords.J * Constants.CELL_SIZE;
 		return new Vector3 (xOffset, yOffset, 0);
 	}
 

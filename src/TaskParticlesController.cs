@@ -91,8 +91,8 @@ public class TaskParticlesController : MonoBehaviour
         // Board cells are 70 units apart before scaling; the second term cancels the offset Init
         // added once the field is scaled. Example: with scale 0.5 and localPosition.x 20, cell I=3
         // gives 105 - 10 = 95.
-        float x = (float)coords.I * (70f * _scale) - _transform.localPosition.x * (1f - _scale);
-        float y = (0f - (float)coords.J) * (70f * _scale) - _transform.localPosition.y * (1f - _scale);
+        float x = (float)coords.I * (Constants.CELL_SIZE * _scale) - _transform.localPosition.x * (1f - _scale);
+        float y = (0f - (float)coords.J) * (Constants.CELL_SIZE * _scale) - _transform.localPosition.y * (1f - _scale);
         return new Vector3(x, y, 0f);
     }
 }

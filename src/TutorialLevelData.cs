@@ -13,8 +13,8 @@ public class TutorialLevelData
     /// </summary>
     public TutorialLevelData(int readableLevelNumber, FieldTutorialType type) 
     {
-        _season = (readableLevelNumber - 1) / 20;
-        _level = (readableLevelNumber - 1) % 20;
+        _season = (readableLevelNumber - 1) / Constants.MAX_LEVEL_IN_SEASON;
+        _level = (readableLevelNumber - 1) % Constants.MAX_LEVEL_IN_SEASON;
 
         _type = type;
         _levelType = LevelType.Normal;
@@ -86,6 +86,6 @@ public class TutorialLevelData
 
     public int GetReadableLevelNumber()
     {
-        return _season * 20 + _level + 1;
+        return _season * Constants.MAX_LEVEL_IN_SEASON + _level + 1;
     }
 }

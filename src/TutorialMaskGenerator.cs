@@ -105,7 +105,7 @@ public class TutorialMaskGenerator : MonoBehaviour
         Vector3 vertex = Vector3.zero;
 
         // For i = 1, j = 1 this gives (-315, 315).
-        Vector3 cellVertex = new Vector3(fieldStart.x + 70 * i, fieldStart.y - 70 * j);
+        Vector3 cellVertex = new Vector3(fieldStart.x + Constants.CELL_SIZE * i, fieldStart.y - Constants.CELL_SIZE * j);
 
         vertex = cellVertex;
 
