@@ -20,7 +20,7 @@ public class TaskParticlePoints : MonoBehaviour
 
     private Transform _transform;
 
-    private Color _mColor;
+    private Color _color;
 
     public void Init(TaskParticlesController controller, Transform poolParent, float scale)
     {
@@ -45,15 +45,15 @@ public class TaskParticlePoints : MonoBehaviour
         
         float shift = 0.0f;
         float deltaY = 4.0f;
-        char[] nums = points.ToString().ToCharArray();
+        char[] digits = points.ToString().ToCharArray();
         // Each unused digit slot shifts the number right by 8 so shorter numbers stay centred. For
         // example, 300 uses three slots and shifts by 8.
         for (int i = 0; i < 4; i++)
         {
-            if(nums.Length > i)
+            if(digits.Length > i)
             {
                 Numbers[i].gameObject.SetActive(true);
-                CheckValue(i, nums[i]);
+                SetDigitSprite(i, digits[i]);
             }
             else
             {
@@ -64,23 +64,23 @@ public class TaskParticlePoints : MonoBehaviour
         switch (type)
         {
             case TaskPointsType.Base:
-                _mColor = new Color32(242,202,41,255);
+                _color = new Color32(242,202,41,255);
                
                 break;
             case TaskPointsType.SuperType:
-                _mColor = new Color32(96,184,51,255);
+                _color = new Color32(96,184,51,255);
                 break;
                 
             case TaskPointsType.Stone:
-                _mColor = new Color32(4,169,254,255);
+                _color = new Color32(4,169,254,255);
                 break;
             case TaskPointsType.Ice:
-                _mColor = new Color32(229,92,45,255);
+                _color = new Color32(229,92,45,255);
                 // Ice points start 32 units higher instead of the default 4.
                 deltaY = 32f;
                 break;
         }
-        ChangeNumberColors(_mColor);
+        ChangeNumberColors(_color);
         NumbersParent.localPosition += new Vector3(shift, deltaY, 0);
         _isAnimated = true;
         // Taken after the shift and lift, so the position curve animates relative to the centred
@@ -88,7 +88,7 @@ public class TaskParticlePoints : MonoBehaviour
         _defaultPos = NumbersParent.localPosition;
     }
 
-    void CheckValue(int spriteIndex, char value)
+    void SetDigitSprite(int spriteIndex, char value)
     {
         Numbers[spriteIndex].SetSprite(new string(value, 1));
     }
@@ -100,13 +100,13 @@ public class TaskParticlePoints : MonoBehaviour
             if (_timer < 1.0f)
             {
             _timer += Time.deltaTime * SPEED;
-            float tempValue = AlphaChange.Evaluate(_timer);
+            float alpha = AlphaChange.Evaluate(_timer);
 
-            Color numberColor = new Color(Numbers[0].color.r, Numbers[0].color.g, Numbers[0].color.b, tempValue);
+            Color numberColor = new Color(Numbers[0].color.r, Numbers[0].color.g, Numbers[0].color.b, alpha);
             ChangeNumberColors(numberColor);
 
-            float tempValueX = PosChange.Evaluate(_timer);
-            NumbersParent.localPosition = _defaultPos + new Vector3(0, tempValueX, 0);
+            float offsetY = PosChange.Evaluate(_timer);
+            NumbersParent.localPosition = _defaultPos + new Vector3(0, offsetY, 0);
             }
             else
             {

@@ -25,16 +25,16 @@ public class TaskParticlesPoolController : MonoBehaviour
         for (int i = 0; i < size; i++)
         {
             //create particle
-            GameObject go = Instantiate(ParticlePrefab) as GameObject;
-            TaskParticle script = go.GetComponent<TaskParticle>();
-            script.Init(controller, PoolParent, scale);
-            _pool.Add(script);
+            GameObject particleObject = Instantiate(ParticlePrefab) as GameObject;
+            TaskParticle particle = particleObject.GetComponent<TaskParticle>();
+            particle.Init(controller, PoolParent, scale);
+            _pool.Add(particle);
 
             //create points
-            GameObject goPoints = Instantiate(ParticlePointsPrefab) as GameObject;
-            TaskParticlePoints particlePointsScript = goPoints.GetComponent<TaskParticlePoints>();
-            particlePointsScript.Init(controller, PoolParent, scale);
-            _poolPoints.Add(particlePointsScript);
+            GameObject pointsObject = Instantiate(ParticlePointsPrefab) as GameObject;
+            TaskParticlePoints particlePoints = pointsObject.GetComponent<TaskParticlePoints>();
+            particlePoints.Init(controller, PoolParent, scale);
+            _poolPoints.Add(particlePoints);
         }
     }
 
@@ -44,10 +44,10 @@ public class TaskParticlesPoolController : MonoBehaviour
     /// </summary>
     public TaskParticle GetFreeItem()
     {
-        int num = _pool.Count - 1;
-        if (num >= 0)
+        int lastIndex = _pool.Count - 1;
+        if (lastIndex >= 0)
         {
-            TaskParticle taskParticle = _pool[num];
+            TaskParticle taskParticle = _pool[lastIndex];
             taskParticle.Activate();
             // Remove searches by reference; taking the last slot keeps that search short.
             _pool.Remove(taskParticle);
@@ -58,11 +58,11 @@ public class TaskParticlesPoolController : MonoBehaviour
 
     public TaskParticlePoints GetFreePointItem()
     {
-        int num = _poolPoints.Count - 1;
-        if (num >= 0)
+        int lastIndex = _poolPoints.Count - 1;
+        if (lastIndex >= 0)
         {
             // Unlike a particle, a popup is not activated here; StartAnimation is left to show it.
-            TaskParticlePoints taskParticlePoints = _poolPoints[num];
+            TaskParticlePoints taskParticlePoints = _poolPoints[lastIndex];
             _poolPoints.Remove(taskParticlePoints);
             return taskParticlePoints;
         }
