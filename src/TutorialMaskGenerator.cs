@@ -90,9 +90,9 @@ public class TutorialMaskGenerator : MonoBehaviour
         }
         else
         {
-            MeshCollider c = GetComponent<MeshCollider>();
-            if(c != null)
-                DestroyImmediate(c);
+            MeshCollider existingCollider = GetComponent<MeshCollider>();
+            if(existingCollider != null)
+                DestroyImmediate(existingCollider);
         }
     }
 
@@ -100,7 +100,7 @@ public class TutorialMaskGenerator : MonoBehaviour
     /// Outer rows and columns are snapped to the screen edge, so the mask reaches the screen border
     /// while inner lines follow the 70-unit grid.
     /// </summary>
-    private Vector3 CalculateVertex(int i, int j, Vector3 fieldStart, Vector3 upperRight)
+    private Vector3 CalculateVertex(int i, int j, Vector3 fieldStart, Vector3 upperLeft)
     {
         Vector3 vertex = Vector3.zero;
 
@@ -113,17 +113,17 @@ public class TutorialMaskGenerator : MonoBehaviour
         {
             if (i == 0)
             {
-                vertex = new Vector3(upperRight.x, upperRight.y, upperRight.z);
+                vertex = new Vector3(upperLeft.x, upperLeft.y, upperLeft.z);
             }
             else
             {
                 if (i == X_LENGTH - 1)
                 {
-                    vertex = new Vector3(-upperRight.x, upperRight.y, upperRight.z);
+                    vertex = new Vector3(-upperLeft.x, upperLeft.y, upperLeft.z);
                 }
                 else
                 {
-                    vertex = new Vector3(cellVertex.x, upperRight.y, upperRight.z);
+                    vertex = new Vector3(cellVertex.x, upperLeft.y, upperLeft.z);
                 }
             }
         }
@@ -133,11 +133,11 @@ public class TutorialMaskGenerator : MonoBehaviour
             {
                 if (j == Y_LENGTH - 1)
                 {
-                    vertex = new Vector3(upperRight.x, -upperRight.y, upperRight.z);
+                    vertex = new Vector3(upperLeft.x, -upperLeft.y, upperLeft.z);
                 }
                 else if (j != 0)
                 {
-                    vertex = new Vector3(upperRight.x, cellVertex.y);
+                    vertex = new Vector3(upperLeft.x, cellVertex.y);
                 }
             }
             else
@@ -146,16 +146,16 @@ public class TutorialMaskGenerator : MonoBehaviour
                 {
                     if (i == X_LENGTH - 1)
                     {
-                        vertex = new Vector3(-upperRight.x, -upperRight.y);
+                        vertex = new Vector3(-upperLeft.x, -upperLeft.y);
                     }
                     else
                     {
-                        vertex = new Vector3(cellVertex.x, -upperRight.y);
+                        vertex = new Vector3(cellVertex.x, -upperLeft.y);
                     }
                 }
                 else if (i == X_LENGTH - 1)
                 {
-                    vertex = new Vector3(-upperRight.x, cellVertex.y);
+                    vertex = new Vector3(-upperLeft.x, cellVertex.y);
                 }
             }
         }

@@ -27,13 +27,13 @@ public class TutorialStepData
             Operation = LevelTutorialOperation.swap;
             // Rect bounds are cast to int and the max is exclusive, e.g. xMin 1 and xMax 3 give
             // columns 1 and 2.
-            foreach (Rect rct in input.visible_cells)
+            foreach (Rect area in input.visible_cells)
             {
-                for (int xx = (int)rct.xMin; xx < (int)rct.xMax; xx++)
+                for (int x = (int)area.xMin; x < (int)area.xMax; x++)
                 {
-                    for (int yy = (int)rct.yMin; yy < (int)rct.yMax; yy++)
+                    for (int y = (int)area.yMin; y < (int)area.yMax; y++)
                     {
-                        ItemCoords cell = new ItemCoords(xx, yy);
+                        ItemCoords cell = new ItemCoords(x, y);
                         Displayed.Add(cell);
                     }
                 }
