@@ -44,8 +44,8 @@ public class EndMovesEmmiter : MonoBehaviour {
     private IEnumerator EmmitMoves(int starsCount, float timeDelta) {
 
         for (int i = 0; i < starsCount; ++i) {
-            GameObject tmpGO = (GameObject)Instantiate(StarPrefab, EmmisionPoint.position, Quaternion.identity);
-            MoveParticle star = tmpGO.GetComponent<MoveParticle>();
+            GameObject starObject = (GameObject)Instantiate(StarPrefab, EmmisionPoint.position, Quaternion.identity);
+            MoveParticle star = starObject.GetComponent<MoveParticle>();
             Vector3 targerPosition = TargetPoint.position;
             // Random offset spreads landings over x in [-100, 200) and y in [-200, 200), since the
             // int overload of Range excludes the upper bound.

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Lightning strikes from an emitter. Only presentation; nothing is drawn here yet.
+/// Lightning strikes from an emitter. Only presentation; Play draws nothing.
 /// </summary>
 public class LightingEffectController : MonoBehaviour
 {

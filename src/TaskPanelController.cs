@@ -61,9 +61,9 @@ public class TaskPanelController : MonoBehaviour {
         }
     }
 
-    void ChangeNodePos(Transform nT, int xPos)
+    void ChangeNodePos(Transform nodeTransform, int xPos)
     {
-        nT.localPosition = new Vector3(xPos, nT.localPosition.y, nT.localPosition.z);
+        nodeTransform.localPosition = new Vector3(xPos, nodeTransform.localPosition.y, nodeTransform.localPosition.z);
     }
 
 	/// <summary>
