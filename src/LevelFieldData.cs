@@ -69,8 +69,6 @@ public class LevelFieldData
 	/// </summary>
 	public void Read(LevelLoading.Level level)
 	{
-        LevelFieldData data = new LevelFieldData();
-
         Columns = level.cols;
         Rows = level.rows;
         Chances[0] = level.factor.blue;
@@ -125,8 +123,8 @@ public class LevelFieldData
 
                     // Bird and down-item tiles are resolved after the plain colour switch, which
                     // ignores them.
-                    AddBird(i, j, level, data);
-                    AddDownItems(i, j, level, data);
+                    AddBird(i, j, level);
+                    AddDownItems(i, j, level);
 
                     if (level.items[i, j].wreath)
 					{
@@ -184,7 +182,7 @@ public class LevelFieldData
             }
         }
         // Task reading consumes the everyday gift moves, so each call uses them up.
-        ReadBags(level, data);
+        ReadBags(level);
 
         Task.Read(level);
 	    DownItemGeneration.Read(level);
@@ -194,11 +192,11 @@ public class LevelFieldData
     /// A "bird_" tile becomes a plain tile of that colour plus a bird toy at the swapped
     /// coordinates.
     /// </summary>
-    private void AddBird(int i, int j, LevelLoading.Level level, LevelFieldData result)
+    private void AddBird(int i, int j, LevelLoading.Level level)
     {
-        string data = level.items[i, j].tile;
+        string tile = level.items[i, j].tile;
         bool isBird = true;
-        switch (data)
+        switch (tile)
         {
             case "bird_blue": MainField[j, i] = ItemType.BlueTile; break;
             case "bird_green": MainField[j, i] = ItemType.GreenTile; break;
@@ -222,43 +220,43 @@ public class LevelFieldData
     /// A sock, cap or candy tile becomes a down item, is counted on the field and is recorded with
     /// its display type.
     /// </summary>
-    private void AddDownItems(int i, int j, LevelLoading.Level level, LevelFieldData result)
+    private void AddDownItems(int i, int j, LevelLoading.Level level)
     {
-        string data = level.items[i, j].tile;
-        DownItemData result1 = null;
-        switch (data)
+        string tile = level.items[i, j].tile;
+        DownItemData downItem = null;
+        switch (tile)
         {
             case "sock":
                 MainField[j, i] = ItemType.DownItem;
                 DownItemGeneration.OnFieldDownItems++;
-                result1 = new DownItemData();
-                result1.Coords = new ItemCoords(j, i);
-                result1.DisplayType = DownItem.DisplayType.Sock;
+                downItem = new DownItemData();
+                downItem.Coords = new ItemCoords(j, i);
+                downItem.DisplayType = DownItem.DisplayType.Sock;
                 break;
             case "cap":
                 MainField[j, i] = ItemType.DownItem;
                 DownItemGeneration.OnFieldDownItems++;
-                result1 = new DownItemData();
-                result1.Coords = new ItemCoords(j, i);
-                result1.DisplayType = DownItem.DisplayType.Cap;
+                downItem = new DownItemData();
+                downItem.Coords = new ItemCoords(j, i);
+                downItem.DisplayType = DownItem.DisplayType.Cap;
                 break;
             case "candy":
                 MainField[j, i] = ItemType.DownItem;
                 DownItemGeneration.OnFieldDownItems++;
-                result1 = new DownItemData();
-                result1.Coords = new ItemCoords(j, i);
-                result1.DisplayType = DownItem.DisplayType.Candy;
+                downItem = new DownItemData();
+                downItem.Coords = new ItemCoords(j, i);
+                downItem.DisplayType = DownItem.DisplayType.Candy;
                 break;
         }
-        if (result1 != null)
+        if (downItem != null)
         {
-            DownItemData.Add(result1);
+            DownItemData.Add(downItem);
         }
     }
     /// <summary>
     /// More than nine target outputs would overflow Bags.
     /// </summary>
-    private void ReadBags(LevelLoading.Level input, LevelFieldData result)
+    private void ReadBags(LevelLoading.Level input)
     {
         for (int i = 0; i < input.targetOutputs.Length; i++)
         {
