@@ -14,7 +14,7 @@ namespace LevelLoading
         private const string HERO_POSITION_KEY = "hero_position";
         private const string MESSAGE_KEY = "message";
         private const string OPERATION_KEY = "operation";
-        private const string VISIBLE_CELLS_LEY = "visible_cells";
+        private const string VISIBLE_CELLS_KEY = "visible_cells";
 
         public Vector2 hero_location;
         public string hero_position;
@@ -42,11 +42,11 @@ namespace LevelLoading
             {
                 object operationObject = json.fields[OPERATION_KEY];
 
-                JsonObject.JSON json_operation = operationObject as JsonObject.JSON;
+                JsonObject.JSON operationJson = operationObject as JsonObject.JSON;
                 string operationType = operationObject as string;
-                if (json_operation != null)
+                if (operationJson != null)
                 {
-                    operation.ReadFromJson(json_operation);
+                    operation.ReadFromJson(operationJson);
                 }
                 else if (string.IsNullOrEmpty(operationType) == false)
                 {
@@ -55,7 +55,7 @@ namespace LevelLoading
                 }
             }
 
-            string visibleCells = json.ToString(VISIBLE_CELLS_LEY);
+            string visibleCells = json.ToString(VISIBLE_CELLS_KEY);
             // Cells are space-separated "x,y,w,h" groups; for example "1,2,3,1 0,0,1,1" gives two
             // rects.
             string[] splitted = visibleCells.Split(' ');
@@ -67,17 +67,17 @@ namespace LevelLoading
                 // becomes 0 instead of dropping the rect.
                 if (coords.Length >= 4)
                 {
-                    int xx = 0;
-                    int yy = 0;
-                    int ww = 0;
-                    int hh = 0;
+                    int x = 0;
+                    int y = 0;
+                    int width = 0;
+                    int height = 0;
 
-                    int.TryParse(coords[0], out xx);
-                    int.TryParse(coords[1], out yy);
-                    int.TryParse(coords[2], out ww);
-                    int.TryParse(coords[3], out hh);
+                    int.TryParse(coords[0], out x);
+                    int.TryParse(coords[1], out y);
+                    int.TryParse(coords[2], out width);
+                    int.TryParse(coords[3], out height);
 
-                    Rect rect = new Rect(xx, yy, ww, hh);
+                    Rect rect = new Rect(x, y, width, height);
                     visible_cells.Add(rect);
                 }
             }
