@@ -32,10 +32,8 @@ namespace PlayerData
 			// Only as many levels as both sides have are read; for example 25 saved against 20
 			// slots reads 20, and 12 saved leaves slots 12 to 19 untouched.
 			var jsonLevels = inputJson.ToArray<JSON>(LEVELS_KEY);
-			// This array is read but never applied to any field.
-			var jsonBonusLevels = inputJson.ToArray<JSON>(BONUS_LEVELS_KEY);
-			int level_array_max = Levels.Length < jsonLevels.Length ? Levels.Length : jsonLevels.Length; 
-			for (int i = 0; i < level_array_max; i++)
+			int levelCount = Levels.Length < jsonLevels.Length ? Levels.Length : jsonLevels.Length; 
+			for (int i = 0; i < levelCount; i++)
 			{
 				Levels[i].ReadFromJsonObject(jsonLevels[i]);
 			}
@@ -57,13 +55,13 @@ namespace PlayerData
 		public JSON ToJsonObject()
 		{
 			JSON json = new JSON();
-			JSON[] controlLevels = new JSON[Levels.Length];
+			JSON[] jsonLevels = new JSON[Levels.Length];
 			for (int i = 0; i < Levels.Length; i++)
 			{
-				controlLevels[i] = Levels[i].ToJsonObject();
+				jsonLevels[i] = Levels[i].ToJsonObject();
 			}
 			
-			json.fields.Add(LEVELS_KEY, controlLevels);
+			json.fields.Add(LEVELS_KEY, jsonLevels);
 			json.fields.Add(PAYWALL_LEVEL, PaywallLevel.ToJsonObject());
 			json.fields.Add(OPENED_BAGS_KEY, OpenedBags);
 			return json;
