@@ -120,13 +120,13 @@ public class UserDataHolder {
     }
 
     public static int GetConchesForLevel(int season, int level) {
-        int c = 0;
+        int conches = 0;
 
         if (_userData.Seasons[season].Levels[level].Score > 0) {
-            c++;
+            conches++;
         }
 
-        return c;
+        return conches;
     }
 
     public static int GetStarsForLevel(int season, int level) {
@@ -723,14 +723,14 @@ public class UserDataHolder {
                 // The test is strictly greater, so exactly 30 minutes adds nothing here while
                 // livesToAdd is already 1. The timer branch below still uses that 1.
                 if (timeFlying.TotalSeconds > (30 * 60)) {
-                    var newLastLiveDate = livesToAdd;
+                    var stepsToAdvance = livesToAdd;
 
-                    if (newLastLiveDate < 0) newLastLiveDate = 0;
+                    if (stepsToAdvance < 0) stepsToAdvance = 0;
                     // LiveTime advances by at most 5 steps (150 minutes) even after a longer
                     // absence.
-                    if (newLastLiveDate > 5) newLastLiveDate = 5;
+                    if (stepsToAdvance > 5) stepsToAdvance = 5;
 
-                    var newDate = liveTime.Add(new TimeSpan(0, 0, newLastLiveDate * (30 * 60)));
+                    var newDate = liveTime.Add(new TimeSpan(0, 0, stepsToAdvance * (30 * 60)));
                     _userData.LiveTime = newDate.ToString("yyyy.MM.dd HH:mm:ss");
 
                     if (livesToAdd > 0) {
@@ -794,13 +794,13 @@ public class UserDataHolder {
             var lastVisitDate = new DateTime(lastVisit.Year, lastVisit.Month, lastVisit.Day, 0, 0, 0);
 
             var current = DateTime.Now;
-            var t = current - lastVisitDate;
+            var elapsed = current - lastVisitDate;
 
-            if (t.TotalMinutes > (24 * 60)) {
+            if (elapsed.TotalMinutes > (24 * 60)) {
                 _userData.GiftToken = false;
                 _userData.ExtraMovesGift = 0;
 
-                if (t.TotalMinutes < (48 * 60)) {
+                if (elapsed.TotalMinutes < (48 * 60)) {
                     if (_userData.DayGift + 1 < 7) {
                         _userData.DayGift++;
                     } else {
@@ -853,9 +853,9 @@ public class UserDataHolder {
     static void CalculateCrossPromo() {
         if (!string.IsNullOrEmpty(_userData.CrossPromoTime)) {
             var lastAction = DateTime.Parse(_userData.CrossPromoTime);
-            var t = DateTime.Now - lastAction;
+            var elapsed = DateTime.Now - lastAction;
 
-            if (t.TotalMinutes >= (24*60)) {
+            if (elapsed.TotalMinutes >= (24*60)) {
                 _userData.CrossPromoToken = false;
                 _userData.CrossPromoTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
             }
