@@ -731,7 +731,7 @@ public class UserDataHolder {
                     if (stepsToAdvance > 5) stepsToAdvance = 5;
 
                     var newDate = liveTime.Add(new TimeSpan(0, 0, stepsToAdvance * (30 * 60)));
-                    _userData.LiveTime = newDate.ToString("yyyy.MM.dd HH:mm:ss");
+                    _userData.LiveTime = newDate.ToString(UserData.TIME_PATTERN);
 
                     if (livesToAdd > 0) {
                         var newLives = _userData.Lives + livesToAdd;
@@ -763,7 +763,7 @@ public class UserDataHolder {
                         // A LiveTime in the future, as after a device clock change, is reset to
                         // now so refill does not stall.
                         if (timeFlying.TotalSeconds < 0) {
-                            _userData.LiveTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+                            _userData.LiveTime = DateTime.Now.ToString(UserData.TIME_PATTERN);
                             _timer = 0;
                         } else {
                             _timer = (float)timeFlying.TotalSeconds;
@@ -812,11 +812,11 @@ public class UserDataHolder {
 
                 // VisitTime moves only when a new day was counted, so repeated calls on the same
                 // day keep the streak anchor.
-                _userData.VisitTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+                _userData.VisitTime = DateTime.Now.ToString(UserData.TIME_PATTERN);
             }
 
         } else {
-            _userData.VisitTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+            _userData.VisitTime = DateTime.Now.ToString(UserData.TIME_PATTERN);
         }
     }
 
@@ -857,11 +857,11 @@ public class UserDataHolder {
 
             if (elapsed.TotalMinutes >= (24*60)) {
                 _userData.CrossPromoToken = false;
-                _userData.CrossPromoTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+                _userData.CrossPromoTime = DateTime.Now.ToString(UserData.TIME_PATTERN);
             }
         } else {
             _userData.CrossPromoToken = false;
-            _userData.CrossPromoTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+            _userData.CrossPromoTime = DateTime.Now.ToString(UserData.TIME_PATTERN);
         }
     }
 
@@ -881,7 +881,7 @@ public class UserDataHolder {
             _fakeLives = _userData.Lives;
 
             if (_userData.Lives == 5) {
-                _userData.LiveTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+                _userData.LiveTime = DateTime.Now.ToString(UserData.TIME_PATTERN);
             }
 
             var appController = AppController.GetInstance();
@@ -1326,7 +1326,7 @@ public class UserDataHolder {
     public static bool IsShowInActionWindow() {
         if (_userData != null) {
             if (_userData.LastInActionTime != null && _userData.LastInActionTime.Length > 0) {
-                DateTime lastInActionTime = DateTime.ParseExact(_userData.LastInActionTime, "yyyy.MM.dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                DateTime lastInActionTime = DateTime.ParseExact(_userData.LastInActionTime, UserData.TIME_PATTERN, System.Globalization.CultureInfo.InvariantCulture);
                 TimeSpan timeSinceLast = DateTime.Now.Subtract(lastInActionTime);
                 
                 if (timeSinceLast.TotalSeconds > 24*60*60)
@@ -1341,7 +1341,7 @@ public class UserDataHolder {
     }
     
     public static void WriteInActionTime() {
-        _userData.LastInActionTime = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
+        _userData.LastInActionTime = DateTime.Now.ToString(UserData.TIME_PATTERN);
         WriteUserData();
     }
 
