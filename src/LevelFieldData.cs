@@ -50,7 +50,7 @@ public class LevelFieldData
         Columns = 9;
         Rows = 9;
         Task = new TaskData();
-        Chances = new float[6];
+        Chances = new float[Constants.COLORS_COUNT];
 		WreathItems = new List<ItemCoords>();
         Yetis = new List<LevelYetiData>();
         BirdToys = new List<LevelBirdToyData>();

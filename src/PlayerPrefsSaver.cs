@@ -171,9 +171,9 @@ public static class PlayerPrefsSaver
     public static void CleanFriendsBestScore()
     {
         // Clears only seasons 0 to 4 and levels 0 to 19; keys outside that range remain.
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < Constants.MAX_SEASON_COUNT; i++)
         {
-            for (int j = 0; j < 20; j++)
+            for (int j = 0; j < Constants.MAX_LEVEL_IN_SEASON; j++)
             {
                 string key = string.Format(FRIENDS_BEST_SCORE_KEY, i, j);
                 PlayerPrefs.DeleteKey(key);

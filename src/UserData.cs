@@ -68,7 +68,7 @@ public class UserData
 	{
 		// Fresh-player defaults; ReadFormJson overwrites nearly all of them, so these apply only
 		// when no save is loaded.
-		Lives = 5;
+		Lives = Constants.MAX_LIVES;
 		SingeBonus = 1;
 		LineBonus = 1;
 		Tornados = 1;
@@ -83,10 +83,10 @@ public class UserData
 		ExtraMovesGift = 0;
 		
 		// Five seasons, each filled below; ReadFormJson relies on these already existing.
-		Seasons = new Season[5];
+		Seasons = new Season[Constants.MAX_SEASON_COUNT];
 		
 		LiveTime = DateTime.Now.ToString(TIME_PATTERN);
-		Coins = 250;
+		Coins = Constants.DEFAULT_COINS;
 		DayGift = 0;
 		CrossPromoToken = false;
 		CrossPromoTime = string.Empty;

@@ -76,7 +76,7 @@ public class UserDataHolder {
 
     public static int GetSeasonNumberFromLevel(int levelNumber) {
         // Assumes 20 levels per season, the same count used for LevelNumber 19 and OpenedLevel 20.
-        return levelNumber / 20;
+        return levelNumber / Constants.MAX_LEVEL_IN_SEASON;
     }
 
     public static bool IsSeasonOpened(int season) {
@@ -488,7 +488,7 @@ public class UserDataHolder {
     }
 
     public static void BuyMoves(bool addBooster, BonusTypes type) {
-        _userData.Coins -= 70;
+        _userData.Coins -= Constants.MOVES_PRICE;
         if (addBooster) {
             switch (type) {
             case BonusTypes.Line:
@@ -516,7 +516,7 @@ public class UserDataHolder {
     }
 
     public static void BuyBird() {
-        _userData.Coins -= 70;
+        _userData.Coins -= Constants.RETURN_BIRD_PRICE;
 
         WriteUserData();
         FireOnCoinsChangedEvent();
@@ -530,11 +530,11 @@ public class UserDataHolder {
         var package = new PackagePurchased();
 
         package.Price = 0;
-        package.Count = 5;
+        package.Count = Constants.MAX_LIVES;
         package.Lives = true;
 
         _userData.Lives = package.Count;
-        _userData.Coins -= 80;
+        _userData.Coins -= Constants.LIVES_PRICE;
 
         CalculateLives();
 
@@ -548,8 +548,8 @@ public class UserDataHolder {
     /// </summary>
     public static void RestoreLivesWithFriends(int count) {
         int lives = _userData.Lives + count;
-        if (lives > 5)
-            lives = 5;
+        if (lives > Constants.MAX_LIVES)
+            lives = Constants.MAX_LIVES;
 
         _userData.Lives = lives;
         CalculateLives();
@@ -572,7 +572,7 @@ public class UserDataHolder {
         e.event_value = count;
 
         // Seconds left until the next life, based on the 30-minute step.
-        var remaining = 30 * 60 - GetTimer();
+        var remaining = Constants.LIVE_RESTORE_TIME - GetTimer();
         e.value2 = (int)remaining;
         e.event_count = ViralController.GetViralActionId();
         appController.AnalyticsSender.SendEvent(e);
@@ -653,7 +653,7 @@ public class UserDataHolder {
 
                 for (int i = 0; i < _userData.Seasons[data.Season].OpenedBags.Length; i++) {
                     if (!_userData.Seasons[data.Season].OpenedBags[i]) {
-                        var needStars = (i + 1) * 20;
+                        var needStars = (i + 1) * Constants.STARS_PER_BAG;
                         if (totalStars >= needStars) {
                             result.BagOpened = i;
                         }
@@ -668,7 +668,7 @@ public class UserDataHolder {
                 break;
             }
 
-            if (_userData.Lives < 5)
+            if (_userData.Lives < Constants.MAX_LIVES)
                 _userData.Lives++;
 
             WriteUserData();
@@ -712,25 +712,25 @@ public class UserDataHolder {
         if (isUnlimitiedEnabled) {
             _userData.Lives = 5;
         } else {
-            if (_userData.Lives < 5) {
+            if (_userData.Lives < Constants.MAX_LIVES) {
                 var liveTime = DateTime.Parse(_userData.LiveTime);
                 var timeFlying = DateTime.Now - liveTime;
 
                 // Truncating division, so 59 minutes gives 1 life and the leftover 29 minutes
                 // stays in the timer.
-                var livesToAdd = (int)(timeFlying.TotalSeconds / (30*60));
+                var livesToAdd = (int)(timeFlying.TotalSeconds / Constants.LIVE_RESTORE_TIME);
 
                 // The test is strictly greater, so exactly 30 minutes adds nothing here while
                 // livesToAdd is already 1. The timer branch below still uses that 1.
-                if (timeFlying.TotalSeconds > (30 * 60)) {
+                if (timeFlying.TotalSeconds > Constants.LIVE_RESTORE_TIME) {
                     var stepsToAdvance = livesToAdd;
 
                     if (stepsToAdvance < 0) stepsToAdvance = 0;
                     // LiveTime advances by at most 5 steps (150 minutes) even after a longer
                     // absence.
-                    if (stepsToAdvance > 5) stepsToAdvance = 5;
+                    if (stepsToAdvance > Constants.MAX_LIVES) stepsToAdvance = Constants.MAX_LIVES;
 
-                    var newDate = liveTime.Add(new TimeSpan(0, 0, stepsToAdvance * (30 * 60)));
+                    var newDate = liveTime.Add(new TimeSpan(0, 0, stepsToAdvance * Constants.LIVE_RESTORE_TIME));
                     _userData.LiveTime = newDate.ToString(UserData.TIME_PATTERN);
 
                     if (livesToAdd > 0) {
@@ -739,26 +739,26 @@ public class UserDataHolder {
                         // same way.
                         var newFakeLives = _fakeLives + livesToAdd;
 
-                        if (newLives > 5) {
-                            _userData.Lives = 5;
+                        if (newLives > Constants.MAX_LIVES) {
+                            _userData.Lives = Constants.MAX_LIVES;
                         } else {
                             _userData.Lives = newLives;
                         }
 
-                        if (newFakeLives > 5) {
-                            _fakeLives = 5;
+                        if (newFakeLives > Constants.MAX_LIVES) {
+                            _fakeLives = Constants.MAX_LIVES;
                         }else {
                             _fakeLives = newFakeLives;
                         }
                     }
                 }
 
-                if (_userData.Lives < 5) {
+                if (_userData.Lives < Constants.MAX_LIVES) {
                     if (livesToAdd > 0) {
                         // Gives the seconds past the whole refill steps only while the elapsed
                         // time is not an exact multiple of the step. Example: 70 minutes with
                         // livesToAdd 2 leaves 600 seconds.
-                        _timer = (float)timeFlying.TotalSeconds % (livesToAdd * (30 * 60));
+                        _timer = (float)timeFlying.TotalSeconds % (livesToAdd * Constants.LIVE_RESTORE_TIME);
                     } else {
                         // A LiveTime in the future, as after a device clock change, is reset to
                         // now so refill does not stall.
@@ -772,10 +772,10 @@ public class UserDataHolder {
                 } else {
                     // At full lives the timer is held at one full step, so 30*60 - GetTimer()
                     // reads zero remaining.
-                    _timer = (30 * 60);
+                    _timer = Constants.LIVE_RESTORE_TIME;
                 }
             } else {
-                _timer = (30 * 60);
+                _timer = Constants.LIVE_RESTORE_TIME;
             }
         }
 
@@ -796,12 +796,12 @@ public class UserDataHolder {
             var current = DateTime.Now;
             var elapsed = current - lastVisitDate;
 
-            if (elapsed.TotalMinutes > (24 * 60)) {
+            if (elapsed.TotalMinutes > Constants.GIFT_MIN_MINUTES) {
                 _userData.GiftToken = false;
                 _userData.ExtraMovesGift = 0;
 
-                if (elapsed.TotalMinutes < (48 * 60)) {
-                    if (_userData.DayGift + 1 < 7) {
+                if (elapsed.TotalMinutes < Constants.GIFT_MAX_MINUTES) {
+                    if (_userData.DayGift + 1 < Constants.GIFT_DAYS) {
                         _userData.DayGift++;
                     } else {
                         _userData.DayGift = 0;
@@ -855,7 +855,7 @@ public class UserDataHolder {
             var lastAction = DateTime.Parse(_userData.CrossPromoTime);
             var elapsed = DateTime.Now - lastAction;
 
-            if (elapsed.TotalMinutes >= (24*60)) {
+            if (elapsed.TotalMinutes >= Constants.CROSSPROMO_MIN_MINUTES) {
                 _userData.CrossPromoToken = false;
                 _userData.CrossPromoTime = DateTime.Now.ToString(UserData.TIME_PATTERN);
             }
@@ -880,7 +880,7 @@ public class UserDataHolder {
         if (_userData.Lives > 0) {
             _fakeLives = _userData.Lives;
 
-            if (_userData.Lives == 5) {
+            if (_userData.Lives == Constants.MAX_LIVES) {
                 _userData.LiveTime = DateTime.Now.ToString(UserData.TIME_PATTERN);
             }
 
@@ -931,7 +931,7 @@ public class UserDataHolder {
     /// seasons before that one.
     /// </summary>
     public static void Cheat(int season, int level) {
-        _userData.Lives = 5;
+        _userData.Lives = Constants.MAX_LIVES;
         _userData.Coins = 89860;
 
 
@@ -965,7 +965,7 @@ public class UserDataHolder {
     /// Rebuilds 5 empty seasons and gives 3 of each booster. Coins and lives are kept.
     /// </summary>
     public static void CheatClear() {
-        _userData.Seasons = new PlayerData.Season[5];
+        _userData.Seasons = new PlayerData.Season[Constants.MAX_SEASON_COUNT];
 
         for (int i = 0; i < _userData.Seasons.Length; i++) {
             _userData.Seasons[i] = new PlayerData.Season();
@@ -1000,7 +1000,7 @@ public class UserDataHolder {
     }
 
     public static void AddCoinsWithFriend(int count) {
-        int totalCoins = 30 * count;
+        int totalCoins = Constants.COINS_PER_FRIEND * count;
 
         _userData.Coins += totalCoins;
 
@@ -1009,7 +1009,7 @@ public class UserDataHolder {
     }
 
     public static void OnSucessLoginedFirstTime() {
-        _userData.Coins += 300;
+        _userData.Coins += Constants.AUTH_REWARD;
 
         WriteUserData();
         FireOnCoinsChangedEvent();
@@ -1160,8 +1160,8 @@ public class UserDataHolder {
             var oldLives = _userData.Lives;
             _userData.Lives += gift.Count;
 
-            if (_userData.Lives > 5) {
-                _userData.Lives = 5;
+            if (_userData.Lives > Constants.MAX_LIVES) {
+                _userData.Lives = Constants.MAX_LIVES;
             }
 
             package.Count += _userData.Lives - oldLives;
@@ -1205,7 +1205,7 @@ public class UserDataHolder {
 
         // The cross promo is hidden once claimed, or while the player is still in the first 5
         // levels of the first season.
-        if (_userData.CrossPromoToken || (openedLevel.OpenedSeason <= 0 && openedLevel.OpenedLevel < 5))
+        if (_userData.CrossPromoToken || (openedLevel.OpenedSeason <= 0 && openedLevel.OpenedLevel < Constants.CROSSPROMO_MIN_LEVEL))
             return -1;
 
         return 1;
@@ -1241,7 +1241,7 @@ public class UserDataHolder {
     }
 
     public static void OnQuestRewardCompleted() {
-        _userData.Coins += 500;
+        _userData.Coins += Constants.QUEST_COINS;
 
         FireOnCoinsChangedEvent();
 
@@ -1249,7 +1249,7 @@ public class UserDataHolder {
     }
 
     public static void OnRequestSended(int count) {
-        _userData.Coins += count * 10;
+        _userData.Coins += count * Constants.REQUEST_COINS;
 
         FireOnCoinsChangedEvent();
 
@@ -1310,7 +1310,7 @@ public class UserDataHolder {
     }
 
     public static void GiveAdReward() {
-        _userData.Coins += 10;
+        _userData.Coins += Constants.AD_REWARD;
         WriteUserData();
         FireOnCoinsChangedEvent();
     }
@@ -1468,6 +1468,6 @@ public class UserDataHolder {
     public static float GetLiveTimeSpan() {
         var liveTime = DateTime.Parse(_userData.LiveTime);
         var timeFlying = DateTime.Now - liveTime;
-        return ((5 - _userData.Lives) * (30 * 60)) - (float)timeFlying.TotalSeconds;
+        return ((Constants.MAX_LIVES - _userData.Lives) * Constants.LIVE_RESTORE_TIME) - (float)timeFlying.TotalSeconds;
     }
 }

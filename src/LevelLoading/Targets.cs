@@ -32,8 +32,8 @@ namespace LevelLoading {
         {
             // One slot per colour, looked up in Constants.COLOR_NAMES by index, so that table
             // needs at least six entries.
-            colors = new int[6];
-            bird_color = new int[6];
+            colors = new int[Constants.COLORS_COUNT];
+            bird_color = new int[Constants.COLORS_COUNT];
         }
 
         public void ReadFromJson(JsonObject.JSON jsonObject)

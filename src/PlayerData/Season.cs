@@ -19,12 +19,12 @@ namespace PlayerData
 		public Season()
 		{
 			PaywallLevel = new PaywallLevel();
-			Levels = new Level[20];
+			Levels = new Level[Constants.MAX_LEVEL_IN_SEASON];
 			for (int i = 0; i < Levels.Length; i++)
 			{
 				Levels[i] = new Level();
 			}
-			OpenedBags = new bool[3];
+			OpenedBags = new bool[Constants.MAX_BAGS];
 		}
 
 		public void ReadFormJson(JSON inputJson)
@@ -47,7 +47,7 @@ namespace PlayerData
 
 				if (OpenedBags == null || OpenedBags.Length == 0)
 				{
-					OpenedBags = new bool[3];
+					OpenedBags = new bool[Constants.MAX_BAGS];
 				}
 			}
 		}
