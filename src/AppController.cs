@@ -90,20 +90,17 @@ public class AppController : MonoBehaviour
 
 	public LevelFieldData LoadLevel(int seasonIndex, int levelIndex, LevelType type)
 	{
-		LevelFieldData levelData = _levelLoader.GetLevel (seasonIndex, levelIndex, type);
-		return levelData;
+		return _levelLoader.GetLevel (seasonIndex, levelIndex, type);
 	}
 
 	public LevelFieldData LoadCurrentLevel()
 	{
-		LevelFieldData levelData = _levelLoader.GetLevel (currentSeason, currentLevel, currentLevelVersion);
-		return levelData;
+		return _levelLoader.GetLevel (currentSeason, currentLevel, currentLevelVersion);
 	}
 
 	public SeasonBlockData LoadLevelBlockData(int seasonIndex)
 	{
-		SeasonBlockData blockData = _levelLoader.GetSeasonBlockData (seasonIndex);
-		return blockData;
+		return _levelLoader.GetSeasonBlockData (seasonIndex);
 	}
 
 	public TaskData GetTaskForLevel(int seasonIndex, int levelIndex, LevelType type = LevelType.Normal)
@@ -125,7 +122,7 @@ public class AppController : MonoBehaviour
 				UserDataHolder.RefreshDataAfterUnpause ();
                 ViralController.RefreshDataAfterUnpause();
                 RemoteLevelLoader.CheckLevels();
-                FireOnApplicaitonPauseEvent();
+                FireOnApplicationUnpauseEvent();
             }
 
             SendPauseData(isPaused);
@@ -236,7 +233,7 @@ public class AppController : MonoBehaviour
     public int GetCurrentLevelEnumeration()
 	{
 		// Assumes twenty levels per season: season 2, level 5 gives 45, shown to the player as 46.
-		return (int)currentSeason * 20 + currentLevel;	
+		return currentSeason * Constants.MAX_LEVEL_IN_SEASON + currentLevel;	
 	}
 
 	public int GetCurrentReadableLevelNubmer()
@@ -246,7 +243,7 @@ public class AppController : MonoBehaviour
 
 	#region Fire events
 
-	private void FireOnApplicaitonPauseEvent()
+	private void FireOnApplicationUnpauseEvent()
 	{
 		if (OnApplicationUnpause != null)
 		{
@@ -260,7 +257,7 @@ public class AppController : MonoBehaviour
 	/// Every scene change hides the loading indicator, tells the windows about the change and picks
 	/// the music for that scene.
 	/// </summary>
-	private void OnLevelWasLoaded(int i)
+	private void OnLevelWasLoaded(int level)
 	{
 		if(LoadingIndicator != null)
 		{
