@@ -68,12 +68,12 @@ public class LivesPanelController: MonoBehaviour
     private void OnLivesButtonPressed(tk2dUIItem btn)
     {
         // The shop only opens below the cap of 5 lives; a press at full lives does nothing.
-        if (UserDataHolder.GetLives() < 5)
+        if (UserDataHolder.GetLives() < Constants.MAX_LIVES)
         {
             AnalyticsSender.Reason = TransactionReason.Simple;
             AppController.GetInstance().WindowsController.ShowWindow(WindowType.BuyLives);
 
-            SendOpenButLivesAnalytics();                                                
+            SendOpenBuyLivesAnalytics();                                                
         }       
     }
 
@@ -88,7 +88,7 @@ public class LivesPanelController: MonoBehaviour
     {
         // 1800 seconds is one refill period; once the timer passes it, lives are recalculated
         // before the countdown is drawn.
-        if (UserDataHolder.GetTimer() > 1800.0f)
+        if (UserDataHolder.GetTimer() > Constants.LIVE_RESTORE_TIME)
         {
             UserDataHolder.CalculateLives();
         }
@@ -104,14 +104,14 @@ public class LivesPanelController: MonoBehaviour
 
         // Countdown is the rest of the 1800 s period, e.g. a timer of 1750 gives 50 s, shown as
         // "00:50".
-        float sec = 1800.0f - UserDataHolder.GetTimer();
-        int min = (int)sec / 60;
-        int s = (int)sec % 60;
+        float secondsLeft = Constants.LIVE_RESTORE_TIME - UserDataHolder.GetTimer();
+        int minutes = (int)secondsLeft / 60;
+        int seconds = (int)secondsLeft % 60;
         string timerText = string.Empty;
         // At full lives the countdown text is left empty.
-        if (GetLivesData() < 5)
+        if (GetLivesData() < Constants.MAX_LIVES)
         {
-            timerText = string.Format("{0}:{1}", min.ToString("D2"), s.ToString("D2"));            
+            timerText = string.Format("{0}:{1}", minutes.ToString("D2"), seconds.ToString("D2"));            
         }
         TimerText.Text = timerText;
         TimerText.Commit();
@@ -135,11 +135,11 @@ public class LivesPanelController: MonoBehaviour
 
         if (TimerText != null)
         {
-            TimerText.gameObject.SetActive(lives < 5);
+            TimerText.gameObject.SetActive(lives < Constants.MAX_LIVES);
         }
         if (FullLivesText != null)
         {
-            FullLivesText.gameObject.SetActive(lives >= 5);
+            FullLivesText.gameObject.SetActive(lives >= Constants.MAX_LIVES);
         }
 
         if (LivesText != null)
@@ -173,7 +173,7 @@ public class LivesPanelController: MonoBehaviour
         }
         else
         {
-            if (GetLivesData() < 5)
+            if (GetLivesData() < Constants.MAX_LIVES)
             {
                 UserDataHolder.IncreaseTimer();
             }                      
@@ -209,7 +209,7 @@ public class LivesPanelController: MonoBehaviour
         return lives;
     }
     
-    private void SendOpenButLivesAnalytics()
+    private void SendOpenBuyLivesAnalytics()
     {
         var appController = AppController.GetInstance();
 
@@ -223,7 +223,7 @@ public class LivesPanelController: MonoBehaviour
         data.screen = "attempt store";
         // value2 carries the seconds left until the next life, on the same 1800 s period as the
         // countdown.
-        data.value2 = (int)(1800.0f - UserDataHolder.GetTimer());
+        data.value2 = (int)(Constants.LIVE_RESTORE_TIME - UserDataHolder.GetTimer());
         appController.AnalyticsSender.SendEvent(data);
     }
 }
