@@ -51,7 +51,7 @@ public class SoundManager
     public static void PlayComboSound(int tone)
     {
         SoundType type;
-        switch ((int)tone)
+        switch (tone)
         {
             case 0:
                 type = SoundType.game_combo_01;
