@@ -13,7 +13,7 @@ public class MapGUIController : MonoBehaviour
     public GameObject ButtonPrefab;
     public tk2dSprite Background;
     public tk2dUIItem[] Buttons;
-    private PlayButtonController[] _bController;
+    private PlayButtonController[] _playButtons;
     public tk2dUIItem SeasonIncreaseButton;
     public tk2dUIItem SeasonDecreaseButton;
     public MapScrollController MapScrollController;
@@ -123,18 +123,18 @@ public class MapGUIController : MonoBehaviour
             _seasonIndex = UserDataHolder.PreviousSeason;
         }
 
-        foreach (var gB in GiftsBags)
+        foreach (var giftsBag in GiftsBags)
         {
-            gB.Init();
+            giftsBag.Init();
         }
 
         //button numbers
-        _bController = new PlayButtonController[Buttons.Length];
+        _playButtons = new PlayButtonController[Buttons.Length];
         for (int i = 0; i < Buttons.Length; i++)
         {
-            _bController[i] = Buttons[i].GetComponent<PlayButtonController>();
-            _bController[i].SetLevelNumber(_seasonIndex, i);
-            _bController[i].SetLevelActive(_openSeason, _openLevel);
+            _playButtons[i] = Buttons[i].GetComponent<PlayButtonController>();
+            _playButtons[i].SetLevelNumber(_seasonIndex, i);
+            _playButtons[i].SetLevelActive(_openSeason, _openLevel);
         }
 
         //season buttons
@@ -205,9 +205,7 @@ public class MapGUIController : MonoBehaviour
 
     private void SendMapStartAnalytics()
     {
-        AppController controller = AppController.GetInstance();
-
-        controller.AnalyticsSender.FReplayReason = FieldReplayReason.FromMap;
+        AppController.GetInstance().AnalyticsSender.FReplayReason = FieldReplayReason.FromMap;
     }
 
     /// <summary>
@@ -488,7 +486,7 @@ public class MapGUIController : MonoBehaviour
     {
         // проверяем, открыт ли сезон
 
-        if (_seasonIndex < 5 && UserDataHolder.IsLevelPassed(_seasonIndex, 19))
+        if (_seasonIndex < Constants.MAX_SEASON_COUNT && UserDataHolder.IsLevelPassed(_seasonIndex, 19))
         {
             if (!UserDataHolder.IsSeasonOpened(_seasonIndex))
             {
@@ -537,7 +535,7 @@ public class MapGUIController : MonoBehaviour
 
     private void OnPostcardsButtonPressed(tk2dUIItem obj)
     {
-        SendPostcardWindow window = AppController.GetInstance().WindowsController.ShowWindow(WindowType.SendPostcard) as SendPostcardWindow;
+        AppController.GetInstance().WindowsController.ShowWindow(WindowType.SendPostcard);
     }
 
 
@@ -546,8 +544,7 @@ public class MapGUIController : MonoBehaviour
     /// </summary>
     private int GetConchesForBonusLevel(int levelId)
     {
-        int kr = (levelId + 1) * 20;
-        return kr;
+        return (levelId + 1) * Constants.CONCHES_TO_BOUNS;
     }
 
     private void OnCheatButtonPressed(tk2dUIItem obj)
@@ -579,7 +576,7 @@ public class MapGUIController : MonoBehaviour
         e.event_label = "block start from map";
         e.screen = "attempt store";
         // Example: a timer value of 300 sends 1500.
-        e.value2 = (int)(1800 - UserDataHolder.GetTimer());
+        e.value2 = (int)(Constants.LIVE_RESTORE_TIME - UserDataHolder.GetTimer());
 
         appController.AnalyticsSender.SendEvent(e);
     }
@@ -594,7 +591,7 @@ public class MapGUIController : MonoBehaviour
         // Index 5 is never stored as a season. The scroll controller is told the next season is
         // not ready, and all state stays as it was. IncreaseSeason can ask for 5, and this is
         // where it stops.
-        if (index == 5)
+        if (index == Constants.MAX_SEASON_COUNT)
         {
             MapScrollController.ReportNextSeasonNotReady(false);
             return;
@@ -613,7 +610,7 @@ public class MapGUIController : MonoBehaviour
 
     public void IncreaseSeason(tk2dUIItem obj)
     {
-        if (_seasonIndex < 5)
+        if (_seasonIndex < Constants.MAX_SEASON_COUNT)
         {
             SetCurrentSeason(_seasonIndex + 1);
         }
@@ -680,11 +677,11 @@ public class MapGUIController : MonoBehaviour
 
             if (prevLevel >= 0)
             {
-                CharacterIndicator.transform.position = _bController[prevLevel].transform.position;
+                CharacterIndicator.transform.position = _playButtons[prevLevel].transform.position;
 
-                if (level < _bController.Length)
+                if (level < _playButtons.Length)
                 {
-                    CharacterIndicator.StartMove(_bController[level].transform.localPosition, callback);
+                    CharacterIndicator.StartMove(_playButtons[level].transform.localPosition, callback);
                 }
                 else
                 {
@@ -704,7 +701,7 @@ public class MapGUIController : MonoBehaviour
     {
         if (_openSeason == _seasonIndex)
         {
-            if (_openLevel < _bController.Length)
+            if (_openLevel < _playButtons.Length)
             {
                 CharacterIndicator.gameObject.SetActive(true);
 
@@ -712,7 +709,7 @@ public class MapGUIController : MonoBehaviour
                 // it short.
                 if (!CharacterIndicator.GetMovingState())
                 {
-                    CharacterIndicator.transform.position = _bController[_openLevel].transform.position;
+                    CharacterIndicator.transform.position = _playButtons[_openLevel].transform.position;
                 }
             }
             else
@@ -756,10 +753,10 @@ public class MapGUIController : MonoBehaviour
                 SeasonDecreaseButton.gameObject.SetActive(true);
             }
         }
-        for (int i = 0; i < _bController.Length; i++)
+        for (int i = 0; i < _playButtons.Length; i++)
         {
-            _bController[i].SetLevelNumber(_seasonIndex, i);
-            _bController[i].SetLevelActive(_openSeason, _openLevel);
+            _playButtons[i].SetLevelNumber(_seasonIndex, i);
+            _playButtons[i].SetLevelActive(_openSeason, _openLevel);
         }
 
         RefreshGiftsBags();
@@ -823,9 +820,9 @@ public class MapGUIController : MonoBehaviour
         }
     }
 
-    private void OpenLevelStartWindow(tk2dUIItem obj)
+    private void OpenLevelStartWindow(tk2dUIItem button)
     {
-        PlayButtonController playController = obj.GetComponent<PlayButtonController>();
+        PlayButtonController playController = button.GetComponent<PlayButtonController>();
         if (playController.GetActiveState())
         {
             var appController = AppController.GetInstance();
@@ -1017,7 +1014,7 @@ public class MapGUIController : MonoBehaviour
         // Looks one season past the opened one. Only seasons below 5 can be bought here.
         int newSeasonIndex = _openSeason + 1;
 
-        if (newSeasonIndex < 5)
+        if (newSeasonIndex < Constants.MAX_SEASON_COUNT)
         {
             if (UserDataHolder.IsSeasonOpened(newSeasonIndex) == false)
             {
@@ -1034,7 +1031,7 @@ public class MapGUIController : MonoBehaviour
         }
     }
 
-    private void CheckAndOpenLevelWindow(tk2dUIItem obj)
+    private void CheckAndOpenLevelWindow(tk2dUIItem button)
     {
         if (showPaywallWindow == true)
         {
@@ -1042,7 +1039,7 @@ public class MapGUIController : MonoBehaviour
         }
         else
         {
-            OpenLevelStartWindow(obj);
+            OpenLevelStartWindow(button);
         }
 
         // These run in both branches, after the level or paywall window was requested.
@@ -1129,9 +1126,9 @@ public class MapGUIController : MonoBehaviour
     private void RecalculateMapPosition(int levelIndex)
     {
         // Levels past the last button scroll to the paywall button.
-        if (levelIndex < _bController.Length)
+        if (levelIndex < _playButtons.Length)
         {
-            MapScrollController.ChangePrevPostition(_bController[_openLevel].transform.localPosition);
+            MapScrollController.ChangePrevPostition(_playButtons[_openLevel].transform.localPosition);
         }
         else
         {
@@ -1146,7 +1143,7 @@ public class MapGUIController : MonoBehaviour
 
     private void OnVrialQuestButtonPressed(tk2dUIItem obj)
     {
-        ViralDataModel.ViralQuestData data = ViralController.CheckViralQuest();
+        ViralController.CheckViralQuest();
 
         var window = AppController.GetInstance().WindowsController.ShowWindow(WindowType.Quest) as QuestWindow;
         window.Init(OnQuestWindowClosed);
@@ -1258,7 +1255,7 @@ public class MapGUIController : MonoBehaviour
 
     private void FreeCoinsButton_OnClickUIItem(tk2dUIItem obj)
     {
-        var window = AppController.GetInstance().WindowsController.ShowWindow(WindowType.Ad) as AdWindow;
+        AppController.GetInstance().WindowsController.ShowWindow(WindowType.Ad);
     }
 
     private void OnRewardToken()
@@ -1267,7 +1264,7 @@ public class MapGUIController : MonoBehaviour
         var window = AppController.GetInstance().WindowsController.ShowWindow(WindowType.Reward) as RewardWindow;
         // Each rewarded-ad token pays 10 coins. The button is rechecked first, since the video
         // just used may not be ready again.
-        window.Init(RewardTypes.Coins, 10);
+        window.Init(RewardTypes.Coins, Constants.AD_REWARD);
     }
 
     private void CalcualteFreeCoinButtonVisibillity()
@@ -1310,7 +1307,7 @@ public class MapGUIController : MonoBehaviour
         // Example: 60 s with no press triggers ShowInActionWindow and restarts the count.
         if (UserDataHolder.IsShowInActionWindow() && _inactionTimerStarted)
         {
-            if (_inactionTimer < 60f)
+            if (_inactionTimer < Constants.MAP_INACTION_TIME)
             {
                 _inactionTimer += Time.deltaTime;
             }
