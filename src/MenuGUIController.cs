@@ -165,7 +165,7 @@ public class MenuGUIController : PreloaderController
     {
         // Code 10 is the only response treated as a successful login on this screen. Every other
         // code restores the logged-out layout.
-        if (response.Code == 10)
+        if (response.Code == BaseResponse.CODE_SUCCESS)
         {
             Debug.Log("success refresh login");
             if (AuthButton != null)
@@ -461,7 +461,7 @@ public class MenuGUIController : PreloaderController
 		analyticsEvent.screen = "authorization";
 		// value3 is 300 on a first-ever login attempt and 0 otherwise. This mirrors the 300-coin
 		// reward granted on login.
-		analyticsEvent.value3 = ((!AppController.GetInstance().SocialWorker.NeverLoginedBefore()) ? 0 : 300);
+		analyticsEvent.value3 = ((!AppController.GetInstance().SocialWorker.NeverLoginedBefore()) ? 0 : Constants.AUTH_REWARD);
 		instance.AnalyticsSender.SendEvent(analyticsEvent);
 	}
 
@@ -487,7 +487,7 @@ public class MenuGUIController : PreloaderController
 		{
 			Indicator.SetActive(false);
 		}
-		if (response.Code == 10)
+		if (response.Code == BaseResponse.CODE_SUCCESS)
 		{
 			if (AuthButton != null)
 			{
@@ -504,8 +504,8 @@ public class MenuGUIController : PreloaderController
             // RewardToken marks a login that earns the one-time 300-coin reward.
             if (response.RewardToken)
             {
-                RewardWindow rew = _windowsController.ShowWindow<RewardWindow>(WindowType.Reward);
-                rew.Init(RewardTypes.Coins, 300);
+                RewardWindow rewardWindow = _windowsController.ShowWindow<RewardWindow>(WindowType.Reward);
+                rewardWindow.Init(RewardTypes.Coins, Constants.AUTH_REWARD);
             }
 		}
 		else
