@@ -24,7 +24,7 @@ public class GiftsBagController : MonoBehaviour
 	/// </summary>
 	public void Init()
 	{
-		SetAmountStars(20 * GiftsBagIndex);		
+		SetAmountStars(Constants.STARS_PER_BAG * GiftsBagIndex);		
 	}
 
     /// <summary>

@@ -166,7 +166,7 @@ public class MapScrollController : MonoBehaviour
 
 						// Seasons are capped at 5 at this end and 0 at the other; at the limit the
 						// overscroll is not passed on.
-						if(MapGUIController.GetCurrentSeason() < 5)
+						if(MapGUIController.GetCurrentSeason() < Constants.MAX_SEASON_COUNT)
 							SeasonsController.UpdateTop();
 					}
 				}
@@ -240,8 +240,7 @@ public class MapScrollController : MonoBehaviour
 	
 	private Vector3 RecalculateMousePosition()
 	{
-		Vector3 mousePos = new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0);
-		return mousePos;
+		return new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0);
 	}
 
 	// Проверка на возможность скроллинга экрана (всплывающие окна и т.д.)

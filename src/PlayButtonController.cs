@@ -71,8 +71,7 @@ public class PlayButtonController : MonoBehaviour
 	{
 		// Season 1, level index 4 shows "25" (4 + 1 + 1 * 20). This assumes 20 levels per season,
 		// matching GetLevelNumeration.
-		string text = (LevelNumber + 1 + SeasonNumber * 20).ToString();
-		LevelNumberTextMesh.Text = text;
+		LevelNumberTextMesh.Text = (LevelNumber + 1 + SeasonNumber * Constants.MAX_LEVEL_IN_SEASON).ToString();
 		LevelNumberTextMesh.Commit();
 	}
 
@@ -81,8 +80,7 @@ public class PlayButtonController : MonoBehaviour
 		LevelNumber = levelNumber;
 		SeasonNumber = seasonNumber;
 		// Bonus buttons show the conch count tied to the bonus level instead of a level number.
-		string text = UserDataHolder.GetConchesForBonusLevel(levelNumber).ToString();
-		LevelNumberTextMesh.Text = text;
+		LevelNumberTextMesh.Text = UserDataHolder.GetConchesForBonusLevel(levelNumber).ToString();
 		LevelNumberTextMesh.Commit();
 	}
 
@@ -142,7 +140,7 @@ public class PlayButtonController : MonoBehaviour
 	{
 		// This is the zero-based global index, so it is one less than the number RefreshText
 		// displays.
-		return SeasonNumber * 20 + LevelNumber;
+		return SeasonNumber * Constants.MAX_LEVEL_IN_SEASON + LevelNumber;
 	}
 
 	/// <summary>
@@ -151,7 +149,7 @@ public class PlayButtonController : MonoBehaviour
 	/// </summary>
 	public bool GetBonusLevelOpenedState(int conches)
 	{
-		if ((LevelNumber + 1) * 20 <= conches)
+		if ((LevelNumber + 1) * Constants.CONCHES_TO_BOUNS <= conches)
 		{
 			return true;
 		}
@@ -172,7 +170,7 @@ public class PlayButtonController : MonoBehaviour
 				// Any active index of 20 or more uses the key sprite and takes precedence over the
 				// current state. With 0..19 per season, this only applies to buttons numbered past
 				// the regular range.
-				if (LevelNumber >= 20)
+				if (LevelNumber >= Constants.MAX_LEVEL_IN_SEASON)
 				{
 					MainSprite.SetSprite("checkPointKey");
 					if (LevelNumberTextMesh != null)
