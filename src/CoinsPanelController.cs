@@ -10,14 +10,14 @@ public class CoinsPanelController : MonoBehaviour
 	public tk2dUIItem CoinsButton;
     public TaskController TaskController;
 
-    private OffersController ac;
+    private OffersController _actionsController;
 	
 
 	// Use this for initialization
 	void Start () 
 	{
 		RefreshCoinsText ();
-        ac = AppController.GetInstance().ActionsController;
+        _actionsController = AppController.GetInstance().ActionsController;
 	}
 
 	private void RefreshCoinsText()
@@ -65,7 +65,7 @@ public class CoinsPanelController : MonoBehaviour
 
     private void SendOpenBankWindowAnalytics()
     {
-        AppController ac = AppController.GetInstance();
+        AppController appController = AppController.GetInstance();
 
         var analytics = new AnalyticsEvent();
         analytics.event_id = "6.1";
@@ -79,12 +79,12 @@ public class CoinsPanelController : MonoBehaviour
         if (TaskController != null)
         {
             analytics.value2 = TaskController.GetAmountMoves();
-            var taskData = ac.GetTaskForLevel(ac.currentSeason, ac.currentLevel);
+            var taskData = appController.GetTaskForLevel(appController.currentSeason, appController.currentLevel);
             if (taskData != null)
             {
                 analytics.value4 = taskData.Moves;
             }
         }
-        ac.AnalyticsSender.SendEvent(analytics);
+        appController.AnalyticsSender.SendEvent(analytics);
     }
 }

@@ -20,9 +20,9 @@ public class ComingSoonControlls : MonoBehaviour
         gameObject.SetActive(isEnabled);
         if (isEnabled)
         {
-            foreach (var t in _localizedTexts)
+            foreach (var localizedText in _localizedTexts)
             {
-                t.UpdateText(null);
+                localizedText.UpdateText(null);
             }
         }
     }

@@ -99,15 +99,15 @@ public class ParallaxController : MonoBehaviour
 
 		Vector3 value = new Vector3();
 
-		Vector3 tempPos;
+		Vector3 currentPosition;
 
 		if(control == ParallaxControl.ObjectPosition)
 		{
-			tempPos = targetTransfom.localPosition;
+			currentPosition = targetTransfom.localPosition;
 		}
 		else
 		{
-			tempPos = Input.mousePosition;
+			currentPosition = Input.mousePosition;
 		}
 
 
@@ -121,20 +121,20 @@ public class ParallaxController : MonoBehaviour
 			{
 				// Larger mass gives smaller movement; e.g. mouse x 500 with mass 50 moves 10
 				// units. Mass 0 leaves no offset; the sign of mass is ignored.
-				value.x = tempPos.x / Mathf.Abs(obj.mass) * directionHorizontalMulty;
-				value.y = tempPos.y / Mathf.Abs(obj.mass) * directionVerticalMulty;
+				value.x = currentPosition.x / Mathf.Abs(obj.mass) * directionHorizontalMulty;
+				value.y = currentPosition.y / Mathf.Abs(obj.mass) * directionVerticalMulty;
 			}
 			// ONLY X 
 			else if(obj.Mode == TargetUseAxis.X)
 			{
-				value.x = tempPos.x / Mathf.Abs(obj.mass) * directionHorizontalMulty;
-				value.y = tempPos.x / Mathf.Abs(obj.mass) * directionVerticalMulty;
+				value.x = currentPosition.x / Mathf.Abs(obj.mass) * directionHorizontalMulty;
+				value.y = currentPosition.x / Mathf.Abs(obj.mass) * directionVerticalMulty;
 			}
 			// ONLY Y
 			else if(obj.Mode == TargetUseAxis.Y)
 			{
-				value.x = tempPos.y / Mathf.Abs(obj.mass) * directionHorizontalMulty;
-				value.y = tempPos.y / Mathf.Abs(obj.mass) * directionVerticalMulty;
+				value.x = currentPosition.y / Mathf.Abs(obj.mass) * directionHorizontalMulty;
+				value.y = currentPosition.y / Mathf.Abs(obj.mass) * directionVerticalMulty;
 			}
 		}
 

@@ -26,20 +26,20 @@ public class PreloaderController : MonoBehaviour
         switch (lang)
         {
             case LangType.RU:
-                foreach (var s in LogoSprite)
+                foreach (var sprite in LogoSprite)
                 {
-                    if (s != null)
+                    if (sprite != null)
                     {
-                        s.SetSprite("logoRu");
+                        sprite.SetSprite("logoRu");
                     }
                 }
                 break;
             default:
-                foreach (var s in LogoSprite)
+                foreach (var sprite in LogoSprite)
                 {
-                    if (s != null)
+                    if (sprite != null)
                     {
-                        s.SetSprite("logoEn");
+                        sprite.SetSprite("logoEn");
                     }
                 }
                 break;
