@@ -96,7 +96,6 @@ public class TextMeshController : MonoBehaviour
 					result = result + line.Trim() + "\n";
 				}
 				line = words[i] + " ";
-				line = words[i] + " ";
 			}
 			else
 			{
@@ -207,7 +206,7 @@ public class TextMeshController : MonoBehaviour
 	/// </summary>
 	private Vector3 GetOutlineLocalPostionByIndex(int index)
 	{
-		float halfWodth = OutlineWidth / 2;
+		float halfWidth = OutlineWidth / 2;
 
 		switch(index)
 		{
@@ -221,13 +220,13 @@ public class TextMeshController : MonoBehaviour
 			return new Vector3(0, -OutlineWidth, ShadowOffset.z);
 
 		case 4: 
-			return new Vector3(halfWodth, halfWodth, ShadowOffset.z);
+			return new Vector3(halfWidth, halfWidth, ShadowOffset.z);
 		case 5: 
-			return new Vector3(-halfWodth, halfWodth, ShadowOffset.z);
+			return new Vector3(-halfWidth, halfWidth, ShadowOffset.z);
 		case 6: 
-			return new Vector3(halfWodth, -halfWodth, ShadowOffset.z);
+			return new Vector3(halfWidth, -halfWidth, ShadowOffset.z);
 		case 7: 
-			return new Vector3(-halfWodth, -halfWodth, ShadowOffset.z);
+			return new Vector3(-halfWidth, -halfWidth, ShadowOffset.z);
 		}
 
 		return Vector3.zero;
