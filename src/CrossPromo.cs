@@ -70,7 +70,7 @@ public class CrossPromo : MonoBehaviour
 		window.AppStoreURL = cachedBanner.ToString("Url");
 
 		window.SetPromoPicture(cachedSprite.Collection);
-		window.SetCallback((bool b) => { if (callback != null) callback(b, cachedBanner.ToString("ProjectSlug")); BannerClick(b); });
+		window.SetCallback((bool isClicked) => { if (callback != null) callback(isClicked, cachedBanner.ToString("ProjectSlug")); BannerClick(isClicked); });
 		_showedBannersToday.Add(cachedBanner.ToInt("ID"));
 		SavePrefs();
 		if(cachedBanner.ToBoolean("StatsSendShow"))
@@ -158,7 +158,7 @@ public class CrossPromo : MonoBehaviour
 		bannerPath = bannerPath.Replace('/', '-');
 		string bannerFullPath = Application.persistentDataPath + "/crosspromo" + "/" + bannerPath;
     
-		Texture2D tmptex = null;
+		Texture2D texture = null;
 
 		if (!System.IO.Directory.Exists(Application.persistentDataPath + "/crosspromo"))
 		{
@@ -173,8 +173,8 @@ public class CrossPromo : MonoBehaviour
 				result = new byte[file.Length];
 				file.Read(result, 0, (int)file.Length);
 			}
-			tmptex = new Texture2D(cachedBanner.ToJSON("Format").ToInt("Width"), cachedBanner.ToJSON("Format").ToInt("Height"), TextureFormat.RGB24, false);
-			tmptex.LoadImage(result);
+			texture = new Texture2D(cachedBanner.ToJSON("Format").ToInt("Width"), cachedBanner.ToJSON("Format").ToInt("Height"), TextureFormat.RGB24, false);
+			texture.LoadImage(result);
 		}
 		else
 		{
@@ -187,8 +187,8 @@ public class CrossPromo : MonoBehaviour
 				yield break;
 			}
 
-			tmptex = www.texture;
-			byte[] bytes = tmptex.EncodeToJPG(85);
+			texture = www.texture;
+			byte[] bytes = texture.EncodeToJPG(85);
 			using (var file = new System.IO.FileStream(bannerFullPath, System.IO.FileMode.Create))
 			{
 				file.Write(bytes, 0, bytes.Length);
@@ -197,7 +197,7 @@ public class CrossPromo : MonoBehaviour
 
 		DebugLog("[CrossPromo]: Preloading complete");
 
-		cachedSprite = tk2dSprite.CreateFromTexture(tmptex, new tk2dSpriteCollectionSize() { }, new Rect(0, 0, tmptex.width, tmptex.height), new Vector2(tmptex.width / 2, tmptex.height / 2)).GetComponent<tk2dSprite>();
+		cachedSprite = tk2dSprite.CreateFromTexture(texture, new tk2dSpriteCollectionSize() { }, new Rect(0, 0, texture.width, texture.height), new Vector2(texture.width / 2, texture.height / 2)).GetComponent<tk2dSprite>();
 		cachedSprite.GetComponent<MeshRenderer>().enabled = false;
 
 		DontDestroyOnLoad(cachedSprite.gameObject);
@@ -382,9 +382,9 @@ public class CrossPromo : MonoBehaviour
 		Dictionary<string, object> dic = new Dictionary<string, object>();
 
 		dic.Add("list", _showedBannersToday);
-		JSON savedBannersStr = new JSON();
-		savedBannersStr.fields = dic;
-		PlayerPrefs.SetString("ShowedBannersToday", savedBannersStr.serialized);
+		JSON savedBanners = new JSON();
+		savedBanners.fields = dic;
+		PlayerPrefs.SetString("ShowedBannersToday", savedBanners.serialized);
 	}
 
 	private void ResetPrefs()
