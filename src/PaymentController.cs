@@ -56,12 +56,12 @@ public class PaymentController : MonoBehaviour
         }
     }
 
-    private void OnItemPurchaseFailed(ShopTypes obj)
+    private void OnItemPurchaseFailed(ShopTypes shopType)
     {        
         // Clear the flag first. While IsProcessingPayment is set, ShopController.BuyItem ignores
         // every purchase request.
         ShopController.IsProcessingPayment = false;
-        SendFailedTransactionAnalytics(obj);
+        SendFailedTransactionAnalytics(shopType);
 
         var window = AppController.GetInstance().WindowsController.ShowWindow(WindowType.Error) as ErrorWindow;
         window.Init(ErrorWindow.ErrorWindowType.PaymentFailed);
@@ -93,9 +93,9 @@ public class PaymentController : MonoBehaviour
         }
     }
 
-    private void SendSuccessTransactionAnalytics(PurchaseData obj)
+    private void SendSuccessTransactionAnalytics(PurchaseData purchase)
     {
-        PurchaseType itemType = GetPurchaseTypeFromShopType(obj.Type);
+        PurchaseType itemType = GetPurchaseTypeFromShopType(purchase.Type);
         var controller = AppController.GetInstance();
 
 
@@ -155,9 +155,9 @@ public class PaymentController : MonoBehaviour
         controller.AnalyticsSender.SendEvent(data);
     }
 
-    private void SendFailedTransactionAnalytics(ShopTypes shType)
+    private void SendFailedTransactionAnalytics(ShopTypes shopType)
     {
-        PurchaseType itemType = GetPurchaseTypeFromShopType(shType);
+        PurchaseType itemType = GetPurchaseTypeFromShopType(shopType);
         var controller = AppController.GetInstance();
 
         AnalyticsEvent data = new AnalyticsEvent();
@@ -274,8 +274,7 @@ public class PaymentController : MonoBehaviour
 
     public string GetPriceForPackage(PurchaseType type)
     {
-        var shopTypes = GetShopTypeFromPurchaseType(type);
-        string priceString = ShopController.GetPriceForItem(shopTypes);
+        string priceString = ShopController.GetPriceForItem(GetShopTypeFromPurchaseType(type));
         if (!string.IsNullOrEmpty(priceString))
         {
             return priceString;
@@ -340,8 +339,7 @@ public class PaymentController : MonoBehaviour
 
     public double GetPriceValueForPackage(PurchaseType type)
     {
-        var shopTypes = GetShopTypeFromPurchaseType(type);
-        double priceVal = ShopController.GetPriceValueForItem(shopTypes);
+        double priceVal = ShopController.GetPriceValueForItem(GetShopTypeFromPurchaseType(type));
         // Zero means the store price is missing or could not be parsed.
         if (priceVal > 0f)
         {
