@@ -70,7 +70,7 @@ public class OffersController : MonoBehaviour
 
         // HalfPrice and Double need the 120-hour cooldown since the last purchase; Novice does
         // not.
-        bool canKnockTimer = CheckTransactionTimeReady();
+        bool isTransactionTimeReady = CheckTransactionTimeReady();
         // Later candidates that qualify overwrite earlier ones, so the order of PrepareAction
         // calls sets priority.
         foreach (TellaVio.OfferType type in _candidates)
@@ -87,7 +87,7 @@ public class OffersController : MonoBehaviour
                 }
                 case TellaVio.OfferType.HalfPrice:
                 {
-                    if (CheckHalfAction() && canKnockTimer)
+                    if (CheckHalfAction() && isTransactionTimeReady)
                     {
                         result = TellaVio.OfferType.HalfPrice;                        
                     }
@@ -95,7 +95,7 @@ public class OffersController : MonoBehaviour
                 }
                 case TellaVio.OfferType.Double:
                 {
-                    if (CheckDoubleAction() && canKnockTimer)
+                    if (CheckDoubleAction() && isTransactionTimeReady)
                     {
                         result = TellaVio.OfferType.Double;                        
                     }
