@@ -124,7 +124,7 @@ public class AnalyticsEvent : IAnalycicsObject
 		OpenedLevelData openedLevel = UserDataHolder.GetOpenedLevel();
 		if (openedLevel != null)
 		{
-			max_level = (openedLevel.OpenedSeason) * 20 + openedLevel.OpenedLevel + 1;
+			max_level = openedLevel.OpenedSeason * Constants.MAX_LEVEL_IN_SEASON + openedLevel.OpenedLevel + 1;
 		}
 	}
 

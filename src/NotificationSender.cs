@@ -31,7 +31,7 @@ public class NotificationSender : MonoBehaviour
         }
 
         string term = string.Empty;
-        if (UserDataHolder.GetLives() < 5)
+        if (UserDataHolder.GetLives() < Constants.MAX_LIVES)
         {
             term = LangManager.GetText(LangElement.LocalNotificationLives);
             CheckAndSendNotification((int)UserDataHolder.GetLiveTimeSpan(), term);
