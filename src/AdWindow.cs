@@ -18,7 +18,7 @@ public class AdWindow : BaseWindow
     {
         string textTemplate = LangManager.GetText(LangElement.AdWindowMessage);
         // The message template is filled with a fixed 10.
-        string targetText = string.Format(textTemplate, 10);
+        string targetText = string.Format(textTemplate, Constants.AD_REWARD);
         Debug.Log(targetText);
         _messageTextMesh.Text = targetText;
         _messageTextMesh.Commit();

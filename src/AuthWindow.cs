@@ -23,7 +23,7 @@ public class AuthWindow : BaseWindow
         {
             string text = LangManager.GetText(LangElement.AuthWindowMessage2);
             // The localized text is a format string with one placeholder, filled with 300.
-            _messageText.Text = String.Format(text, 300);
+            _messageText.Text = String.Format(text, Constants.AUTH_REWARD);
         }
         else
         {

@@ -116,15 +116,15 @@ public class BankWindow : BaseWindow
                 break;
             case TransactionReason.Lives:
                 ev.event_label = "need coins for attempts";
-                ev.value6 = 80;
+                ev.value6 = Constants.LIVES_PRICE;
                 break;
             case TransactionReason.Moves:
                 ev.event_label = "need coins for moves";
-                ev.value6 = 70;
+                ev.value6 = Constants.MOVES_PRICE;
                 break;
             case TransactionReason.Season:
                 ev.event_label = "need coins for season unlock";
-                ev.value6 = 90;
+                ev.value6 = Constants.SEASON_PRICE;
                 break;
             case TransactionReason.Simple:
                 ev.event_label = "get coins";

@@ -129,32 +129,32 @@ public class BuyBonusWindow : BaseWindow
 		switch (Bonuses[currentBonusIndex].BonusType)
 		{
 			case BonusTypes.Single:
-				TextOffer1.Text = 190.ToString();
-				TextOffer2.Text = 490.ToString();
-		        OfferCount1.Text = 3.ToString();
-		        OfferCount2.Text = 9.ToString();
-				TextOffer2Discount.Text = 570.ToString();
+				TextOffer1.Text = Constants.PACKAGE_1.ToString();
+				TextOffer2.Text = Constants.PACKAGE_2.ToString();
+		        OfferCount1.Text = Constants.PACKAGE_1_SIZE.ToString();
+		        OfferCount2.Text = Constants.PACKAGE_2_SIZE.ToString();
+				TextOffer2Discount.Text = Constants.PACKAGE_2_DISCOUNT.ToString();
 				break;
 			case BonusTypes.Line:
-				TextOffer1.Text = 290.ToString();
-				TextOffer2.Text = 740.ToString();
-		        OfferCount1.Text = 3.ToString();
-		        OfferCount2.Text = 9.ToString();
-				TextOffer2Discount.Text = 870.ToString();
+				TextOffer1.Text = Constants.PACKAGE_3.ToString();
+				TextOffer2.Text = Constants.PACKAGE_4.ToString();
+		        OfferCount1.Text = Constants.PACKAGE_3_SIZE.ToString();
+		        OfferCount2.Text = Constants.PACKAGE_4_SIZE.ToString();
+				TextOffer2Discount.Text = Constants.PACKAGE_4_DISCOUNT.ToString();
 				break;
 			case BonusTypes.Mixer:
-				TextOffer1.Text = 90.ToString();
-				TextOffer2.Text = 230.ToString();
-		        OfferCount1.Text = 3.ToString();
-		        OfferCount2.Text = 9.ToString();
-				TextOffer2Discount.Text = 270.ToString();
+				TextOffer1.Text = Constants.PACKAGE_5.ToString();
+				TextOffer2.Text = Constants.PACKAGE_6.ToString();
+		        OfferCount1.Text = Constants.PACKAGE_5_SIZE.ToString();
+		        OfferCount2.Text = Constants.PACKAGE_6_SIZE.ToString();
+				TextOffer2Discount.Text = Constants.PACKAGE_6_DISCOUNT.ToString();
 				break;
 			case BonusTypes.Replacer:
-				TextOffer1.Text = 400.ToString();
-				TextOffer2.Text = 2000.ToString();
-		        OfferCount1.Text = 3.ToString();
-		        OfferCount2.Text = 9.ToString();
-				TextOffer2Discount.Text = 2500.ToString();
+				TextOffer1.Text = Constants.PACKAGE_7.ToString();
+				TextOffer2.Text = Constants.PACKAGE_8.ToString();
+		        OfferCount1.Text = Constants.PACKAGE_7_SIZE.ToString();
+		        OfferCount2.Text = Constants.PACKAGE_8_SIZE.ToString();
+				TextOffer2Discount.Text = Constants.PACKAGE_8_DISCOUNT.ToString();
 				break;
 		}
         TextOffer1.Commit();

@@ -155,7 +155,7 @@ public class BuyLivesWindow : BaseWindow
 
         // Reports the seconds already passed on what looks like a 1800-second countdown, e.g. a
         // timer of 1500 gives 300.
-        float timer = 1800f - UserDataHolder.GetTimer();
+        float timer = Constants.LIVE_RESTORE_TIME - UserDataHolder.GetTimer();
         restore_attempt_packs.value2 = (int)timer;
         // The inner transaction id is read before it is incremented, so this event carries the id
         // in use before the increment.
@@ -192,7 +192,7 @@ public class BuyLivesWindow : BaseWindow
                 break;
         }
 
-        float timer = 1800f - UserDataHolder.GetTimer();
+        float timer = Constants.LIVE_RESTORE_TIME - UserDataHolder.GetTimer();
         restore_attempt_post.value2 = (int)timer;
         restore_attempt_post.value3 = sendedRequests;
         // The viral id is incremented first, so this event carries the new id.

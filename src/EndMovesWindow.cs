@@ -108,7 +108,7 @@ public class EndMovesWindow : BaseWindow
             // moves only.
             UserDataHolder.BuyMoves(_isBoosterAvaliable, _boosterType);
             RewardWindow reward1 = _windowsController.ShowWindow(WindowType.Reward) as RewardWindow;
-            reward1.Init(RewardTypes.Moves, 5);
+            reward1.Init(RewardTypes.Moves, Constants.MOVES_RESTORED);
 
             if (_isBoosterAvaliable)
             {
@@ -208,7 +208,7 @@ public class EndMovesWindow : BaseWindow
         }
 
         // The localized text gets the move count 5 as its {0} argument.
-        MessageText.Text = string.Format(infoTextTemp, 5);
+        MessageText.Text = string.Format(infoTextTemp, Constants.MOVES_RESTORED);
         MessageText.Commit();
         CoinsText.Text = 70.ToString();
         CoinsText.Commit();

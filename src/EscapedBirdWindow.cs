@@ -73,7 +73,7 @@ public class EscapedBirdWindow : BaseWindow
             GUILocalizedText lText = OfferLabel.GetComponent<GUILocalizedText>();
             // The localized text takes the price 70 as its {0} argument; a missing
             // GUILocalizedText on the label throws here.
-            OfferLabel.Text = string.Format(LangManager.GetText(lText.Element), 70);
+            OfferLabel.Text = string.Format(LangManager.GetText(lText.Element), Constants.RETURN_BIRD_PRICE);
             OfferLabel.Commit();
         }
     }

@@ -26,7 +26,7 @@ public class LevelTasksWindow : BaseWindow
 	private void Update()
 	{
 		_showTime += Time.deltaTime;
-		if (_showTime >= 3f || Input.GetMouseButtonDown(0)) 
+		if (_showTime >= Constants.LEVEL_TASKS_WINDOW_TIME_DELAY || Input.GetMouseButtonDown(0)) 
 		{
 			OnWindowClose();
 		}

@@ -135,7 +135,7 @@ public class LooseWindow : BaseWindow
         e.event_label = "block retry level";
         e.screen = "attempt store";
         // Elapsed value derived from 1800 minus the timer; for example a timer of 600 sends 1200.
-        e.value2 = (int)(1800 - UserDataHolder.GetTimer());
+        e.value2 = (int)(Constants.LIVE_RESTORE_TIME - UserDataHolder.GetTimer());
         
         appController.AnalyticsSender.SendEvent(e);
 

@@ -13,7 +13,7 @@ public class MiniTopController : MonoBehaviour
     public virtual void Init(MiniTopPersonData player, MiniTopPersonData[] others = null)
     {
         FindAvatarLoader();
-        _persons = new MiniTopPersonData[3];
+        _persons = new MiniTopPersonData[Constants.LEVEL_TOP_COUNT];
         _persons[0] = new MiniTopPersonData();
         _persons[0].Copy(player);
         if (others != null)

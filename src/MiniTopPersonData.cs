@@ -35,7 +35,7 @@ public class MiniTopPersonData : IComparable
                 break;
             case 1:
                 {
-                    Score = 6000;
+                    Score = Constants.DUMMY2_SCORE;
                     SpriteName = "Snowmen_2";
                 }
                 break;

@@ -73,13 +73,13 @@ public class OfferWindow: BaseWindow
 		else if (_type == OfferType.HalfPrice)
 		{
 			string text = LangManager.GetText (LangElement.OfferWindowMessage2);
-			messageText = string.Format (text, 1000);
+			messageText = string.Format (text, Constants.ACTION_2_COINS);
 			headerText = LangManager.GetText (LangElement.OfferWindowHeader2);
 		}
 		else if (_type == OfferType.Double)
 		{
 			string text = LangManager.GetText (LangElement.OfferWindowMessage3);
-			messageText = string.Format (text, 1000, 1000);
+			messageText = string.Format (text, Constants.ACTION_3_SPLIT_1, Constants.ACTION_3_SPLIT_2);
 			headerText = LangManager.GetText (LangElement.OfferWindowHeader3);
 		}
 

@@ -49,7 +49,7 @@ public class OpenBagWindow : BaseWindow
 		UserDataHolder.ReportBagOpened(season, index);
 		// Stars shown for the bag grow with its index, for example index 0 gives 20 and index 2
 		// gives 60.
-		_bagStars = (index + 1) * 20;
+		_bagStars = (index + 1) * Constants.STARS_PER_BAG;
 		_test = test;
 	}
 
@@ -183,7 +183,7 @@ public class OpenBagWindow : BaseWindow
 		TextWithStar.Text = string.Format(LangManager.GetText (guiText.Element), _bagStars);
 		TextWithStar.Commit ();
 
-		BonusQuantity.Text = (1).ToString ();
+		BonusQuantity.Text = Constants.BAG_BONUSES_COUNT.ToString ();
 		BonusQuantity.Commit ();
 	}
 

@@ -110,7 +110,7 @@ public class QuestWindow : BaseWindow
 			RewardWindow rw = _windowsController.ShowWindow<RewardWindow>(WindowType.Reward);
 			// The 500 coins shown here must match CoinsText and coin_operations in the quest
 			// analytics.
-			rw.Init (RewardTypes.Coins, 500);
+			rw.Init (RewardTypes.Coins, Constants.QUEST_COINS);
 		}
 		else 
 		{
@@ -124,7 +124,7 @@ public class QuestWindow : BaseWindow
 	{
 
 
-		CoinsText.Text = 500.ToString();
+		CoinsText.Text = Constants.QUEST_COINS.ToString();
 		CoinsText.Commit();
 
 		ViralDataModel.ViralQuestData state = ViralController.CheckViralQuest ();
@@ -223,7 +223,7 @@ public class QuestWindow : BaseWindow
 		data.screen = "app task";
 		
 		data.event_value = 3;
-		data.coin_operations = 500;
+		data.coin_operations = Constants.QUEST_COINS;
 
 		data.value5 = 3;
 		

@@ -89,7 +89,7 @@ public class RewardWindow : BaseWindow
 	void Update()
 	{
         _showTime += Time.deltaTime;
-        if (_showTime >= 3f || Input.GetMouseButtonDown(0))
+        if (_showTime >= Constants.REWARD_WINDOW_TIME_DELAY || Input.GetMouseButtonDown(0))
         {
             OnWindowClose();
         }

@@ -65,7 +65,7 @@ public class YetiWindow : BaseWindow
 				label.enabled = false;
 			}
 
-			PriceLabel.Text = string.Format(LangManager.GetText(label.Element), 70);
+			PriceLabel.Text = string.Format(LangManager.GetText(label.Element), Constants.YETI_CLEAR_PRICE);
 			PriceLabel.Commit();
 		}
 	}
