@@ -11,7 +11,7 @@ public class MailWindow : BaseWindow
 {
 
     private List<MailWindowPanel> _panels;
-    private SocialWorker _sw;
+    private SocialWorker _socialWorker;
     private Action<bool> _callback;	
 
     public BaseAsyncIndication Indication;
@@ -77,14 +77,14 @@ public class MailWindow : BaseWindow
         } else {
             // Requests are added before responses, so request panels always sit above response
             // panels.
-            foreach (var kv in _sw.Reqeusts)
+            foreach (var kv in _socialWorker.Reqeusts)
             {
                 if (kv.Value.Count > 0)
                 {
                     AddPanel(kv.Key, true, kv.Value);
                 }
             }
-            foreach (var kv in _sw.Responses)
+            foreach (var kv in _socialWorker.Responses)
             {
                 if (kv.Value.Count > 0)
                 {
@@ -196,8 +196,8 @@ public class MailWindow : BaseWindow
     protected override void OnDisable()
     {
         CloseButton.OnClickUIItem -= OnCloseButtonPressed;
-        _sw.OnConsumeMessagePackFinished -= OnConsumeMessagePackFinished;
-        _sw.OnServerSyncFinished -= OnServerSyncFinished;
+        _socialWorker.OnConsumeMessagePackFinished -= OnConsumeMessagePackFinished;
+        _socialWorker.OnServerSyncFinished -= OnServerSyncFinished;
 
         _upButton.OnClickUIItem -= UpButton_OnClickUIItem;
         _downButton.OnClickUIItem -= DownButton_OnClickUIItem;
@@ -210,7 +210,7 @@ public class MailWindow : BaseWindow
                 panel.OnAnimationFinished -= OnPanelAnimationEnds;
             }
         }
-        _sw.OnMessageAccepted -= OnMessageAccepted;
+        _socialWorker.OnMessageAccepted -= OnMessageAccepted;
     }
 
     private void RefreshMessages()
@@ -220,9 +220,9 @@ public class MailWindow : BaseWindow
 
     private void FindSocialWorker()
     {
-        if (_sw == null)
+        if (_socialWorker == null)
         {
-            _sw = AppController.GetInstance().SocialWorker;
+            _socialWorker = AppController.GetInstance().SocialWorker;
         }
     }
 
@@ -230,8 +230,8 @@ public class MailWindow : BaseWindow
     {
         FindSocialWorker();
         CloseButton.OnClickUIItem += OnCloseButtonPressed;
-        _sw.OnConsumeMessagePackFinished += OnConsumeMessagePackFinished;
-        _sw.OnServerSyncFinished += OnServerSyncFinished;
+        _socialWorker.OnConsumeMessagePackFinished += OnConsumeMessagePackFinished;
+        _socialWorker.OnServerSyncFinished += OnServerSyncFinished;
 
         _upButton.OnClickUIItem += UpButton_OnClickUIItem;
         _downButton.OnClickUIItem += DownButton_OnClickUIItem;
@@ -245,7 +245,7 @@ public class MailWindow : BaseWindow
                 panel.OnAnimationFinished += OnPanelAnimationEnds;
             }
         }
-        _sw.OnMessageAccepted += OnMessageAccepted;
+        _socialWorker.OnMessageAccepted += OnMessageAccepted;
     }
 
     /// <summary>
@@ -311,7 +311,7 @@ public class MailWindow : BaseWindow
             InviteData data = new InviteData(title, "https://apps.facebook.com/YOUR_APP_NAMESPACE");
             data.UserIds = sender.GetIdList().ToArray();
 
-            _sw.AcceptPost(data, sender.GetMessageType(), sender.IsRequest());
+            _socialWorker.AcceptPost(data, sender.GetMessageType(), sender.IsRequest());
         }
     }
 

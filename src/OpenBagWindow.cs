@@ -30,7 +30,7 @@ public class OpenBagWindow : BaseWindow
 	[SerializeField]
 	private tk2dUIToggleButton _shareCheckbox;
 
-	private SocialWorker _sw;
+	private SocialWorker _socialWorker;
 	private PostWallData _postWallData;
 	private bool _test;
 
@@ -70,9 +70,9 @@ public class OpenBagWindow : BaseWindow
 
 	private void FindSocialWorker()
 	{
-		if (_sw == null)
+		if (_socialWorker == null)
 		{
-			_sw = AppController.GetInstance().SocialWorker;
+			_socialWorker = AppController.GetInstance().SocialWorker;
 		}
 	}
 	protected override void OnEnable()
@@ -85,7 +85,7 @@ public class OpenBagWindow : BaseWindow
 
 
 		_nextButton.OnClickUIItem += OnNextButtonPressed;
-		_sw.OnPostFinished += OnPostFinished;
+		_socialWorker.OnPostFinished += OnPostFinished;
 		_shareIndication.OnAnimationFinished += OnIndicatorAnimationFinished;
 	}
 
@@ -94,7 +94,7 @@ public class OpenBagWindow : BaseWindow
 		base.OnDisable();
 
 		_nextButton.OnClickUIItem -= OnNextButtonPressed;
-		_sw.OnPostFinished -= OnPostFinished;
+		_socialWorker.OnPostFinished -= OnPostFinished;
 		_shareIndication.OnAnimationFinished -= OnIndicatorAnimationFinished;
 	}
 
@@ -147,14 +147,14 @@ public class OpenBagWindow : BaseWindow
 	private void StartShare()
 	{
 		string message = LangManager.GetText (LangElement.PostOpenBagMessage);
-		string image = PostWallPictures.GetBagOpenedPicture (_sw.GetCurrentType ());
+		string image = PostWallPictures.GetBagOpenedPicture (_socialWorker.GetCurrentType ());
 		string caption = LangManager.GetText (LangElement.PostOpenBagTitle);
 
 		_postWallData = new PostWallData (message, caption, "https://play.example/holiday-game", image);
 
 		if (!_test)
 		{
-			_sw.PostWallNoCallback (_postWallData);
+			_socialWorker.PostWallNoCallback (_postWallData);
 		}
 		else
 		{

@@ -13,7 +13,7 @@ public class SeasonDescriptionWindow : BaseWindow
 	private BaseAsyncIndication _shareIndication;
 	private int _seasonIndex;
 
-	private SocialWorker _sw;
+	private SocialWorker _socialWorker;
 	private PostWallData _postWallData;
 	private bool _test;
 	
@@ -30,9 +30,9 @@ public class SeasonDescriptionWindow : BaseWindow
 
 	private void FindSocialWorker()
 	{
-		if (_sw == null)
+		if (_socialWorker == null)
 		{
-			_sw = AppController.GetInstance().SocialWorker;
+			_socialWorker = AppController.GetInstance().SocialWorker;
 		}
 	}
 
@@ -43,7 +43,7 @@ public class SeasonDescriptionWindow : BaseWindow
 
         _nextButton.OnClickUIItem += OnNextButtonPressed;
 		_shareIndication.OnAnimationFinished += OnIndicatorAnimationFinished;
-		_sw.OnPostFinished += OnPostFinished;
+		_socialWorker.OnPostFinished += OnPostFinished;
 	}
 
 	protected override void OnDisable()
@@ -52,7 +52,7 @@ public class SeasonDescriptionWindow : BaseWindow
 
         _nextButton.OnClickUIItem -= OnNextButtonPressed;
 		_shareIndication.OnAnimationFinished -= OnIndicatorAnimationFinished;
-		_sw.OnPostFinished -= OnPostFinished;
+		_socialWorker.OnPostFinished -= OnPostFinished;
 	}
 
 	private void OnPostFinished(bool success, PostWallData data)
@@ -79,7 +79,7 @@ public class SeasonDescriptionWindow : BaseWindow
 	{
 		string message = LangManager.GetText (LangElement.PostSeasonMessage);
 		int seasonIndex = AppController.GetInstance().currentSeason;
-		string image = PostWallPictures.GetSeasonCompletePicture (_sw.GetCurrentType(), seasonIndex);
+		string image = PostWallPictures.GetSeasonCompletePicture (_socialWorker.GetCurrentType(), seasonIndex);
 		string countText = LangManager.GetText (LangElement.PostSeasonTitle);
 		// The title uses a one-based season number, so index 0 is shown as season 1.
 		string title = string.Format (countText, (seasonIndex + 1));
@@ -87,7 +87,7 @@ public class SeasonDescriptionWindow : BaseWindow
 
 		if (!_test)
 		{
-			_sw.PostWallNoCallback (_postWallData);
+			_socialWorker.PostWallNoCallback (_postWallData);
 		}
 		else
 		{

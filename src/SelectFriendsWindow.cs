@@ -44,7 +44,7 @@ public class SelectFriendsWindow : BaseWindow
 
     private bool _sendResult = false;
 
-	private SocialWorker _sw;
+	private SocialWorker _socialWorker;
 	private bool _test;
 
 	private Action _callback;
@@ -73,11 +73,11 @@ public class SelectFriendsWindow : BaseWindow
 				// added before the list is initialised.
 				if (_selectFriendsType == SelectFriendsWindowType.RequestFood)
 				{
-					FriendsList.AddFilter (_sw.AlreadySendPaywalls);
+					FriendsList.AddFilter (_socialWorker.AlreadySendPaywalls);
 				}
 				else if (_selectFriendsType == SelectFriendsWindowType.RequestLives)
 				{
-					FriendsList.AddFilter (_sw.AlreadySendLives);
+					FriendsList.AddFilter (_socialWorker.AlreadySendLives);
 				}
 
 				FriendsList.Init (FriendsListType.AppFriends);
@@ -96,9 +96,9 @@ public class SelectFriendsWindow : BaseWindow
 	
 	private void FindSocialWorker()
 	{
-		if (_sw == null)
+		if (_socialWorker == null)
 		{
-			_sw = AppController.GetInstance().SocialWorker;
+			_socialWorker = AppController.GetInstance().SocialWorker;
 		}
 	}
 	
@@ -188,8 +188,8 @@ public class SelectFriendsWindow : BaseWindow
 
 		SendButton.OnClickUIItem += OnSendButtonClick;
 		FriendsList.OnSelectedChange += OnFriensSelectedChange;
-		_sw.OnInviteFinished += OnInviteFinished;
-		_sw.OnSendMessageFinished += OnSendMessageFinished;
+		_socialWorker.OnInviteFinished += OnInviteFinished;
+		_socialWorker.OnSendMessageFinished += OnSendMessageFinished;
 		Indication.OnAnimationFinished += Indication_OnAnimationFinished;
 	}
 	
@@ -199,9 +199,9 @@ public class SelectFriendsWindow : BaseWindow
 		
 		SendButton.OnClickUIItem -= OnSendButtonClick;
 		FriendsList.OnSelectedChange -= OnFriensSelectedChange;
-		// This is the same instance as _sw, which is found in OnEnable.
+		// This is the same instance as _socialWorker, which is found in OnEnable.
 		AppController.GetInstance().SocialWorker.OnInviteFinished -= OnInviteFinished;
-		_sw.OnSendMessageFinished -= OnSendMessageFinished;
+		_socialWorker.OnSendMessageFinished -= OnSendMessageFinished;
 		Indication.OnAnimationFinished -= Indication_OnAnimationFinished;
 	}
 
@@ -390,7 +390,7 @@ public class SelectFriendsWindow : BaseWindow
 		
 		if (!_test)
 		{
-			_sw.SendPostMessage (_inviteData, type);
+			_socialWorker.SendPostMessage (_inviteData, type);
 		}
 		else
 		{

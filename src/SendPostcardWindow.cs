@@ -23,7 +23,7 @@ public class SendPostcardWindow : BaseWindow
 
 	private List<PostWallData> _postWallList;
 
-	private SocialWorker _sw;
+	private SocialWorker _socialWorker;
 
 	private void Start()
 	{
@@ -35,9 +35,9 @@ public class SendPostcardWindow : BaseWindow
 
 	private void FindSocialWorker()
 	{
-		if (_sw == null)
+		if (_socialWorker == null)
 		{
-			_sw = AppController.GetInstance().SocialWorker;
+			_socialWorker = AppController.GetInstance().SocialWorker;
 		}
 	}
 
@@ -64,7 +64,7 @@ public class SendPostcardWindow : BaseWindow
 
 		// Subscribed on every enable and removed in OnDisable so the handler is never attached
 		// twice.
-		_sw.OnPostFinished += OnPostFinished;
+		_socialWorker.OnPostFinished += OnPostFinished;
 	}
 
 	protected override void OnDisable()
@@ -86,7 +86,7 @@ public class SendPostcardWindow : BaseWindow
 			item.OnCardButtonPressed -= OnCardButtonPressed;
 		}
 
-		_sw.OnPostFinished -= OnPostFinished;
+		_socialWorker.OnPostFinished -= OnPostFinished;
 	}
 
 	private void OnPostFinished(bool success, PostWallData data)
@@ -121,7 +121,7 @@ public class SendPostcardWindow : BaseWindow
 			string message = LangManager.GetText(element).Replace("\\n", " ");
 			string title = LangManager.GetText(LangElement.AppName);
 			string link = "https://apps.facebook.com/YOUR_APP_NAMESPACE";
-			string picture = PostWallPictures.GetCardPicture(_sw.GetCurrentType(), obj.CardId);
+			string picture = PostWallPictures.GetCardPicture(_socialWorker.GetCurrentType(), obj.CardId);
 			
 			PostWallData wallData = new PostWallData(message, title, link, picture);
 			wallData.Price = obj.Price;
@@ -129,7 +129,7 @@ public class SendPostcardWindow : BaseWindow
 			// Pending posts are tracked here until OnPostFinished reports them, whether or not
 			// they succeed.
 			_postWallList.Add(wallData);
-			_sw.PostWallNoCallback(wallData);
+			_socialWorker.PostWallNoCallback(wallData);
 		}
 		else
 		{
