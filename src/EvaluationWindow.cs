@@ -100,7 +100,7 @@ public class EvaluationWindow : BaseWindow
         controllerTemp.AnalyticsSender.SendEvent(nEvent);
     }
 
-    private void SendEvaluationAnalytics(int n)
+    private void SendEvaluationAnalytics(int value)
     {
         AppController controllerTemp = AppController.GetInstance();
 
@@ -110,7 +110,7 @@ public class EvaluationWindow : BaseWindow
         nEvent.event_category = "navigation";
         nEvent.event_label = "ok click";
         nEvent.screen = "Store Score";
-        nEvent.event_value = n;
+        nEvent.event_value = value;
 
         controllerTemp.AnalyticsSender.SendEvent(nEvent);
     }

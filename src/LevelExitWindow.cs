@@ -28,7 +28,7 @@ public class LevelExitWindow : BaseWindow
         }
     }
 
-    private void PrepareEvent(TaskController tc)
+    private void PrepareEvent(TaskController taskController)
     {
         AppController appController = AppController.GetInstance(); 
         // On PayWall levels no event is built, so none is sent.
@@ -36,7 +36,7 @@ public class LevelExitWindow : BaseWindow
         {
             return;
         }
-        TaskData taskData = tc.GetCurrentTask();
+        TaskData taskData = taskController.GetCurrentTask();
 
         AnalyticsEvent e = new AnalyticsEvent();
         e.event_name = "view exit level screen";
@@ -45,8 +45,8 @@ public class LevelExitWindow : BaseWindow
         e.event_id = "2.8";
         // event_count is the attempt number for the current season, level and version.
         e.event_count = UserDataHolder.GetLevelAttempt(appController.currentSeason, appController.currentLevel, appController.currentLevelVersion);
-        e.event_value = tc.GetCurrentPoints();
-        e.value2 = tc.GetAmountMoves();
+        e.event_value = taskController.GetCurrentPoints();
+        e.value2 = taskController.GetAmountMoves();
         e.value3 = UserDataHolder.GetStarsForLevel(appController.currentSeason, appController.currentLevel);
         e.value4 = taskData.Moves; //max limit moves
         e.value5 = taskData.Gold;
@@ -54,11 +54,11 @@ public class LevelExitWindow : BaseWindow
         _startEvent = e;
     }
 
-    private void SendAnalytics(TaskController tc)
+    private void SendAnalytics(TaskController taskController)
     {
         AppController appController = AppController.GetInstance();
 
-        PrepareEvent(tc);
+        PrepareEvent(taskController);
         if (_startEvent != null)
         {
             appController.AnalyticsSender.SendEvent(_startEvent);

@@ -375,9 +375,9 @@ public class MailWindow : BaseWindow
         }
     }
 
-    private void OnConsumeMessagePackFinished(bool obj)
+    private void OnConsumeMessagePackFinished(bool success)
     {
-        Indication.ReportOperationEnd(obj);
+        Indication.ReportOperationEnd(success);
     }
 
     private void OnCloseButtonPressed(tk2dUIItem obj)

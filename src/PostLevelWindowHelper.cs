@@ -50,18 +50,18 @@ public class PostLevelWindowHelper : MonoBehaviour
 	{
 	}
 
-	private void OnFriendScoreRequestFinished(FriendsBestScore obj)
+	private void OnFriendScoreRequestFinished(FriendsBestScore bestScore)
 	{
-		if (obj != null && obj.Season == _currentSeason && obj.Level == _currentLevel)
+		if (bestScore != null && bestScore.Season == _currentSeason && bestScore.Level == _currentLevel)
 		{
-			_friendsBestScore = obj;
+			_friendsBestScore = bestScore;
 		}
 	}
 
 	public void ShowEscapedBirdWindow(Action callback)
 	{
-		EscapedBirdWindow ebw = AppController.GetInstance().WindowsController.ShowWindow(WindowType.EscapedBird) as EscapedBirdWindow;
-		ebw.SetCallback(delegate(bool buyBird)
+		EscapedBirdWindow escapedBirdWindow = AppController.GetInstance().WindowsController.ShowWindow(WindowType.EscapedBird) as EscapedBirdWindow;
+		escapedBirdWindow.SetCallback(delegate(bool buyBird)
 		{
 			if (buyBird)
 			{
@@ -142,8 +142,8 @@ public class PostLevelWindowHelper : MonoBehaviour
 	void ShowWinWindow(EndBattleResult result)
 	{
 		SoundManager.PlaySound(SoundType.menu_level_win);
-		WinWindow w = AppController.GetInstance().WindowsController.ShowWindow(WindowType.WinLevel) as WinWindow;
-		w.Init(result, OnWinWindowClosed);
+		WinWindow winWindow = AppController.GetInstance().WindowsController.ShowWindow(WindowType.WinLevel) as WinWindow;
+		winWindow.Init(result, OnWinWindowClosed);
 	}
 
 	void OnWinWindowClosed(VictoryWindowResult result)
@@ -158,8 +158,8 @@ public class PostLevelWindowHelper : MonoBehaviour
 		if (!ViralController.IsAppRatePressed() && _endBattleResult.IsFristWin &&
 			_endBattleResult.levelWinData.LevelNumber == 19)
 		{
-			EvaluationWindow evw = AppController.GetInstance().WindowsController.ShowWindow(WindowType.Evaluation) as EvaluationWindow;
-			evw.Init(OnAppRateWindowClose);
+			EvaluationWindow evaluationWindow = AppController.GetInstance().WindowsController.ShowWindow(WindowType.Evaluation) as EvaluationWindow;
+			evaluationWindow.Init(OnAppRateWindowClose);
 		}
 		else
 		{
@@ -213,10 +213,10 @@ public class PostLevelWindowHelper : MonoBehaviour
 
 	private void ShowEndMovesWindow()
 	{
-		EndMovesWindow w = AppController.GetInstance().WindowsController.ShowWindow(WindowType.EndMoves) as EndMovesWindow;
+		EndMovesWindow endMovesWindow = AppController.GetInstance().WindowsController.ShowWindow(WindowType.EndMoves) as EndMovesWindow;
 		AppController.GetInstance().AnalyticsSender.FReplayReason = FieldReplayReason.MovesEnd;
-		w.Init(LooseReason.Steps, TaskController);
-		w.OnClosed += OnEndMovesWindowClosed;
+		endMovesWindow.Init(LooseReason.Steps, TaskController);
+		endMovesWindow.OnClosed += OnEndMovesWindowClosed;
 		SendEndMovesEvent();
 	}
 
@@ -242,11 +242,11 @@ public class PostLevelWindowHelper : MonoBehaviour
 		PrepareBasicActions();
 		
 		SoundManager.PlaySound(SoundType.menu_level_lose);
-		LooseWindow w = AppController.GetInstance().WindowsController.ShowWindow(WindowType.LooseLevel) as LooseWindow;
+		LooseWindow looseWindow = AppController.GetInstance().WindowsController.ShowWindow(WindowType.LooseLevel) as LooseWindow;
 		// Offers are released before the lose window is initialised, presumably so it can read
 		// MapGUIController.PostLevelAction.
 		ReleaseActions();
-		w.Init(TaskController);
+		looseWindow.Init(TaskController);
 	}
 
 	private void SendEndMovesEvent()

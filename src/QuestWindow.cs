@@ -107,10 +107,10 @@ public class QuestWindow : BaseWindow
 			CloseWindow (true);
 			SendQuestAnalytics ();
 
-			RewardWindow rw = _windowsController.ShowWindow<RewardWindow>(WindowType.Reward);
+			RewardWindow rewardWindow = _windowsController.ShowWindow<RewardWindow>(WindowType.Reward);
 			// The 500 coins shown here must match CoinsText and coin_operations in the quest
 			// analytics.
-			rw.Init (RewardTypes.Coins, Constants.QUEST_COINS);
+			rewardWindow.Init (RewardTypes.Coins, Constants.QUEST_COINS);
 		}
 		else 
 		{

@@ -380,11 +380,11 @@ public class SelectFriendsWindow : BaseWindow
 		
 		_inviteData = new InviteData(message, "https://play.example/holiday-game");
 		
-		List<SocialProfile> sp = FriendsList.GetSelectedItems();
+		List<SocialProfile> selectedFriends = FriendsList.GetSelectedItems();
 		List<string> ids = new List<string>();
-		foreach (var v in sp)
+		foreach (var friend in selectedFriends)
 		{
-			ids.Add(v.Uid);
+			ids.Add(friend.Uid);
 		}
 		_inviteData.UserIds = ids.ToArray();
 		
@@ -397,9 +397,9 @@ public class SelectFriendsWindow : BaseWindow
 			// In test mode the selected ids are only logged, and the result is reported as failed
 			// after three seconds.
 			string uidsLog = string.Empty;
-			foreach (var v in _inviteData.UserIds)
+			foreach (var uid in _inviteData.UserIds)
 			{
-				uidsLog += v + "\r\n";
+				uidsLog += uid + "\r\n";
 			}
 			Debug.Log(uidsLog);
 			StartCoroutine(TestSendMessage(false, type));

@@ -171,9 +171,9 @@ public class WindowsController : MonoBehaviour {
 		if (enable) {
 			colorState = 1;
 			if (!Shadow.activeSelf) {
-				Color temp = shadowStartColor;
-				temp.a = 0;
-				Shadow.renderer.material.SetColor("_TintColor", temp);
+				Color hiddenColor = shadowStartColor;
+				hiddenColor.a = 0;
+				Shadow.renderer.material.SetColor("_TintColor", hiddenColor);
 				Shadow.SetActive(true);
 			}
 		} else {
