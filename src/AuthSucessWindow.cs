@@ -8,7 +8,7 @@ public class AuthSucessWindow : BaseWindow
     public TextMeshController Message;
 
 
-    public void Init(bool fistTimeLogin)
+    public void Init(bool firstTimeLogin)
     {
         Message.Commit();
     }

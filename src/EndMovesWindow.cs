@@ -44,28 +44,28 @@ public class EndMovesWindow : BaseWindow
     {
         // The candidate list starts empty, so with it as written no booster is picked and the
         // panel stays hidden.
-        var listTemp = new System.Collections.Generic.List<BonusTypes>();
+        var candidateTypes = new System.Collections.Generic.List<BonusTypes>();
         
-        // A copy is filtered so the foreach over listTemp is not modified while iterating.
-        System.Collections.Generic.List<BonusTypes> bonusTypesTemp =
-            new System.Collections.Generic.List<BonusTypes>(listTemp);
+        // A copy is filtered so the foreach over candidateTypes is not modified while iterating.
+        System.Collections.Generic.List<BonusTypes> usableTypes =
+            new System.Collections.Generic.List<BonusTypes>(candidateTypes);
 
         var tutorialController = FindObjectOfType(typeof(FieldTutorialsContoller)) as FieldTutorialsContoller;
         if (tutorialController != null)
         {
-            foreach (var bonus in listTemp)
+            foreach (var bonus in candidateTypes)
             {
                 if (!tutorialController.IsCanUseBonus(bonus))
-                    bonusTypesTemp.Remove(bonus);
+                    usableTypes.Remove(bonus);
             }
         }
 
         // With no usable booster the offer falls back to moves only.
-        if (bonusTypesTemp.Count > 0)
+        if (usableTypes.Count > 0)
         {
-            var rnd = UnityEngine.Random.Range(0, bonusTypesTemp.Count);
+            var index = UnityEngine.Random.Range(0, usableTypes.Count);
             _isBoosterAvaliable = true;
-            _boosterType = bonusTypesTemp[rnd];
+            _boosterType = usableTypes[index];
             _timerActive = true;
         }
         else
@@ -92,10 +92,10 @@ public class EndMovesWindow : BaseWindow
 
     public void RefreshCounter()
     {
-        System.TimeSpan _timerTime = new System.TimeSpan(0, 0, _counter);
+        System.TimeSpan counterTime = new System.TimeSpan(0, 0, _counter);
         _counterText.Text = string.Format("{0}:{1}",
-            _timerTime.Minutes.ToString("D2"),
-            _timerTime.Seconds.ToString("D2"));
+            counterTime.Minutes.ToString("D2"),
+            counterTime.Seconds.ToString("D2"));
         _counterText.Commit();
     }
     
@@ -107,12 +107,12 @@ public class EndMovesWindow : BaseWindow
             // The booster flag is read at press time, so buying after the countdown ran out gives
             // moves only.
             UserDataHolder.BuyMoves(_isBoosterAvaliable, _boosterType);
-            RewardWindow reward1 = _windowsController.ShowWindow(WindowType.Reward) as RewardWindow;
-            reward1.Init(RewardTypes.Moves, Constants.MOVES_RESTORED);
+            RewardWindow movesReward = _windowsController.ShowWindow(WindowType.Reward) as RewardWindow;
+            movesReward.Init(RewardTypes.Moves, Constants.MOVES_RESTORED);
 
             if (_isBoosterAvaliable)
             {
-                RewardWindow reward2 = _windowsController.ShowWindow(WindowType.Reward) as RewardWindow;
+                RewardWindow boosterReward = _windowsController.ShowWindow(WindowType.Reward) as RewardWindow;
                 RewardTypes type = RewardTypes.BonusTail;
                 // Maps the field bonus to its reward kind; any other type keeps BonusTail.
                 switch (_boosterType)
@@ -128,7 +128,7 @@ public class EndMovesWindow : BaseWindow
                         break;
                 }
 
-                reward2.Init(type, 1);
+                boosterReward.Init(type, 1);
             }
 
             CloseWindow(true);
@@ -178,10 +178,10 @@ public class EndMovesWindow : BaseWindow
 
     private void RefreshLayout()
     {
-        string infoTextTemp = string.Empty;
+        string infoText = string.Empty;
         if (!_isBoosterAvaliable)
         {
-            infoTextTemp = LangManager.GetText(LangElement.EndMovesWindowLabel1);
+            infoText = LangManager.GetText(LangElement.EndMovesWindowLabel1);
             // Index 1 is the moves-only layout and index 0 the layout beside the booster panel;
             // the array needs at least two entries.
             _movesPanel.localPosition = _movesPanelPositons[1];
@@ -189,7 +189,7 @@ public class EndMovesWindow : BaseWindow
         }
         else
         {
-            infoTextTemp = LangManager.GetText(LangElement.EndMovesWindowLabel2);
+            infoText = LangManager.GetText(LangElement.EndMovesWindowLabel2);
             switch (_boosterType)
             {
                 case BonusTypes.Single:
@@ -208,7 +208,7 @@ public class EndMovesWindow : BaseWindow
         }
 
         // The localized text gets the move count 5 as its {0} argument.
-        MessageText.Text = string.Format(infoTextTemp, Constants.MOVES_RESTORED);
+        MessageText.Text = string.Format(infoText, Constants.MOVES_RESTORED);
         MessageText.Commit();
         CoinsText.Text = 70.ToString();
         CoinsText.Commit();

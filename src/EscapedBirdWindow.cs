@@ -70,10 +70,10 @@ public class EscapedBirdWindow : BaseWindow
     {
         if(OfferLabel!=null)
         {
-            GUILocalizedText lText = OfferLabel.GetComponent<GUILocalizedText>();
+            GUILocalizedText localizedText = OfferLabel.GetComponent<GUILocalizedText>();
             // The localized text takes the price 70 as its {0} argument; a missing
             // GUILocalizedText on the label throws here.
-            OfferLabel.Text = string.Format(LangManager.GetText(lText.Element), Constants.RETURN_BIRD_PRICE);
+            OfferLabel.Text = string.Format(LangManager.GetText(localizedText.Element), Constants.RETURN_BIRD_PRICE);
             OfferLabel.Commit();
         }
     }

@@ -89,7 +89,7 @@ public class EvaluationWindow : BaseWindow
 
     private void SendOpenEvaluationAnalytics()
     {
-        AppController controllerTemp = AppController.GetInstance();
+        AppController appController = AppController.GetInstance();
 
         AnalyticsEvent nEvent = new AnalyticsEvent();
         nEvent.event_id = "10.10";
@@ -97,12 +97,12 @@ public class EvaluationWindow : BaseWindow
         nEvent.event_category = "screen view";
         nEvent.screen = "Store Score";
 
-        controllerTemp.AnalyticsSender.SendEvent(nEvent);
+        appController.AnalyticsSender.SendEvent(nEvent);
     }
 
     private void SendEvaluationAnalytics(int value)
     {
-        AppController controllerTemp = AppController.GetInstance();
+        AppController appController = AppController.GetInstance();
 
         AnalyticsEvent nEvent = new AnalyticsEvent();
         nEvent.event_id = "10.9";
@@ -112,7 +112,7 @@ public class EvaluationWindow : BaseWindow
         nEvent.screen = "Store Score";
         nEvent.event_value = value;
 
-        controllerTemp.AnalyticsSender.SendEvent(nEvent);
+        appController.AnalyticsSender.SendEvent(nEvent);
     }
 
     protected override void OnCloseButtonClick(tk2dUIItem obj)

@@ -92,7 +92,7 @@ public class EverydayGiftWindow : BaseWindow
         // array checked in Init.
         if (_currentDay >= 0 && _currentDay < Constants.EVERYDAY_GIFTS.Length)
         {
-            EverydayGiftData dayGiftTemp = Constants.EVERYDAY_GIFTS[_currentDay];
+            EverydayGiftData dayGift = Constants.EVERYDAY_GIFTS[_currentDay];
             // Consumed before closing; a null package means nothing is shown, yet the window still
             // closes.
             PackagePurchased package = UserDataHolder.ConsumeEveryDayGift(_currentDay);
@@ -102,7 +102,7 @@ public class EverydayGiftWindow : BaseWindow
                 // Reached through AppController because the window's own reference may be gone
                 // after OnWindowClose.
                 RewardWindow reward = AppController.GetInstance().WindowsController.ShowWindow(WindowType.Reward) as RewardWindow;
-                reward.Init(dayGiftTemp.Type, package.Count);
+                reward.Init(dayGift.Type, package.Count);
             }
         }
     }
@@ -110,7 +110,7 @@ public class EverydayGiftWindow : BaseWindow
 
     private void SendOpenForCoinsAnalytics()
     {
-        AppController controllerTemp = AppController.GetInstance();
+        AppController appController = AppController.GetInstance();
 
         AnalyticsEvent nEvent = new AnalyticsEvent();
         nEvent.event_id = "10.11";
@@ -121,12 +121,12 @@ public class EverydayGiftWindow : BaseWindow
         nEvent.event_label = "get coins";
         nEvent.value4 = _currentDay;
 
-        controllerTemp.AnalyticsSender.SendEvent(nEvent);
+        appController.AnalyticsSender.SendEvent(nEvent);
     }
 
     private void SendOpenForChestAnalytics(BonusTypes type)
     {
-        AppController controllerTemp = AppController.GetInstance();
+        AppController appController = AppController.GetInstance();
 
         AnalyticsEvent nEvent = new AnalyticsEvent();
         nEvent.event_id = "10.11";
@@ -153,12 +153,12 @@ public class EverydayGiftWindow : BaseWindow
         nEvent.value4 = _currentDay;
         nEvent.value5 = 1;
 
-        controllerTemp.AnalyticsSender.SendEvent(nEvent);
+        appController.AnalyticsSender.SendEvent(nEvent);
     }
 
     private void SendTakeCoinsAnalytics()
     {
-        AppController controllerTemp = AppController.GetInstance();
+        AppController appController = AppController.GetInstance();
 
         AnalyticsEvent nEvent = new AnalyticsEvent();
         nEvent.event_id = "10.12";
@@ -169,12 +169,12 @@ public class EverydayGiftWindow : BaseWindow
         nEvent.event_label = "get coins";
         nEvent.value4 = _currentDay;
 
-        controllerTemp.AnalyticsSender.SendEvent(nEvent);
+        appController.AnalyticsSender.SendEvent(nEvent);
     }
 
     private void SendTakeBonusAnalytics(BonusTypes type)
     {
-        AppController controllerTemp = AppController.GetInstance();
+        AppController appController = AppController.GetInstance();
 
         AnalyticsEvent nEvent = new AnalyticsEvent();
         nEvent.event_id = "10.12";
@@ -201,6 +201,6 @@ public class EverydayGiftWindow : BaseWindow
         nEvent.item_operations = 1;
         nEvent.value4 = _currentDay;
 
-        controllerTemp.AnalyticsSender.SendEvent(nEvent);
+        appController.AnalyticsSender.SendEvent(nEvent);
     }
 }

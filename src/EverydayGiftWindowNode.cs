@@ -51,16 +51,16 @@ public class EverydayGiftWindowNode : MonoBehaviour
 	
 	private void RefreshNode(EverydayGiftWindowNodeData node)
 	{
-		GUILocalizedText lText = null;
+		GUILocalizedText localizedText = null;
 		if(node.DayLabel!=null)
 		{
-			lText = node.DayLabel.GetComponent<GUILocalizedText>();
-			if(lText!=null)
+			localizedText = node.DayLabel.GetComponent<GUILocalizedText>();
+			if(localizedText!=null)
 			{
 				// The localizer is disabled so it does not overwrite the formatted text; the shown
 				// day is 1-based, so _day 0 prints 1.
-				lText.enabled = false;
-				node.DayLabel.Text = string.Format(LangManager.GetText(lText.Element), _day+1);
+				localizedText.enabled = false;
+				node.DayLabel.Text = string.Format(LangManager.GetText(localizedText.Element), _day+1);
 			}
 			else
 			{
@@ -74,11 +74,11 @@ public class EverydayGiftWindowNode : MonoBehaviour
 		if(node.CountLabel!=null)
 		{
 			var giftData = Constants.EVERYDAY_GIFTS[_day];
-			lText = node.CountLabel.GetComponent<GUILocalizedText>();
-			if(lText!=null)
+			localizedText = node.CountLabel.GetComponent<GUILocalizedText>();
+			if(localizedText!=null)
 			{
-				lText.enabled = false;
-				node.CountLabel.Text = string.Format(LangManager.GetText(lText.Element), giftData.Count);
+				localizedText.enabled = false;
+				node.CountLabel.Text = string.Format(LangManager.GetText(localizedText.Element), giftData.Count);
 			}
 			else
 			{

@@ -52,7 +52,7 @@ public class ExitWindow : BaseWindow
 
     private void SendExit()
     {
-        AppController controllerTemp = AppController.GetInstance();
+        AppController appController = AppController.GetInstance();
 
         AnalyticsEvent nEvent = new AnalyticsEvent();
         nEvent.event_name = "close app";
@@ -60,7 +60,7 @@ public class ExitWindow : BaseWindow
         nEvent.screen = "settings";
         nEvent.event_id = "10.17";
 
-        controllerTemp.AnalyticsSender.SendEvent(nEvent);
+        appController.AnalyticsSender.SendEvent(nEvent);
     }
 
 }

@@ -65,8 +65,8 @@ public class LooseWindow : BaseWindow
 		if (WindowTitle != null)
 		{
 			// Level numbers shown to the player start at 1.
-			string season = (AppController.GetInstance().GetCurrentLevelEnumeration() + 1).ToString();
-			string title = string.Format(LangManager.GetText(LangElement.LooseWindowTitle), season);
+			string level = (AppController.GetInstance().GetCurrentLevelEnumeration() + 1).ToString();
+			string title = string.Format(LangManager.GetText(LangElement.LooseWindowTitle), level);
 			
 			WindowTitle.Text = title;
 			WindowTitle.Commit ();

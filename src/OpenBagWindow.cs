@@ -179,8 +179,8 @@ public class OpenBagWindow : BaseWindow
 	
 	public void Refresh()
 	{
-		GUILocalizedText guiText = TextWithStar.GetComponent<GUILocalizedText> ();
-		TextWithStar.Text = string.Format(LangManager.GetText (guiText.Element), _bagStars);
+		GUILocalizedText localizedText = TextWithStar.GetComponent<GUILocalizedText> ();
+		TextWithStar.Text = string.Format(LangManager.GetText (localizedText.Element), _bagStars);
 		TextWithStar.Commit ();
 
 		BonusQuantity.Text = Constants.BAG_BONUSES_COUNT.ToString ();

@@ -31,8 +31,8 @@ public class PostCardSlot : MonoBehaviour {
             _coin.gameObject.SetActive(false);
             _framePicture.SetSprite("Free_Frame");           
         } else {
-            string  lab = LangManager.GetText (LangElement.SendPostcardWindowPriceLabel);
-            _priceText.Text = string.Format(lab, _currentInfo.Price);
+            string priceTemplate = LangManager.GetText (LangElement.SendPostcardWindowPriceLabel);
+            _priceText.Text = string.Format(priceTemplate, _currentInfo.Price);
             _coin.gameObject.SetActive(true);
             _framePicture.SetSprite("Golden_frame");
         }

@@ -51,10 +51,10 @@ public class RewardWindow : BaseWindow
         }
         if (RewardText != null)
         {
-            GUILocalizedText comp = RewardText.gameObject.GetComponent<GUILocalizedText>();
-            if (comp != null)
+            GUILocalizedText localizedText = RewardText.gameObject.GetComponent<GUILocalizedText>();
+            if (localizedText != null)
             {
-                RewardText.Text = string.Format(LangManager.GetText(comp.Element), 
+                RewardText.Text = string.Format(LangManager.GetText(localizedText.Element), 
                     LangManager.GetText(bonusLoc.LangElement), 
                     count);
             }

@@ -80,9 +80,9 @@ public class SeasonDescriptionWindow : BaseWindow
 		string message = LangManager.GetText (LangElement.PostSeasonMessage);
 		int seasonIndex = AppController.GetInstance().currentSeason;
 		string image = PostWallPictures.GetSeasonCompletePicture (_socialWorker.GetCurrentType(), seasonIndex);
-		string countText = LangManager.GetText (LangElement.PostSeasonTitle);
+		string titleTemplate = LangManager.GetText (LangElement.PostSeasonTitle);
 		// The title uses a one-based season number, so index 0 is shown as season 1.
-		string title = string.Format (countText, (seasonIndex + 1));
+		string title = string.Format (titleTemplate, (seasonIndex + 1));
 		_postWallData = new PostWallData (message, title, "https://play.example/holiday-game", image);
 
 		if (!_test)
