@@ -101,11 +101,11 @@ public class MailWindow : BaseWindow
     /// </summary>
     private void AddPanel(PostMessageType type, bool request, List<string> friends)
     {
-        GameObject obj = (GameObject)Instantiate(_panelPrefab);
-        Transform trans = obj.GetComponent<Transform>();
+        GameObject panelObject = (GameObject)Instantiate(_panelPrefab);
+        Transform trans = panelObject.GetComponent<Transform>();
         trans.parent = _spawnPoint;
         trans.localPosition = new Vector3(0, -_panelsDelta.y * _panels.Count, -1f);
-        MailWindowPanel panel = obj.GetComponent<MailWindowPanel>();
+        MailWindowPanel panel = panelObject.GetComponent<MailWindowPanel>();
         panel.Init(type, request, friends);
 
         _panels.Add(panel);

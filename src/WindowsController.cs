@@ -69,14 +69,14 @@ public class WindowsController : MonoBehaviour {
 	/// </summary>
 	public BaseWindow ShowWindow(WindowType type) {
 		string path = PATH + GetWindowPath(type);
-		UnityEngine.Object res = Resources.Load(path);
-        if (res == null)
+		UnityEngine.Object prefab = Resources.Load(path);
+        if (prefab == null)
 		{
 			UnityEngine.Debug.LogError("Window not found at " + path);
 			return null;
 		}
-		GameObject obj = (GameObject) Instantiate(res);
-		BaseWindow window = obj.GetComponent<BaseWindow>();
+		GameObject windowObject = (GameObject) Instantiate(prefab);
+		BaseWindow window = windowObject.GetComponent<BaseWindow>();
 		window.SetController(this, type);
 
 		Transform trans = window.transform; 
