@@ -30,7 +30,7 @@ public class OpenBagWindow : BaseWindow
 	[SerializeField]
 	private tk2dUIToggleButton _shareCheckbox;
 
-	private SocialWorker _sw;
+	private SocialWorker _socialWorker;
 	private PostWallData _postWallData;
 	private bool _test;
 
@@ -49,7 +49,7 @@ public class OpenBagWindow : BaseWindow
 		UserDataHolder.ReportBagOpened(season, index);
 		// Stars shown for the bag grow with its index, for example index 0 gives 20 and index 2
 		// gives 60.
-		_bagStars = (index + 1) * 20;
+		_bagStars = (index + 1) * Constants.STARS_PER_BAG;
 		_test = test;
 	}
 
@@ -70,9 +70,9 @@ public class OpenBagWindow : BaseWindow
 
 	private void FindSocialWorker()
 	{
-		if (_sw == null)
+		if (_socialWorker == null)
 		{
-			_sw = AppController.GetInstance().SocialWorker;
+			_socialWorker = AppController.GetInstance().SocialWorker;
 		}
 	}
 	protected override void OnEnable()
@@ -85,7 +85,7 @@ public class OpenBagWindow : BaseWindow
 
 
 		_nextButton.OnClickUIItem += OnNextButtonPressed;
-		_sw.OnPostFinished += OnPostFinished;
+		_socialWorker.OnPostFinished += OnPostFinished;
 		_shareIndication.OnAnimationFinished += OnIndicatorAnimationFinished;
 	}
 
@@ -94,7 +94,7 @@ public class OpenBagWindow : BaseWindow
 		base.OnDisable();
 
 		_nextButton.OnClickUIItem -= OnNextButtonPressed;
-		_sw.OnPostFinished -= OnPostFinished;
+		_socialWorker.OnPostFinished -= OnPostFinished;
 		_shareIndication.OnAnimationFinished -= OnIndicatorAnimationFinished;
 	}
 
@@ -147,14 +147,14 @@ public class OpenBagWindow : BaseWindow
 	private void StartShare()
 	{
 		string message = LangManager.GetText (LangElement.PostOpenBagMessage);
-		string image = PostWallPictures.GetBagOpenedPicture (_sw.GetCurrentType ());
+		string image = PostWallPictures.GetBagOpenedPicture (_socialWorker.GetCurrentType ());
 		string caption = LangManager.GetText (LangElement.PostOpenBagTitle);
 
 		_postWallData = new PostWallData (message, caption, "https://play.example/holiday-game", image);
 
 		if (!_test)
 		{
-			_sw.PostWallNoCallback (_postWallData);
+			_socialWorker.PostWallNoCallback (_postWallData);
 		}
 		else
 		{
@@ -179,11 +179,11 @@ public class OpenBagWindow : BaseWindow
 	
 	public void Refresh()
 	{
-		GUILocalizedText guiText = TextWithStar.GetComponent<GUILocalizedText> ();
-		TextWithStar.Text = string.Format(LangManager.GetText (guiText.Element), _bagStars);
+		GUILocalizedText localizedText = TextWithStar.GetComponent<GUILocalizedText> ();
+		TextWithStar.Text = string.Format(LangManager.GetText (localizedText.Element), _bagStars);
 		TextWithStar.Commit ();
 
-		BonusQuantity.Text = (1).ToString ();
+		BonusQuantity.Text = Constants.BAG_BONUSES_COUNT.ToString ();
 		BonusQuantity.Commit ();
 	}
 
