@@ -224,7 +224,7 @@ public class SocialWorker : MonoBehaviour
         {
             // Code 10 is the success code used throughout this class; every other code ends the
             // login chain through OnLoginQueryFailed.
-            if (loginResponse.Code == 10)
+            if (loginResponse.Code == BaseResponse.CODE_SUCCESS)
             {
                 var options = new GetFriendsOptions();
                 options.InApp = true;
@@ -253,7 +253,7 @@ public class SocialWorker : MonoBehaviour
     {
         if (IsInternet())
         {
-            if (friendsListResponse.Code == 10)
+            if (friendsListResponse.Code == BaseResponse.CODE_SUCCESS)
             {
                 SendAppFriendReadyEvent();
                 Debug.Log("OnGetAppFriendsFinished");
@@ -283,7 +283,7 @@ public class SocialWorker : MonoBehaviour
     {
         if (IsInternet())
         {
-            if (invFriends.Code == 10)
+            if (invFriends.Code == BaseResponse.CODE_SUCCESS)
             {
                 SendAllFriendReadyEvent();
                 for (int i = 0; i < _appFriends.Count; i++)
@@ -608,7 +608,7 @@ public class SocialWorker : MonoBehaviour
             _isSyncStarted = false;
             if (OnServerSyncFinished != null)
             {
-                OnServerSyncFinished(result.Code == 10);
+                OnServerSyncFinished(result.Code == BaseResponse.CODE_SUCCESS);
             }
         }, true);
     }
@@ -668,10 +668,10 @@ public class SocialWorker : MonoBehaviour
         // caller sees one cancel code.
         switch (loginResponse.Code)
         {
-            case 10:
+            case BaseResponse.CODE_SUCCESS:
                 Integration.WallPost(post, callback);
                 return;
-            case -13:
+            case LoginResponse.CODE_CANCEL:
                 response.Text = "Cancel";
                 response.Code = CODE_USER_CANCEL;
                 break;
@@ -700,7 +700,7 @@ public class SocialWorker : MonoBehaviour
     {
         if (OnPostFinished != null)
         {
-            if (response.Code == 10)
+            if (response.Code == BaseResponse.CODE_SUCCESS)
             {
                 // Only successful posts with a positive price are reported as paid.
                 if (data.Price > 0)
@@ -743,10 +743,10 @@ public class SocialWorker : MonoBehaviour
 
                         switch (loginResponse.Code)
                         {
-                            case 10:
+                            case BaseResponse.CODE_SUCCESS:
                                 Integration.InviteFriends(invite, callback);
                                 return;
-                            case -13:
+                            case LoginResponse.CODE_CANCEL:
                                 response.Text = "Cancel";
                                 response.Code = CODE_USER_CANCEL;
                                 break;
@@ -776,7 +776,7 @@ public class SocialWorker : MonoBehaviour
         {
             if (OnInviteFinished != null)
             {
-                OnInviteFinished(result.Code == 10, invite);
+                OnInviteFinished(result.Code == BaseResponse.CODE_SUCCESS, invite);
             }
         }
         );
@@ -808,10 +808,10 @@ public class SocialWorker : MonoBehaviour
 
                         switch (loginResponse.Code)
                         {
-                            case 10:
+                            case BaseResponse.CODE_SUCCESS:
                                 Integration.SendAppRequest(data, callback);
                                 return;
-                            case -13:
+                            case LoginResponse.CODE_CANCEL:
                                 response.Text = "Cancel";
                                 response.Code = CODE_USER_CANCEL;
                                 break;
@@ -847,7 +847,7 @@ public class SocialWorker : MonoBehaviour
             UserDataHolder.SetMovesFromFriendsTime(timeString);
             if (OnAppRequestFinished != null)
             {
-                OnAppRequestFinished(result.Code == 10, data);
+                OnAppRequestFinished(result.Code == BaseResponse.CODE_SUCCESS, data);
             }
         }
         );
@@ -898,7 +898,7 @@ public class SocialWorker : MonoBehaviour
                     // logic runs without a second login.
                     var _response = new LoginResponse();
                     _response.Type = type;
-                    _response.Code = 10;
+                    _response.Code = BaseResponse.CODE_SUCCESS;
                     OnInviteLoginFinished(_response, inviteData);
                 }
             }
@@ -966,7 +966,7 @@ public class SocialWorker : MonoBehaviour
                 {
                     SendAppRequest(data, (BaseResponse appRequestResult) =>
                     {
-                        if(appRequestResult.Code == 10)
+                        if(appRequestResult.Code == BaseResponse.CODE_SUCCESS)
                         {
                             AcceptRequestImpl(data, type, isRequest, (bool success) =>
                             {
@@ -1159,7 +1159,7 @@ public class SocialWorker : MonoBehaviour
             {
                 SendAppRequest(data, (BaseResponse appRequestResult) =>
                 {
-                    if (appRequestResult.Code == 10)
+                    if (appRequestResult.Code == BaseResponse.CODE_SUCCESS)
                     {
                         // A copy of UserIds is passed so the server request does not share the
                         // caller's array.
@@ -1323,10 +1323,10 @@ public class SocialWorker : MonoBehaviour
 
                         switch (loginResponse.Code)
                         {
-                            case 10:
+                            case BaseResponse.CODE_SUCCESS:
                                 Integration.GetUserProfile(options, callback);
                                 return;
-                            case -13:
+                            case LoginResponse.CODE_CANCEL:
                                 response.Text = "Cancel";
                                 response.Code = CODE_USER_CANCEL;
                                 break;
@@ -1379,10 +1379,10 @@ public class SocialWorker : MonoBehaviour
 
                         switch (loginResponse.Code)
                         {
-                            case 10:
+                            case BaseResponse.CODE_SUCCESS:
                                 Integration.GetFriends(options, callback);
                                 return;
-                            case -13:
+                            case LoginResponse.CODE_CANCEL:
                                 response.Text = "Cancel";
                                 response.Code = CODE_USER_CANCEL;
                                 break;
