@@ -19,7 +19,7 @@ public class AcceptServerMessage : AuthorizedMessage
     {
         JsonObject.JSON result = base.ToJsonObject();
         // Params are nested under "params" after the base fields for method, ppid and session.
-        result.fields.Add("params", @params.ToJsonObject());
+        result.fields.Add(PARAMS_KEY, @params.ToJsonObject());
         return result;
     }
 }

@@ -32,7 +32,7 @@ public class AcceptServerMessageParams
 
         result.fields.Add(CATEGORY_KEY, category);
         result.fields.Add(PPID_KEY, ppid);
-        result.fields.Add("type", type);
+        result.fields.Add(TYPE_KEY, type);
         // The list is copied to an array, so the JSON holds a snapshot of the friends at
         // serialisation time.
         result.fields.Add(FRIENDS_KEY, friends.ToArray());

@@ -16,7 +16,7 @@ public class AuthenticationMessage : BaseServerMessage
     {
         JsonObject.JSON result = base.ToJsonObject();
         // Sign-in params are nested under "params" beside method and ppid.
-        result.fields.Add("params", @params.ToJsonObject());
+        result.fields.Add(PARAMS_KEY, @params.ToJsonObject());
 
         return result;
     }

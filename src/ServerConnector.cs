@@ -90,10 +90,10 @@ public class PostRequestData : AuthRequestData
         switch (requestType)
         {
             case PostMessageType.Lives:
-                message.@params.name = "get_life";
+                message.@params.name = PostServerMessage.GET_LIFE;
                 break;
             case PostMessageType.Paywall:
-                message.@params.name = "get_keys";
+                message.@params.name = PostServerMessage.GET_KEYS;
                 break;
         }
         // The friend ids are sent as the post's own parameter list; this shares the Friends list
@@ -111,27 +111,27 @@ public class AcceptRequestData : AuthRequestData
     {
         if (IsRequest)
         {
-            message.method = "user_events/request_accept";
+            message.method = AcceptServerMessage.REQUEST_ACCEPT;
         }
         else
         {
-            message.method = "user_events/response_accept";
+            message.method = AcceptServerMessage.RESPONSE_ACCEPT;
         }
 
         // Categories not listed leave the message category unchanged.
         switch (Category)
         {
             case PostMessageType.Lives:
-                message.@params.category = "get_life";
+                message.@params.category = AcceptServerMessageParams.GET_LIFE;
                 break;
             case PostMessageType.Paywall:
-                message.@params.category = "get_keys";
+                message.@params.category = AcceptServerMessageParams.GET_KEYS;
                 break;
             case PostMessageType.NewFriend:
-                message.@params.category = "invited_friends";
+                message.@params.category = AcceptServerMessageParams.INVITED_FRIENDS;
                 break;
             case PostMessageType.Boosters:
-                message.@params.category = "get_boosters";
+                message.@params.category = AcceptServerMessageParams.GET_BOOSTERS;
                 break;
         }
         message.@params.friends = Friends;
