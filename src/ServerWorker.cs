@@ -43,8 +43,8 @@ public class ServerWorker : MonoBehaviour {
         return true;
     }
 
-    private void PrepareBaseMessage(BaseServerMessage severMessage, BaseRequestData requestData) {
-        severMessage.ppid = requestData.Id;
+    private void PrepareBaseMessage(BaseServerMessage serverMessage, BaseRequestData requestData) {
+        serverMessage.ppid = requestData.Id;
     }
 
     private bool CheckServerResponse(BaseServerResponse response) {
@@ -96,9 +96,9 @@ public class ServerWorker : MonoBehaviour {
     private SessionCheckResult CheckResponseSession(string response) {
         SessionCheckResult result = SessionCheckResult.Exit;
         var json = new JsonObject.JSON(response);
-        var comonResponse = new BaseServerResponse();
-        comonResponse.ReadFromJson(json);
-        if(comonResponse.success) {
+        var commonResponse = new BaseServerResponse();
+        commonResponse.ReadFromJson(json);
+        if(commonResponse.success) {
             AuthResponse responseSimple = new AuthResponse();
             responseSimple.ReadFromJson(json);
             // A successful reply may carry a refreshed session; a zero or negative value keeps the
@@ -377,21 +377,21 @@ public class ServerWorker : MonoBehaviour {
             string dataString = string.Format("{0}:{1}", name, data);
             // Splits the entry into pieces of at most 500 characters, with start and end markers
             // around them so the pieces can be put back together.
-            List<string> handlerString = chunkMyStr(dataString, 500);
+            List<string> chunks = SplitIntoChunks(dataString, 500);
             Debug.Log("log-start");
-            foreach(var str in handlerString) {
-                Debug.Log(str);
+            foreach(var chunk in chunks) {
+                Debug.Log(chunk);
             }
             Debug.Log("log-end");
         }
     }
 
-    private List<string> chunkMyStr(string str, int offSet) {
+    private List<string> SplitIntoChunks(string str, int chunkSize) {
         List<string> result = new List<string>();
         // For example, 1200 characters give pieces of 500, 500 and 200; an empty string gives an
         // empty list.
-        for(int i = 0; i < str.Length; i += offSet) {
-            string subStr = str.Substring(i, str.Length - i > offSet ? offSet : str.Length - i);
+        for(int i = 0; i < str.Length; i += chunkSize) {
+            string subStr = str.Substring(i, str.Length - i > chunkSize ? chunkSize : str.Length - i);
             result.Add(subStr);
         }
         return result;
