@@ -96,8 +96,8 @@ public class BaseSocialAdapter : MonoBehaviour {
         WWW www = null;
         if(data.Form != null)
         {
-            string tt = System.Text.Encoding.UTF8.GetString(data.Form.data);
-            Debug.Log((data.Url ?? string.Empty).Split('?')[0] + " " + tt);
+            string formText = System.Text.Encoding.UTF8.GetString(data.Form.data);
+            Debug.Log((data.Url ?? string.Empty).Split('?')[0] + " " + formText);
             www = new WWW(data.Url, data.Form);
         }
         else if(data.PostData != null)

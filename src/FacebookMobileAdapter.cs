@@ -158,7 +158,6 @@ public class FacebookMobileAdapter : BaseSocialAdapter
         string title;
         post.GetData(SocialNetworkType.Facebook, out message, out link, out picture, out title);
         Debug.Log(title);
-        string v = link;
 
         Facebook.FacebookDelegate cb = (fbResult) =>
         {
@@ -188,7 +187,7 @@ public class FacebookMobileAdapter : BaseSocialAdapter
         };
 
         // Unused Feed arguments are passed as empty strings.
-        FB.Feed(string.Empty, v, title, message, string.Empty, picture,
+        FB.Feed(string.Empty, link, title, message, string.Empty, picture,
             string.Empty, string.Empty, string.Empty, string.Empty,
             null, cb);
     }

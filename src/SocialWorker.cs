@@ -458,14 +458,14 @@ public class SocialWorker : MonoBehaviour
 
         data.Id = response.UserId;
 
-        List<string> fiendsList = new List<string>();
+        List<string> friendIds = new List<string>();
 
         foreach (SocialProfile profile in _appFriends)
         {
-            fiendsList.Add(profile.Uid);
+            friendIds.Add(profile.Uid);
         }
 
-        data.Friends = fiendsList;
+        data.Friends = friendIds;
         data.type = response.Type;
 
         if (_userProfile != null)
@@ -896,10 +896,10 @@ public class SocialWorker : MonoBehaviour
                 {
                     // Already signed in: a success response is built locally so the same window
                     // logic runs without a second login.
-                    var _response = new LoginResponse();
-                    _response.Type = type;
-                    _response.Code = BaseResponse.CODE_SUCCESS;
-                    OnInviteLoginFinished(_response, inviteData);
+                    var response = new LoginResponse();
+                    response.Type = type;
+                    response.Code = BaseResponse.CODE_SUCCESS;
+                    OnInviteLoginFinished(response, inviteData);
                 }
             }
             else
