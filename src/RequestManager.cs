@@ -2,14 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Runs one request at a time; the rest wait in _list until the current one finishes.
+/// Runs one request at a time; the rest wait in _pending until the current one finishes.
 /// </summary>
 public class RequestManager : MonoBehaviour
 {
     [SerializeField]
     private GameObject RequestPrefab;
 
-    private List<ManagedRequestData> _list;
+    private List<ManagedRequestData> _pending;
     private RequestObject _currentRequest;
     private ManagedRequestData _currentData;
 
@@ -18,12 +18,12 @@ public class RequestManager : MonoBehaviour
     public void AddRequest(ManagedRequestData data)
     {
         Debug.Log(data.Request.url);
-        if (_list == null)
+        if (_pending == null)
         {
-            _list = new List<ManagedRequestData>();
+            _pending = new List<ManagedRequestData>();
         }
 
-        _list.Add(data);
+        _pending.Add(data);
         StartNextRequest();
     }
 
@@ -37,10 +37,10 @@ public class RequestManager : MonoBehaviour
 
     private void StartNextRequest()
     {
-        if (_currentRequest == null && _list != null && _list.Count > 0)
+        if (_currentRequest == null && _pending != null && _pending.Count > 0)
         {            
             // Takes the newest queued entry, so waiting requests are served last in, first out.
-            StartRequest(_list[_list.Count - 1]);
+            StartRequest(_pending[_pending.Count - 1]);
         }
     }
 
@@ -48,7 +48,7 @@ public class RequestManager : MonoBehaviour
     {
         // The entry leaves the queue before callbacks run, so a callback that adds a request is
         // queued behind nothing finished.
-        _list.Remove(_currentData);
+        _pending.Remove(_currentData);
         if (_currentData.Callback != null)
         {
             _currentData.Callback(result);
