@@ -177,27 +177,27 @@ public class FriendsList : MonoBehaviour
 
         NotFoundText.SetActive(_elementsCount <= 0);
 
-        // Never more than the pool size; elementsCount is then the width of the first row.
-        int element_count = _elementsCount > Elements.Length ? Elements.Length : _elementsCount;
+        // Never more than the pool size; rowLength is then the width of the first row.
+        int visibleCount = _elementsCount > Elements.Length ? Elements.Length : _elementsCount;
         int rows = Elements.Length / ElementsPerRow;
-        int elementsCount = element_count > ElementsPerRow ? ElementsPerRow : element_count;
+        int rowLength = visibleCount > ElementsPerRow ? ElementsPerRow : visibleCount;
 
         Vector3 offset = new Vector3(0, 0, 0);
 
         float x = 0f;
         // Centres a row around zero. Four items at offset 128 start at -64 - 128 = -192, giving
         // -192, -64, 64, 192. Three items start at -128.
-        if (elementsCount % 2 == 0) {
+        if (rowLength % 2 == 0) {
             x -= ElementOffset / 2;
-            x -= (elementsCount / 2 - 1) * ElementOffset;
+            x -= (rowLength / 2 - 1) * ElementOffset;
         }
         else {
-            x -= (elementsCount / 2) * ElementOffset;
+            x -= (rowLength / 2) * ElementOffset;
         }
 
         // A single row in a multi-row layout is shifted down by half a step so it sits between the
         // rows.
-        if (rows > 1 && element_count <= elementsCount) {
+        if (rows > 1 && visibleCount <= rowLength) {
             offset.y -= ElementOffset / 2;
         }
 
@@ -205,11 +205,11 @@ public class FriendsList : MonoBehaviour
         offset.x = x;
         for (int i = 0; i < Elements.Length; i++)
         {
-            if (i < element_count) {
-                if (current >= elementsCount) {
+            if (i < visibleCount) {
+                if (current >= rowLength) {
                     // A shorter last row is re-centred on its own count. After a row of 6 with 8
                     // items, countLast is 2 and the row starts at -64.
-                    if (_elementsCount - current < elementsCount) {
+                    if (_elementsCount - current < rowLength) {
                         int countLast = _elementsCount - current;
                         x = 0;
                         if (countLast % 2 == 0) {
@@ -269,25 +269,25 @@ public class FriendsList : MonoBehaviour
 	/// </summary>
 	private void LoadFriendsList()
 	{
-		List<SocialProfile> list = null;
+		List<SocialProfile> source = null;
 		if(this.FriendsType == FriendsListType.AppFriends)
 		{
-            list = AppController.GetInstance().SocialWorker.GetAppFriends();
+            source = AppController.GetInstance().SocialWorker.GetAppFriends();
 		}
 		else if(this.FriendsType == FriendsListType.InvitableFriends)
 		{
-            list = AppController.GetInstance().SocialWorker.GetInvitableFriends();
+            source = AppController.GetInstance().SocialWorker.GetInvitableFriends();
 		}
         else if (this.FriendsType == FriendsListType.FakeFriends) {
-            list = GetFakeFriends();
+            source = GetFakeFriends();
         }
 
         List<SocialProfile> filteredList = new List<SocialProfile>();
-        // FriendsType must match one of the three branches; otherwise list stays null and this
+        // FriendsType must match one of the three branches; otherwise source stays null and this
         // loop throws.
-        for (int i = 0; i < list.Count; i++) {
-            if (list[i].Name.Length > 0) {
-                filteredList.Add(list[i]);
+        for (int i = 0; i < source.Count; i++) {
+            if (source[i].Name.Length > 0) {
+                filteredList.Add(source[i]);
             }
         }
         
@@ -347,11 +347,11 @@ public class FriendsList : MonoBehaviour
             return;
         }
 
-        int search_index = _elementsOffset;
+        int friendIndex = _elementsOffset;
         for (int i = 0; i < Elements.Length; i++) {
             // Binds active elements in order, starting at _elementsOffset into _friends.
-            if (Elements[i].gameObject.activeSelf && search_index < _friends.Count) {
-                if (_filter.Contains(_friends[search_index].Uid)) {
+            if (Elements[i].gameObject.activeSelf && friendIndex < _friends.Count) {
+                if (_filter.Contains(_friends[friendIndex].Uid)) {
                     Elements[i].SetFiltered(true);
                 }
                 else {
@@ -359,12 +359,12 @@ public class FriendsList : MonoBehaviour
                 }
 
                 if (refreshUser) {
-                    Elements[i].SetUser(_friends[search_index]);
+                    Elements[i].SetUser(_friends[friendIndex]);
                 }
 
-                Elements[i].SetChecked(_selected[search_index]);
+                Elements[i].SetChecked(_selected[friendIndex]);
 
-                search_index++;
+                friendIndex++;
             }
         }
     }
