@@ -50,9 +50,9 @@ public class AvatarLoader : MonoBehaviour
 			
 			// LoadImage resizes the texture to the image, so the 100x100 size is only a starting
 			// size.
-			Texture2D tmptex = new Texture2D(100, 100, TextureFormat.ARGB32, false);
-			tmptex.LoadImage(bytes);
-			FireOnAvatarLoadedEvent(tmptex, id);
+			Texture2D cachedTexture = new Texture2D(100, 100, TextureFormat.ARGB32, false);
+			cachedTexture.LoadImage(bytes);
+			FireOnAvatarLoadedEvent(cachedTexture, id);
 			yield break;
 		}
 		
@@ -85,10 +85,10 @@ public class AvatarLoader : MonoBehaviour
 		{				
 			if(write)
 			{
-				byte[] bbb = texture.EncodeToPNG();	
+				byte[] pngBytes = texture.EncodeToPNG();	
 				using (FileStream file = new FileStream(path, FileMode.Create))
 				{
-					file.Write(bbb, 0, bbb.Length);
+					file.Write(pngBytes, 0, pngBytes.Length);
 				}			
 								
 			}

@@ -39,14 +39,14 @@ public class FriendInviteNode : MonoBehaviour
 		AppController.GetInstance().AvatarLoader.OnAvatarLoaded -= AvatarLoader_OnAvatarLoaded;
 	}
 
-	private void AvatarLoader_OnAvatarLoaded (LoadedAvatarData obj)
+	private void AvatarLoader_OnAvatarLoaded (LoadedAvatarData data)
 	{
 		// Every node receives every loaded avatar, so it filters by id and ignores failed loads.
-		if(obj.Texture != null && _id == obj.Id)
+		if(data.Texture != null && _id == data.Id)
 		{
 			PersonPicture.SetActive(true);
 			DefaultPicture.SetActive(false);
-			PersonPicture.renderer.material.mainTexture = obj.Texture;
+			PersonPicture.renderer.material.mainTexture = data.Texture;
 		}
 	}
 

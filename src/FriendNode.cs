@@ -95,17 +95,17 @@ public class FriendNode : MonoBehaviour
 		// A cached file is used without any network access and never expires.
 		if (System.IO.File.Exists(path))
 		{
-			byte[] rBytes;
+			byte[] bytes;
 			using (var file = new System.IO.FileStream(path, System.IO.FileMode.Open))
 			{
-				rBytes = new byte[file.Length];
-				file.Read(rBytes, 0, (int)file.Length);
+				bytes = new byte[file.Length];
+				file.Read(bytes, 0, (int)file.Length);
 			}
 			
-			Texture2D tmptex = new Texture2D(100, 100, TextureFormat.RGBA32, false);
-			tmptex.LoadImage(rBytes);
+			Texture2D cachedTexture = new Texture2D(100, 100, TextureFormat.RGBA32, false);
+			cachedTexture.LoadImage(bytes);
 			
-			ImageRenderer.material.mainTexture = tmptex;
+			ImageRenderer.material.mainTexture = cachedTexture;
 			ImageRenderer.enabled = true;
 			DefaultAvatar.SetActive(false);
 			
@@ -140,10 +140,10 @@ public class FriendNode : MonoBehaviour
 		{
 			// Re-encoded as PNG so the cache matches the .png path whatever format the server
 			// sent.
-			byte[] bbb = texture.EncodeToPNG ();
+			byte[] pngBytes = texture.EncodeToPNG ();
 			using (var file = new System.IO.FileStream(path, System.IO.FileMode.Create))
 			{
-				file.Write(bbb, 0, bbb.Length);
+				file.Write(pngBytes, 0, pngBytes.Length);
 			}
 			
 			ImageRenderer.material.mainTexture = texture;

@@ -88,9 +88,9 @@ public class FriendPanel : MonoBehaviour
 		ButtonLeft.OnClickUIItem += OnButtonLeftPressed;
 
 		// Nodes must be assigned before OnEnable runs, because the loop dereferences it.
-		foreach(var button in Nodes)
+		foreach(var node in Nodes)
 		{
-			button.Button.OnClickUIItem += OnFriendButtonPressed;
+			node.Button.OnClickUIItem += OnFriendButtonPressed;
 		}
 		AppController.GetInstance().OnApplicationUnpause += RefreshNodeCoins;
 		AppController.GetInstance().AvatarLoader.OnAvatarLoaded += OnAvatarLoaded;
@@ -104,9 +104,9 @@ public class FriendPanel : MonoBehaviour
 		ButtonRight.OnClickUIItem -= OnButtonRightPressed;
 		ButtonLeft.OnClickUIItem -= OnButtonLeftPressed;
 		
-		foreach(var button in Nodes)
+		foreach(var node in Nodes)
 		{
-			button.Button.OnClickUIItem -= OnFriendButtonPressed;
+			node.Button.OnClickUIItem -= OnFriendButtonPressed;
 		}
 		AppController.GetInstance().OnApplicationUnpause -= RefreshNodeCoins;
 		AppController.GetInstance().AvatarLoader.OnAvatarLoaded -= OnAvatarLoaded;
