@@ -32,12 +32,12 @@ namespace ServerDataModel
 
 			foreach (var mail in mails)
 			{
-				var _mail = new BaseSocialMailItem();
-				_mail.ReadFromJson(mail);
+				var item = new BaseSocialMailItem();
+				item.ReadFromJson(mail);
 
-				if (!_mail.accepted)
+				if (!item.accepted)
 				{
-					result.Add(_mail);
+					result.Add(item);
 				}
 			}
 		}

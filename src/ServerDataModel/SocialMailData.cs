@@ -40,11 +40,11 @@ namespace ServerDataModel
 
 			foreach (var mail in mails)
 			{
-				var _mail = new BaseSocialMailItem();
-				_mail.accepted = false;
-				_mail.ppid = mail;
+				var item = new BaseSocialMailItem();
+				item.accepted = false;
+				item.ppid = mail;
 
-				result.Add(_mail);
+				result.Add(item);
 			}
 		}
     }
