@@ -8,7 +8,6 @@ namespace PlayerData
 	public class Season
 	{
 		private const string LEVELS_KEY = "levels";
-		private const string BONUS_LEVELS_KEY = "bonus_levels";
 		private const string PAYWALL_LEVEL = "PaywallLevel";
 		private const string OPENED_BAGS_KEY = "OpenedBags";
 		
